@@ -1,0 +1,39 @@
+using FrameControl.Networking;
+
+using FileInterface;
+using FrameControl.Feedback;
+
+using FrameControl.Calibration;
+
+namespace FrameControl
+{
+    public struct PackFilePaths
+    {
+        public string LocalPath;
+        public string UnpackPath;
+    }
+
+    internal struct ClockDef
+    {
+        public int TPH;
+        public int TPL;
+        public int TSU;
+        public int GClock;
+    }
+
+    /// <summary>
+    /// The numeric values are explicit and should not be renumbered.
+    /// </summary>
+    public enum ControllerType : int
+    {
+        DIS12 = 0,
+        DIS14
+    }
+
+    public enum ControllerRole : int
+    {
+        UNKOWN  = 0,
+        DRIVER,
+        FEEDBACK
+    }
+}

@@ -1,0 +1,11 @@
+using FrameControl.Networking.Thunderbolt.Settings;
+
+namespace FrameControl.Networking.Thunderbolt
+{
+    /// <summary>
+    /// Holds no settings.
+    /// </summary>
+    public class ThunderboltManagerSettings
+    {
+    }
+}

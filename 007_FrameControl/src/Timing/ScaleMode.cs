@@ -1,0 +1,15 @@
+#region Using directives
+#endregion
+
+
+namespace FrameControl.Timing
+{
+    public enum ScaleMode
+    {
+        NONE,
+        FIT,
+        Fill,
+        STRETCH,
+    }
+
+}

@@ -1,0 +1,10 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MessageEditor_WPF.Ribbon.ContextMenus
+{
+    public interface IPvContextMenu
+    {
+        bool IsLeftOpen { get; set; }
+    }
+}
