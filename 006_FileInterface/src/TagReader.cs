@@ -321,7 +321,7 @@ namespace FileInterface
 
 
                     // Process char
-                    if( (cLook=='>'&&iIn!=62) || bFound)  // If not at end of tag and in middle of tag
+                    if( (cLook=='>'&&iIn!=62))  // If not at end of tag and in middle of tag
                     {
                         // Convert char to string
                         try {cIn=Convert.ToChar(iIn);}

@@ -5,6 +5,14 @@ using System.Drawing.Imaging;
 
 namespace Transitions {
 	/// <summary>
+	/// The control kind of a TransitionParameter: a slider over Min..Max, or a list of labels.
+	/// </summary>
+	public enum ControlDisplay {
+		Increments = 0,
+		List = 1
+	}
+
+	/// <summary>
 	/// Describes one adjustable setting of an effect: its control type, the allowed range Min..Max
 	/// and, for list controls, the labels picked by index.
 	/// </summary>
