@@ -324,7 +324,7 @@ namespace Communications
                     Command_In_Process = StringCommand(ref bData, Command_In_Process);
                 }
             }
-            if (bData != null && bData.Length > 13)
+            if (bData != null && bData.Length >= 13)
             {
                 ProcessRead(bData, bData.Length);
             }

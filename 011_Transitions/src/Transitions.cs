@@ -574,6 +574,8 @@ namespace Transitions {
 				transition = new Shatter( FrameSize, IntParameter1, IntParameter2, IntParameter3 );
 			} else if( type == "Building Blocks" ) {
 				transition = new Tetris( FrameSize, IntParameter1, IntParameter2, IntParameter3 );
+			} else if( type == "Blur" ) {
+				transition = new Blur( FrameSize, IntParameter1, IntParameter2 );
 
 			} else if( type == "None" ) {
 				transition = new None();

@@ -452,6 +452,7 @@ namespace Communications.TCPCommunications
 
                             if (!msg.SizeError_Small)
                             {
+                                lock (this.PacketQueue) { this.PacketQueue.Enqueue(msg); }
                                 this.LastPacket = msg;
                                 if (this.PacketRecieved != null)
                                     this.PacketRecieved(this, new System.EventArgs());

@@ -1,0 +1,48 @@
+using System.IO;
+using FileInterface;
+using Xunit;
+
+namespace Tests.FileInterface
+{
+    public class TagReaderTests
+    {
+        [Fact]
+        public void TagFileReadsBackWhatWasSaved()
+        {
+            string path = Path.GetTempFileName();
+            byte[] blob = { 0, 60, 13, 10, 62, 255 };
+            using (FileStream fs = File.Create(path))
+            {
+                TagReader tw = new TagReader(fs);
+                tw.SaveTagRoot("config", true);
+                tw.SaveTag("width", "96");
+                tw.SaveTag("name", "Front sign");
+                tw.SaveTag("data", blob);
+                tw.SaveTagRoot("config", false);
+                tw.SaveTag("enabled", "True");
+            }
+            using (FileStream fs = File.OpenRead(path))
+            {
+                TagReaderDataTypes tr = new TagReaderDataTypes(new TagReader(fs));
+                TagResults res = tr.Results;
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("config", res.Tag);
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("width", res.Tag);
+                Assert.Equal(96, res.IntResult);
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("Front sign", res.StringResult);
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("data", res.Tag);
+                Assert.Equal(blob, res.BinaryData);
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("/config", res.Tag);
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("enabled", res.Tag);
+                Assert.True(res.BoolResult);
+                Assert.False(tr.ReadNextTag());
+            }
+            File.Delete(path);
+        }
+    }
+}
