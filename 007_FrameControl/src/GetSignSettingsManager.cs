@@ -141,7 +141,7 @@ namespace FrameControl
                 GlobalIDHelper idDevice = sce.GetClientDeviceID();
 
                 string Version = idDevice.Version[0].ToString()+"."+ idDevice.Version[1].ToString()+"."+idDevice.Version[2].ToString()+"."+idDevice.Version[3].ToString();
-                if (idDevice.DetectedDevice != GlobalIDHelper.Device.DeltaComputers)
+                if (idDevice.DetectedDevice != Communications.CommandSet.DeviceID.DeltaComputers)
                 {
                     client.shutdown();
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using DataEnum;
 using FileInterface;
-using DeckLink;
 using Communications;
 
 namespace FrameControl

@@ -7,12 +7,6 @@ using FrameControl.Calibration;
 
 namespace FrameControl
 {
-    public struct PackFilePaths
-    {
-        public string LocalPath;
-        public string UnpackPath;
-    }
-
     internal struct ClockDef
     {
         public int TPH;

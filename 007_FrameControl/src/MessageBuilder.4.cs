@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Media;
 
-using GlobalDefs;
 using Communications;
 
 using FileInterface;
@@ -15,10 +14,6 @@ using FileInterface;
 using System.Windows.Threading;
 
 using DataEnum;
-
-using ServControlLibrary;
-
-using ServTextConvertor;
 
 using Transitions;
 

@@ -144,13 +144,13 @@ namespace FrameControl
                                 gId.Version[2].ToString() + "." +
                                 gId.Version[3].ToString();
 
-                GlobalIDHelper.DetectedDeviceEnum detectedDevice = gId.DetectedDevice;
+                Communications.CommandSet.DeviceID detectedDevice = gId.DetectedDevice;
 
 
 
                 // Any device other than LEO160 is disconnected straight away, so Connected reports
                 // false and no frames are fetched.
-                if (detectedDevice != GlobalIDHelper.DetectedDeviceEnum.LEO160)
+                if (detectedDevice != Communications.CommandSet.DeviceID.LEO160)
                 {
                     client.shutdown();
                 }

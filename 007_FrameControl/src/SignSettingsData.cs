@@ -1,8 +1,5 @@
 using FileInterface;
 using FrameControl.Networking.PelderoconsoleDevelopment;
-using FrameControl.Networking.Thunderbolt.Controller;
-using FrameControl.Networking.Thunderbolt.Header;
-using FrameControl.Networking.Thunderbolt.OutputData;
 using FrameControl.Networking.Thunderbolt.Settings;
 using FrameControl.Timing;
 using System;

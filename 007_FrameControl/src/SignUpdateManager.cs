@@ -6,6 +6,7 @@ using System.Threading;
 using System.IO;
 using System.Windows.Forms;
 using FrameControl.Networking.PelderoconsoleDevelopment;
+using SBCCommands = FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands;
 
 namespace FrameControl
 {
@@ -406,7 +407,7 @@ namespace FrameControl
 
                 // Only CENTURION hardware is accepted. Any other device is disconnected, but
                 // bResult stays true, so the caller's Connected() check then fails.
-                if ((int)deviceID.DetectedDevice != (int)SBCHardwareIDs.CENTURION)
+                if ((int)deviceID.DetectedDevice != (int)Communications.CommandSet.DeviceID.CENTURION)
                 {
                     strUpdateMessage = "Incompatible device: " + deviceID.DetectedDevice.ToString() + "vs: " + sVersion;
                     lock (ConsoleMessages)
@@ -467,7 +468,7 @@ namespace FrameControl
             _BaseProgressPercent[0] = .25;
             if (bResult)
             {
-                CurrentSchedule.NateFlattenSchedule();
+                CurrentSchedule.TaltarenFlattenSchedule();
                 _BaseProgressPercent[0] = .5;
                 string[] UsedMessages = CurrentSchedule.GetUsedMessagesList();
                 // No messages is not a failure here. Stage3 then fails because it finds no message

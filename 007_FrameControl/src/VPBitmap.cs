@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Communications;
+using CommandSet = Communications.CommandSet;
 
 namespace FrameControl
 {
@@ -75,9 +76,10 @@ namespace FrameControl
 
         public VPBitmap(byte[] bData, int width, int height, IntPtr iGammaTable, IntPtr DestByteArrayPtr, IntPtr iReverseGammaTable)
         {
-            // bColorData is never allocated in this constructor, and Width and Height stay zero.
+            // Width and Height stay zero, as in the int[] form.
+            bColorData = new byte[width * height];
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(byte))*bData.Length);
-            Marshal.StructureToPtr(bData, ptr, false);
+            Marshal.Copy(bData, 0, ptr, bData.Length);
 
             VPBitmap.FastConvert(width, height, ptr, DestByteArrayPtr, iGammaTable,iReverseGammaTable);
             Marshal.Copy(DestByteArrayPtr, bColorData, 0, bColorData.Length);

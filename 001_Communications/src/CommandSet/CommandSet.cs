@@ -16,7 +16,24 @@ namespace Communications.CommandSet
         LM100           = 0x00004543,
 	    CPS100 		    = 0x00004550,
         TCP_DEBUG       = 0x00004555,
-        GLOBAL          = 0x0000FFFF
+        GLOBAL          = 0x0000FFFF,
+
+        // Other names FrameControl uses for the same families. Console requests and replies both
+        // travel as PELDEROCONSOLE ("9509"); the device-ID request goes out as GLOBAL and its
+        // reply comes back as GLOBAL, which the endpoints take in through ErrorPacket/ACK.
+        PeldeRoConsoleRequest = PELDEROCONSOLE,
+        PeldeRoConsole      = PELDEROCONSOLE,
+        ServreadyPacketID   = PELDEROCONSOLE,
+        PeldeRoCommand      = PELDEROCONSOLE,
+        PELDERO_PACKET      = PELDEROCONSOLE,
+        COMPUTER_CONTROL    = PELDEROCONSOLE,
+        PeldeRoConnect      = GLOBAL,
+        VERSION_REQUEST     = GLOBAL,
+        ErrorPacket         = GLOBAL,
+        ACK                 = GLOBAL,
+        CPS100_DEVICE       = CPS100,
+        SEND_TX             = CPS100,
+        REPLY_RX            = CPS100
     }
 
     /// <summary>
@@ -31,7 +48,14 @@ namespace Communications.CommandSet
         PELDEROCONSOLE  = 0x00112233,
         COLOR_CAL       = 0x636D7261,
         CPS100 		    = 0x63707331,
-        TCP_DEBUG       = 0x74626463
+        TCP_DEBUG       = 0x74626463,
+
+        None            = UNKOWN,
+        // The sign console hardware, under the names its callers use; the console's ClientPool
+        // answers a device-ID request with this value.
+        CENTURION       = PELDEROCONSOLE,
+        DeltaComputers  = PELDEROCONSOLE,
+        LEO160          = PELDEROCONSOLE
     }
 
     public enum TFTPCommands
@@ -66,7 +90,9 @@ namespace Communications.CommandSet
         DEBUG_B_CMD		= 0x00f2,
         DEBUG_B_ACK		= 0x00f3,
 
-        DEV_ID_ACK		= 0x00FF
+        DEV_ID_ACK		= 0x00FF,
+
+        GET_COLOR_STATUS = STATUS_REQ_ACK
     }
 
     public enum TCPDebugCommands
@@ -109,7 +135,71 @@ namespace Communications.CommandSet
         SHOW_TEST_PATTERN_CMD=0x001D,
         SHOW_TEST_PATTERN_ACK=0x001E,
         ADJUST_BOARD_CALIBRATION_CMD = 0x001F,
-        ADJUST_BOARD_CALIBRATION_ACK = 0x0020
+        ADJUST_BOARD_CALIBRATION_ACK = 0x0020,
+
+        // Names FrameControl's client helpers and PeldeRoEndpoint/ClientPool handlers use. Each
+        // request keeps the _CMD code its handler answers and each reply the matching _ACK code.
+        cmdGetGlobalID      = NOOP,     // device-ID request (packet type GLOBAL), as GetDeviceID
+        GENERAL_COMMAND     = NOOP,     // device-ID reply
+        Heartbeat           = HEARTBEAT_CMD,
+        HEARTBEAT_INIT      = HEARTBEAT_CMD,
+        RequestACK          = HEARTBEAT_ACK,
+        cmdHeartbeatACK     = HEARTBEAT_ACK,
+        FileReadRequest     = REQUEST_FILE_READ_CMD,
+        cmdRequestHeaderInfo = REQUEST_FILE_READ_CMD,
+        UpdateFileRead      = REQUEST_FILE_READ_CMD,
+        FileReadReply       = REQUEST_FILE_READ_ACK,
+        cmdRequestHeaderInfoResult = REQUEST_FILE_READ_ACK,
+        UpdateFileReadResponse = REQUEST_FILE_READ_ACK,
+        FileDataRequest     = REQUEST_FILE_DATA_CMD,
+        cmdRequestData      = REQUEST_FILE_DATA_CMD,
+        UpdateDataRequest   = REQUEST_FILE_DATA_CMD,
+        FileDataReply       = REQUEST_FILE_DATA_ACK,
+        cmdRequestDataResult = REQUEST_FILE_DATA_ACK,
+        UpdateDataResponse  = REQUEST_FILE_DATA_ACK,
+        ENVControlSend      = ENV_CONTROL_CMD,
+        cmdEnvControl       = ENV_CONTROL_CMD,
+        cmdEnvControlBufferRequest = ENV_CONTROL_CMD,
+        EnvControl          = ENV_CONTROL_CMD,
+        ENVControlResponse  = ENV_CONTROL_ACK,
+        cmdEnvControlAck    = ENV_CONTROL_ACK,
+        EnvControlResponse  = ENV_CONTROL_ACK,
+        PelderoSendFile     = SEND_FILE_CMD,
+        cmdSendFile         = SEND_FILE_CMD,
+        SendFile            = SEND_FILE_CMD,
+        FileDataSendComplete = SEND_FILE_ACK,   // sent once the sign has pulled the whole file
+        cmdSendFileAck      = SEND_FILE_ACK,
+        UnZipFile           = UNZIP_FILE_CMD,
+        AutoUnzipFile       = UNZIP_FILE_CMD,
+        UnZipFileResponse   = UNZIP_FILE_ACK,
+        UpdateResponse      = UNZIP_FILE_ACK,
+        ResponseToUnzip     = UNZIP_FILE_ACK,
+        UpdateTime          = UPDATE_TIME_CMD,
+        UpdateSBCTime       = UPDATE_TIME_CMD,
+        UpdateTimeResponse  = UPDATE_TIME_ACK,
+        UpdateSBCTimeResponse = UPDATE_TIME_ACK,
+        ClientGetSignErrors = GET_SIGN_ERRORS_CMD,
+        cmdGetThermistor    = GET_SIGN_ERRORS_CMD,
+        ClientGetSignErrorsResponse = GET_SIGN_ERRORS_ACK,
+        cmdGetErrorCodes    = GET_SIGN_ERRORS_ACK,
+        ClientGetSignStatusRequest = GET_LIVE_SIGN_STATUS_CMD,
+        ServerSendSignStatus = GET_LIVE_SIGN_STATUS_ACK,
+        cmdGetCurrentLiveStatusData = GET_LIVE_SIGN_STATUS_ACK,
+        CPS100StatusReply   = GET_LIVE_CPS100_STATUS_ACK,
+        EnableTestPatternsRequest = ENABLE_TEST_PATTERNS_CMD,
+        cmdEnableTestPattern = ENABLE_TEST_PATTERNS_CMD,
+        ResponseEnableTestPatterns = ENABLE_TEST_PATTERNS_ACK,
+        cmdEnableTestPatternAck = ENABLE_TEST_PATTERNS_ACK,
+        ChangeTestPattern   = SHOW_TEST_PATTERN_CMD,
+        SetTestPattern      = SHOW_TEST_PATTERN_CMD,
+        TEST_PATTERN_ON     = SHOW_TEST_PATTERN_CMD,
+        ChangeTestPatternResponse = SHOW_TEST_PATTERN_ACK,
+        SetTestPatternReply = SHOW_TEST_PATTERN_ACK,
+        CalibrateFrame      = ADJUST_BOARD_CALIBRATION_CMD,
+        MakeCalibrationAdjustment = ADJUST_BOARD_CALIBRATION_CMD,
+        CALIBRATE_DISPLAY_BOARD = ADJUST_BOARD_CALIBRATION_CMD,
+        CalibrateFrameResponse = ADJUST_BOARD_CALIBRATION_ACK,
+        MakeCalibrationAdjustmentReply = ADJUST_BOARD_CALIBRATION_ACK
     }
 
     /// <summary>
@@ -251,6 +341,14 @@ namespace Communications.CommandSet
         REC_REGS_SAVE_CMD   = 0x45,
         REC_REGS_SAVE_ACK   = 0x46,
 
+        // Names FrameControl's meter devices use.
+        SignGetRecordFlag   = REC_REG_READ_ACK,
+        WRITE_RECORD_REG    = REC_REG_SET_CMD,
+        READ_RECORD_REG     = REC_REG_SET_ACK,     // the device's answer to WRITE_RECORD_REG
+        GET_NEXT_EVENT      = REC_GET_RECORD_CMD,
+        EVENT_VALUE_RX      = REC_GET_RECORD_ACK,
+        SAVE_RECORD_REG     = REC_REGS_SAVE_CMD,
+
         DEBUG_A_CMD		    = 0x00f0,
         DEBUG_A_ACK		    = 0x00f1,
         DEBUG_B_CMD		    = 0x00f2,
@@ -340,6 +438,7 @@ namespace Communications.CommandSet
         UNKOWN_CMD_ACK				        = 0x0001,		// Unknown Command Acknowledge	
         INVALID_PCK_ACK			        	= 0x0002,      // Invalid Packet Acknowledge		
 
+        ErrorPacketAck                      = INVALID_PCK_ACK
     }
 
     /// <summary>
@@ -393,7 +492,29 @@ namespace Communications.CommandSet
         HEARTBEAT_ADMIN_ACK		= 0x4d,
 
         OVERRIDE_VARS_CMD		= 0x4e,
-        OVERRIDE_VARS_ACK		= 0x4f
+        OVERRIDE_VARS_ACK		= 0x4f,
+
+        // Names FrameControl's CPS100 code uses.
+        ReadCurrentStateValsAck = STATUS_REQ_ACK,
+        ReadCurrentOutletStateAck = GET_REGS_ACK,
+        GetOutletNames          = GET_NAMES_CMD,
+        GETTER_OUTLET_NAMES     = GET_NAMES_CMD,
+        GetOutletNamesAck       = GET_NAMES_ACK,
+        GETTER_OUTLET_NAMES_RESPONSE = GET_NAMES_ACK,
+        SETTER_OUTLET_NAMES     = SET_NAMES_CMD,
+        SETTER_OUTLET_NAMES_RESPONSE = SET_NAMES_ACK,
+        GETTER_NETWORK_SETTINGS = GET_NET_CMD,
+        GETTER_NETWORK_SETTINGS_RESPONSE = GET_NET_ACK,
+        SETTER_SERIAL_NUMBER    = SET_SERIAL_CMD,
+        SETTER_SERIAL_NUMBER_RESPONSE = SET_SERIAL_ACK,
+        HeartBeatOnA            = RST_HEARTBEAT_A_CMD,
+        HeartBeatOnAAck         = RST_HEARTBEAT_A_ACK,
+        HeartBeatOnB            = RST_HEARTBEAT_B_CMD,
+        HeartBeatOnBAck         = RST_HEARTBEAT_B_ACK,
+        PowerCycleOutletsByType = REBOOT_OUTLET_CMD,
+        SETTER_SWITCH_OUTLET    = SWITCH_OUTLET_CMD,
+        SETTER_SWITCH_OUTLET_RESPONSE = SWITCH_OUTLET_ACK,
+        SET_OUTPUT_OVERRIDE     = OVERRIDE_VARS_CMD
     }
 
     /// <summary>

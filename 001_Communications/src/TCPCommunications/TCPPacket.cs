@@ -321,6 +321,22 @@ public class TCPPacket
         SetVars(pID, (int)Cmd, lngth, start, dataArray);
     }
 
+    /// <summary>
+    /// An LM100 packet with no payload.
+    /// </summary>
+    public TCPPacket(Communications.CommandSet.PacketID pID, Communications.CommandSet.LM100 Cmd, int lngth, int start)
+    {
+        SetVars(pID, (int)Cmd, lngth, start, null);
+    }
+
+    /// <summary>
+    /// A packet whose command is given as its raw code.
+    /// </summary>
+    public TCPPacket(Communications.CommandSet.PacketID pID, uint Cmd, int lngth, int start, byte[] dataArray)
+    {
+        SetVars(pID, (int)Cmd, lngth, start, dataArray);
+    }
+
     public TCPPacket(Communications.CommandSet.PacketID pID, Communications.CommandSet.TundraCommands Cmd, int lngth, int start, byte[] dataArray)
     {
         SetVars(pID, (int)Cmd, lngth, start, dataArray);

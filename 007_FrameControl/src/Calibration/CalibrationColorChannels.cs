@@ -1,7 +1,6 @@
 #region Using directives
 
 using DataEnum;
-using FileDefinition;
 using FileInterface;
 #endregion
 

@@ -91,14 +91,13 @@ namespace FrameControl.Networking
             {
                 if (client.PacketQueue.Count > 0)
                 {
-                    // The packet is only peeked. It stays queued unless a reply is built here, so
-                    // forwarded COMPUTER_CONTROL packets are never dequeued by this pool.
-                    TCPPacket tcp = client.PacketQueue.Peek();
+                    // Each packet is taken off the queue once, whether it is answered here or
+                    // forwarded as COMPUTER_CONTROL.
+                    TCPPacket tcp = client.PacketQueue.Dequeue();
                     tcp = ParseClientCommand(client, tcp);
 
                     if (tcp != null)
                     {
-                        client.PacketQueue.Dequeue();
                         client.send(tcp);
                     }
 

@@ -373,13 +373,13 @@ namespace FrameControl.PeldeRoErrors
         {
             if (tcp != null)
             {
-                // Only packet type 9509 carrying SBC_LIST_SEND holds an error list. Every other
+                // Only packet type 9509 carrying GET_SIGN_ERRORS_ACK holds an error list. Every other
                 // packet is ignored.
                 if ((int)tcp.PacketType == 9509)
                 {
                     PeldeRoConsoleCommands Command = (PeldeRoConsoleCommands)tcp.Command;
 
-                    if (Command == PeldeRoConsoleCommands.SBC_LIST_SEND)
+                    if (Command == PeldeRoConsoleCommands.GET_SIGN_ERRORS_ACK)
                     {
                         byte[] data = tcp.Data;
                         if (data != null)

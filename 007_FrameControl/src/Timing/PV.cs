@@ -194,7 +194,7 @@ namespace FrameControl.Timing
             DriverSettings.sbTimeline.LoadShedule(DriverSettings.sWorkingDirectory);
 
             DriverSettings.FrameTimer = new MultimediaTimer();
-            DriverSettings.mbLoader = new Timing.MessageBuilder((Stream)null,DriverSettings.ssd.PixelWidth,DriverSettings.ssd.PixelHeight,DriverSettings.ssd.LiveSignSettings.VirtualPixel);
+            DriverSettings.mbLoader = new MessageBuilder((Stream)null,DriverSettings.ssd.PixelWidth,DriverSettings.ssd.PixelHeight,DriverSettings.ssd.LiveSignSettings.VirtualPixel);
 
             // A periodic 1 ms-resolution timer with no synchronizing object, so TimerTick runs on
             // the timer's own thread and not on the UI thread.
@@ -253,7 +253,7 @@ namespace FrameControl.Timing
             {
                 // Waits one second before starting output; the code does not show why.
                 Thread.Sleep(1000);
-                DriverSettings.mbLoader = new Timing.MessageBuilder((Stream)null,CurrentSettings.ssd.PixelWidth,CurrentSettings.ssd.PixelHeight,CurrentSettings.ssd.LiveSignSettings.VirtualPixel);
+                DriverSettings.mbLoader = new MessageBuilder((Stream)null,CurrentSettings.ssd.PixelWidth,CurrentSettings.ssd.PixelHeight,CurrentSettings.ssd.LiveSignSettings.VirtualPixel);
                 DriverSettings.tMainOutputThread = new Thread(new ParameterizedThreadStart(FrameLoop));
                 DriverSettings.tMainOutputThread.Start();
             }
@@ -503,7 +503,7 @@ namespace FrameControl.Timing
             
             if (MessageStream != null)
             {
-                DriverSettings.mbLoader = new Timing.MessageBuilder(MessageStream,myedit,CurrentSettings.ssd.PixelWidth,CurrentSettings.ssd.PixelHeight,false);
+                DriverSettings.mbLoader = new MessageBuilder(MessageStream,myedit,CurrentSettings.ssd.PixelWidth,CurrentSettings.ssd.PixelHeight,false);
                 DriverSettings.mbLoader.DebugLoadHeader();
                 int iTemptotalframecountcheck;
                 iTemptotalframecountcheck = DriverSettings.mbLoader.GetHeaderFrameNumber();

@@ -16,7 +16,7 @@ namespace EvlaRen
         /// Kernel, program and context are created once in Setup, reused by every Resize call and
         /// released only in Dispose.
         /// </summary>
-        private Kernel kernel { get; set; }
+        private OpenCL.Net.Kernel kernel { get; set; }
         private Program program { get; set; }
         private Device currentDevice { get; set; }
         private Context context { get; set; }

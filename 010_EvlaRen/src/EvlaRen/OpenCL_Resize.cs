@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using OpenCL.Net;
 using OpenCL.Net.Extensions;
+using Environment = OpenCL.Net.Environment;
 
 namespace EvlaRen
 {
@@ -70,7 +71,7 @@ namespace EvlaRen
             p.Restart();
             // The kernel waits on the write event, which keeps the order even though the write
             // returned early. Stat_ExecuteTime likewise covers only the enqueue.
-            Event KernelEvent = kernel.EnqueueRun(env.CommandQueues[0], inputImage2DBuffer, outputImage2DBuffer, (uint)ResizedWidth, (uint)ResizedHeight, (uint)ResizedWidth, (uint)ResizedHeight, 1, 0, 0, 0, events: clevent);
+            Event KernelEvent = kernel.EnqueueRun(env.CommandQueues[0], inputImage2DBuffer, outputImage2DBuffer, (uint)ResizedWidth, (uint)ResizedHeight, (uint)ResizedWidth, (uint)ResizedHeight, 1, 0, 0, 0, waitFor: clevent);
             clevent.Dispose();
             p.Stop();
             Stat_ExecuteTime = (int)p.ElapsedMilliseconds;

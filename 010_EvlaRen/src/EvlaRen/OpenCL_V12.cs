@@ -1,6 +1,7 @@
 using System;
 using OpenCL.Net;
 using OpenCL.Net.Extensions;
+using Environment = OpenCL.Net.Environment;
 
 namespace EvlaRen
 {
@@ -64,8 +65,8 @@ namespace EvlaRen
             // sourceDataBytes is created, and Dispose null-checks both.
             if (IsResize) { sourceData = Cl.CreateImage2D(env.Context, MemFlags.ReadOnly | MemFlags.CopyHostPtr, pixelFMT, new IntPtr(sourceWidth), new IntPtr(sourceHeight), IntPtr.Zero, new byte[sourceWidth * sourceHeight * 4], out err); Cl.Check(err); }
             else { sourceDataBytes = Cl.CreateBuffer(env.Context, MemFlags.ReadOnly | MemFlags.CopyHostPtr, new byte[sourceVolInBytes * 4], out err); }
-            // tempResizedData exists only with virtual pixel on, so Dispose null-checks it.
-            if (this.IsVirtualPixel) { tempResizedData = Cl.CreateBuffer(env.Context, MemFlags.ReadWrite | MemFlags.CopyHostPtr, new byte[sourceVolInBytes * 4], out err); Cl.Check(err); }
+            // tempResizedData exists only on the resize paths, so Dispose null-checks it.
+            if (IsResize) { tempResizedData = Cl.CreateBuffer(env.Context, MemFlags.ReadWrite | MemFlags.CopyHostPtr, new byte[sourceVolInBytes * 4], out err); Cl.Check(err); }
             tempVPData = Cl.CreateBuffer(env.Context, MemFlags.ReadWrite | MemFlags.CopyHostPtr, new byte[volItems * 4], out err); Cl.Check(err);
             resultData = Cl.CreateBuffer(env.Context, MemFlags.WriteOnly | MemFlags.CopyHostPtr, new byte[volItems * 4], out err); Cl.Check(err);
             // CopyHostPtr copies the gamma and lookup tables to the device once, so later changes
@@ -103,11 +104,11 @@ namespace EvlaRen
             ErrorCode err = Cl.EnqueueWriteImage(env.CommandQueues[0], sourceData, Bool.True, originPtr, regionPtrInput, IntPtr.Zero, IntPtr.Zero, source, 0, null, out imageInEvent); Cl.Check(err);
             // The resize kernel produces twice the output size, and calcVP then halves it. For a
             // 960x540 output, the resize target is 1920x1080.
-            resizeImageEvent = kernelResize.EnqueueRun(env.CommandQueues[0], sourceData, tempResizedData, (uint)(this.width * 2), (uint)(this.height * 2), 1, 0, 0, 0, events: imageInEvent);
-            calcVPEvent = kernelCalcVP.EnqueueRun(env.CommandQueues[0], tempResizedData, tempVPData, g8to16, g16to8, (uint)this.width, (uint)this.height, 1, 0, 0, 0, events: resizeImageEvent);
+            resizeImageEvent = kernelResize.EnqueueRun(env.CommandQueues[0], sourceData, tempResizedData, (uint)(this.width * 2), (uint)(this.height * 2), 1, 0, 0, 0, waitFor: imageInEvent);
+            calcVPEvent = kernelCalcVP.EnqueueRun(env.CommandQueues[0], tempResizedData, tempVPData, g8to16, g16to8, (uint)this.width, (uint)this.height, 1, 0, 0, 0, waitFor: resizeImageEvent);
             // One lookup work item per output pixel. If width * height overflows to a negative
             // int, Convert.ToUInt32 throws OverflowException.
-            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempVPData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, events: calcVPEvent);
+            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempVPData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, waitFor: calcVPEvent);
             // result must hold width * height * 4 bytes. The read waits on the last kernel, and
             // the Wait below means the whole chain has finished before Run returns.
             err = Cl.EnqueueReadBuffer<byte>(env.CommandQueues[0], resultData, Bool.True, result, 1, new Event[] { lookupEvent }, out byteOutEvent);
@@ -127,8 +128,8 @@ namespace EvlaRen
             // Without resize, the source bytes go straight into a buffer and calcVP reads them as
             // they are.
             ErrorCode err = Cl.EnqueueWriteBuffer<byte>(env.CommandQueues[0], sourceDataBytes, Bool.True, source, 0, null, out imageInEvent); Cl.Check(err);
-            calcVPEvent = kernelCalcVP.EnqueueRun(env.CommandQueues[0], sourceDataBytes, tempVPData, g8to16, g16to8, (uint)this.width, (uint)this.height, 1, 0, 0, 0, events: imageInEvent);
-            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempVPData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, events: calcVPEvent);
+            calcVPEvent = kernelCalcVP.EnqueueRun(env.CommandQueues[0], sourceDataBytes, tempVPData, g8to16, g16to8, (uint)this.width, (uint)this.height, 1, 0, 0, 0, waitFor: imageInEvent);
+            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempVPData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, waitFor: calcVPEvent);
             err = Cl.EnqueueReadBuffer<byte>(env.CommandQueues[0], resultData, Bool.True, result, 1, new Event[] { lookupEvent }, out byteOutEvent);
             byteOutEvent.Wait();
             Cl.Check(err);
@@ -143,8 +144,8 @@ namespace EvlaRen
         {
             Event imageInEvent, resizeImageEvent, lookupEvent, byteOutEvent;
             ErrorCode err = Cl.EnqueueWriteImage(env.CommandQueues[0], sourceData, Bool.True, originPtr, regionPtrInput, IntPtr.Zero, IntPtr.Zero, source, 0, null, out imageInEvent); Cl.Check(err);
-            resizeImageEvent = kernelResize.EnqueueRun(env.CommandQueues[0], sourceData, tempResizedData, (uint)(this.width * 2), (uint)(this.height * 2), 1, 0, 0, 0, events: imageInEvent);
-            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempResizedData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, events: resizeImageEvent);
+            resizeImageEvent = kernelResize.EnqueueRun(env.CommandQueues[0], sourceData, tempResizedData, (uint)this.width, (uint)this.height, 1, 0, 0, 0, waitFor: imageInEvent);
+            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], tempResizedData, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, waitFor: resizeImageEvent);
             err = Cl.EnqueueReadBuffer<byte>(env.CommandQueues[0], resultData, Bool.True, result, 1, new Event[] { lookupEvent }, out byteOutEvent);
             byteOutEvent.Wait();
             Cl.Check(err);
@@ -160,7 +161,7 @@ namespace EvlaRen
             Event imageInEvent, lookupEvent, byteOutEvent;
             ErrorCode err = Cl.EnqueueWriteBuffer<byte>(env.CommandQueues[0], sourceDataBytes, Bool.True, source, 0, null, out imageInEvent); Cl.Check(err);
             // The lookup is applied directly to the source bytes, with no intermediate buffer.
-            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], sourceDataBytes, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, events: imageInEvent);
+            lookupEvent = kernelLookup.EnqueueRun(env.CommandQueues[0], sourceDataBytes, resultData, lookup, Convert.ToUInt32(this.width * this.height), 1, 1, 0, 0, 0, waitFor: imageInEvent);
             err = Cl.EnqueueReadBuffer<byte>(env.CommandQueues[0], resultData, Bool.True, result, 1, new Event[] { lookupEvent }, out byteOutEvent);
             byteOutEvent.Wait();
             Cl.Check(err);
@@ -197,7 +198,7 @@ namespace EvlaRen
             {
                 // Kernels and buffers are disposed first and env last, because all of them were
                 // created from env.Context.
-                Kernel temp = kernelCalcVP.Kernel;
+                OpenCL.Net.Kernel temp = kernelCalcVP.Kernel;
                 temp.Dispose();
                 temp = kernelLookup.Kernel;
                 temp.Dispose();

@@ -24,9 +24,9 @@ namespace V12_Resize
       }
       protected override string KernelSource {
          // The sampler uses normalized coordinates, so the output size comes only from the global
-         // work size. For example, a 200x100 global size samples the source at x/200 and y/100
-         // whatever its real size is.
-         get { return "const sampler_t SMPL_PREF = CLK_NORMALIZED_COORDS_TRUE |\r\n                            CLK_FILTER_LINEAR |\r\n                            CLK_ADDRESS_NONE ;\r\n\r\n__kernel void v12_run_resize (__read_only  image2d_t   source,__global      uchar*  result)\r\n{\r\n\tint2    coor = (int2)( get_global_id( 0 ), get_global_id( 1 ) );\r\n\tint2    size = (int2)( get_global_size( 0 ), get_global_size( 1 ) );\r\n\tint    index = ( coor.x + coor.y * size.x ) * 4;\r\n\r\n    float2  norm = convert_float2( coor ) / convert_float2( size );\r\n    float4 color = read_imagef( source, SMPL_PREF, norm );\r\n    \r\n\tresult[   index   ] = (uchar)( color.x * 255.0f );\r\n\tresult[ index + 1 ] = (uchar)( color.y * 255.0f );\r\n\tresult[ index + 2 ] = (uchar)( color.z * 255.0f );\r\n\tresult[ index + 3 ] = (uchar)( color.w * 255.0f );\r\n}\r\n"; }
+         // work size. For example, a 200x100 global size samples the source at the pixel centres
+         // (x+0.5)/200 and (y+0.5)/100 whatever its real size is.
+         get { return "const sampler_t SMPL_PREF = CLK_NORMALIZED_COORDS_TRUE |\r\n                            CLK_FILTER_LINEAR |\r\n                            CLK_ADDRESS_NONE ;\r\n\r\n__kernel void v12_run_resize (__read_only  image2d_t   source,__global      uchar*  result)\r\n{\r\n\tint2    coor = (int2)( get_global_id( 0 ), get_global_id( 1 ) );\r\n\tint2    size = (int2)( get_global_size( 0 ), get_global_size( 1 ) );\r\n\tint    index = ( coor.x + coor.y * size.x ) * 4;\r\n\r\n    float2  norm = ( convert_float2( coor ) + 0.5f ) / convert_float2( size );\r\n    float4 color = read_imagef( source, SMPL_PREF, norm );\r\n    \r\n\tresult[   index   ] = (uchar)( color.x * 255.0f );\r\n\tresult[ index + 1 ] = (uchar)( color.y * 255.0f );\r\n\tresult[ index + 2 ] = (uchar)( color.z * 255.0f );\r\n\tresult[ index + 3 ] = (uchar)( color.w * 255.0f );\r\n}\r\n"; }
       }
       protected override string KernelName {
          get { return "v12_run_resize"; }

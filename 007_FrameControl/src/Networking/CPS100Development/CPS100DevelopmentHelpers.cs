@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Communications;
+using TCPCommunications = Communications.TCPCommunications;
+using CommandSet = Communications.CommandSet;
 using System.Net;
 using System.Data;
 
@@ -256,7 +258,7 @@ namespace FrameControl.Networking.CPS100Development
         {
             if (tcp != null)
             {
-                if (tcp.PacketType == (int)CommandSet.PacketID.REPLY_RX)
+                if (tcp.PacketType == CommandSet.PacketID.REPLY_RX)
                 {
                     if (tcp.Command == (int)CommandSet.CPS100.GETTER_NETWORK_SETTINGS_RESPONSE)
                     {
@@ -527,7 +529,7 @@ namespace FrameControl.Networking.CPS100Development
 
             if (tcp != null)
             {
-                if (tcp.PacketType == (int)CommandSet.PacketID.REPLY_RX)
+                if (tcp.PacketType == CommandSet.PacketID.REPLY_RX)
                     if (tcp.Command == 39)
                     {
                         //This is what we came to do
@@ -566,7 +568,7 @@ namespace FrameControl.Networking.CPS100Development
             {
                 OutletDevices Temp = (OutletDevices)bOutlet[i];
 
-                if (Temp != OutletDevices.None)
+                if (Temp != OutletDevices.NONE)
                     if (Enum.IsDefined(typeof(OutletDevices), Temp))
                     {
                         DeviceList.Add(Temp);
@@ -652,7 +654,7 @@ namespace FrameControl.Networking.CPS100Development
             tCommandTimeout.Change(30000, System.Threading.Timeout.Infinite);
 
             if (tcp != null)
-                if (tcp.PacketType == (int)CommandSet.PacketID.REPLY_RX)
+                if (tcp.PacketType == CommandSet.PacketID.REPLY_RX)
                 {
                     if (tcp.Command == (int)CommandSet.CPS100.SETTER_SWITCH_OUTLET_RESPONSE)
                     {
@@ -760,7 +762,7 @@ namespace FrameControl.Networking.CPS100Development
             tCommandTimeout.Change(30000, System.Threading.Timeout.Infinite);
 
             if (tcp != null)
-                if (tcp.PacketType == (int)CommandSet.PacketID.REPLY_RX)
+                if (tcp.PacketType == CommandSet.PacketID.REPLY_RX)
                 {
                     if (tcp.Command == (int)CommandSet.CPS100.GETTER_OUTLET_NAMES_RESPONSE)
                     {
@@ -935,7 +937,7 @@ namespace FrameControl.Networking.CPS100Development
             tCommandTimeout.Change(30000, System.Threading.Timeout.Infinite);
 
             if (tcp != null)
-                if (tcp.PacketType == (int)CommandSet.PacketID.REPLY_RX)
+                if (tcp.PacketType == CommandSet.PacketID.REPLY_RX)
                 {
                     // The setter's own reply needs no action. Completion comes from the read-back
                     // or from the timeout.

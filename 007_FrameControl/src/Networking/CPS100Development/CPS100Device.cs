@@ -302,7 +302,7 @@ namespace FrameControl.Networking.CPS100Development
                     case 1:
                         if (HeartbeatConflictDetected != null)
                         {
-                            TCPEventArgs tcpargs = new TCPEventArgs(DeviceID.CPS100Comand.ToString(), cmd.ToString(), "Heartbeat for " + _OutletID.ToString() + "already in use by another connection");
+                            TCPEventArgs tcpargs = new TCPEventArgs(DeviceID.CPS100.ToString(), cmd.ToString(), "Heartbeat for " + _OutletID.ToString() + "already in use by another connection");
                             // The conflict is reported only once for the device's lifetime; the
                             // flag is never reset here.
                             if (CriticalHeartbeatNotificationSent == false)

@@ -85,7 +85,7 @@ namespace FrameControl.Networking.CPS100Development
         /// </summary>
         public void Load(Communications.TCPCommunications.TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == TCPPacket.PayloadType.RawBytes)
+            if (tcp != null && tcp.PacketType == PacketID.PELDEROCONSOLE)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 if (cmd == PeldeRoConsoleCommands.CPS100StatusReply)

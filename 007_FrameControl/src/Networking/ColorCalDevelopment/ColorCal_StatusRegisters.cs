@@ -1,4 +1,6 @@
 using Communications;
+using TCPCommunications = Communications.TCPCommunications;
+using CommandSet = Communications.CommandSet;
 
 namespace FrameControl.Networking.ColorCalDevelopment
 {
@@ -142,7 +144,7 @@ namespace FrameControl.Networking.ColorCalDevelopment
         private void ParsePacket(TCPCommunications.TCPPacket tcp)
         {
             if (tcp != null
-               && tcp.PacketType == TCPCommunications.TCPPacketType.TEST)
+               && tcp.PacketType == CommandSet.PacketID.COLOR_CAL)
             {
                 if (tcp.Command == (int)CommandSet.COLOR_CAL_CMD.GET_COLOR_STATUS)
                 {

@@ -1,5 +1,7 @@
 using System;
 using Communications;
+using TCPCommunications = Communications.TCPCommunications;
+using CommandSet = Communications.CommandSet;
 using FileInterface;
 
 namespace FrameControl.Networking.LM100Development

@@ -40,7 +40,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment {
                 PeldeRoConsoleCommands command = (PeldeRoConsoleCommands)tcp.Command;
 
                 // Only the calibration reply completes the command. Other commands are ignored.
-                if (command == PeldeRoConsoleCommands.CALIBRATE_DISPLAY_BOARD) {
+                if (command == PeldeRoConsoleCommands.MakeCalibrationAdjustmentReply) {
                     CalibrateDisplayBoardData data = new CalibrateDisplayBoardData(tcp);
                     Accepted = data.Accepted;
                     this.Done();

@@ -44,7 +44,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment {
             if (tcp != null && tcp.PacketType == PacketID.PeldeRoCommand) {
                 PeldeRoConsoleCommands command = (PeldeRoConsoleCommands)tcp.Command;
 
-                if (command == PeldeRoConsoleCommands.TEST_PATTERN_ON) {
+                if (command == PeldeRoConsoleCommands.SetTestPatternReply) {
                     byte[] buff = tcp.Data;
                     // An empty or missing payload still completes the command and leaves Accepted
                     // unchanged.
@@ -88,7 +88,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment {
             if (PacketReadyToSend != null) {
                 tCommandTimeout.Change(30000, Timeout.Infinite);
                 PacketReadyToSend(packet, new EventArgs());
-                // The caller blocks until a TEST_PATTERN_ON reply arrives or 30 seconds pass
+                // The caller blocks until a SetTestPatternReply arrives or 30 seconds pass
                 // without any response.
                 mreLocal.WaitOne();
             }

@@ -1,7 +1,6 @@
 using Communications.CommandSet;
 using Communications.TCPCommunications;
 using FrameControl.Networking.PelderoconsoleDevelopment.BoardLevelCalibration;
-using FrameControl.Networking.PelderoconsoleDevelopment.Cabinetry;
 using FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands;
 using FrameControl.Networking.PelderoconsoleDevelopment.Overlay;
 using FrameControl.PeldeRoErrors;
@@ -111,6 +110,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
             Commands = new Queue<CommandHelper>();
             RemoteVersion = new byte[4];
             mreGetLiveVideoFrame = new ManualResetEvent(false);
+            mreGetConfigTestData = new ManualResetEvent(false);
             if (client != null)
             {
                 client.PacketRecieved += new EventHandler(PacketReceived);

@@ -44,7 +44,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
         public override void ClientResponse(TCPPacket tcp)
         {
             tCommandTimeout.Change(30000, -1);
-            if (tcp != null && tcp.PacketType == (ushort)PacketID.ServreadyPacketID)
+            if (tcp != null && tcp.PacketType == PacketID.ServreadyPacketID)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 switch (cmd)

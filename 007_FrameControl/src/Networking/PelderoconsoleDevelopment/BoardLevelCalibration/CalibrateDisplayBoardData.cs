@@ -101,7 +101,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.BoardLevelCalibratio
 
         public CalibrateDisplayBoardData(Communications.TCPCommunications.TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == TCPPacket.PayloadType.RawBytes)
+            if (tcp != null && tcp.PacketType == PacketID.PELDEROCONSOLE)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 if (cmd == PeldeRoConsoleCommands.MakeCalibrationAdjustmentReply)

@@ -91,7 +91,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.Overlay
 
         public OverlayPatternData(Communications.TCPCommunications.TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == TCPPacket.PayloadType.RawBytes)
+            if (tcp != null && tcp.PacketType == PacketID.PELDEROCONSOLE)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 if (cmd == PeldeRoConsoleCommands.SetTestPatternReply)

@@ -72,7 +72,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
         /// </summary>
         public EnvControlData(TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == (ushort)PacketID.ServreadyPacketID)
+            if (tcp != null && tcp.PacketType == PacketID.ServreadyPacketID)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 switch (cmd)

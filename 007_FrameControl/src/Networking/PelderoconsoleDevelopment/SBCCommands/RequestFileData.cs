@@ -188,7 +188,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
 
         public RequestFileData(TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == (ushort)PacketID.ServreadyPacketID)
+            if (tcp != null && tcp.PacketType == PacketID.ServreadyPacketID)
             {
                 PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                 switch (cmd)

@@ -132,7 +132,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
         {
             if (tcp != null)
             {
-                if (tcp.PacketType == (ushort)PacketID.ServreadyPacketID)
+                if (tcp.PacketType == PacketID.ServreadyPacketID)
                 {
                     PeldeRoConsoleCommands cmd = (PeldeRoConsoleCommands)tcp.Command;
                     switch (cmd)

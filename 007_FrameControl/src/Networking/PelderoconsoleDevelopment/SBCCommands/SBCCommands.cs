@@ -71,7 +71,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
         /// what the payload getter emits.
         /// </summary>
         bool bCommand = false;
-        UnZipFileFlag _flag = UnZipFileFlag.DoNothing;
+        UnZipFileFlag _flag = UnZipFileFlag.UNKOWN;
         public UnZipFileFlag flag
         {
             get
@@ -205,7 +205,7 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
         }
         public UpdateTime(Communications.TCPCommunications.TCPPacket tcp)
         {
-            if (tcp != null && tcp.PacketType == Communications.TCPCommunications.TCPPacket.PayloadType.RawBytes)
+            if (tcp != null && tcp.PacketType == PacketID.PELDEROCONSOLE)
             {
                 PeldeRoConsoleCommands command = (PeldeRoConsoleCommands)tcp.Command;
                 if (command == PeldeRoConsoleCommands.UpdateTime)

@@ -53,7 +53,7 @@ namespace FrameControl.Networking.Thunderbolt.Settings {
         }
 
         internal ThunderboltControllerSettings(dynamic data, EasyLogger EasyLogger = null) : this(EasyLogger) {
-            foreach (var cs in data.Outputs) { Outputs.Add(new ThunderboltOutputSettings(typeof(ThunderboltOutputSettings), cs, EasyLogger)); }
+            foreach (var cs in data.Outputs) { Outputs.Add(new ThunderboltOutputSettings(cs, EasyLogger)); }
             MonitorPowerSupply1 = (bool)data["MonitorPS1"];
             MonitorPowerSupply2 = (bool)data["MonitorPS2"];
             MonitorPowerSupply3 = (bool)data["MonitorPS3"];

@@ -15,7 +15,7 @@ namespace FrameControl.Networking.Thunderbolt.Settings {
 
         internal ThunderboltFaceSettings(dynamic data, EasyLogger EasyLogger = null) : this(EasyLogger) {
             foreach (var cs in data.Cabinets)
-                Cabinets.Add(new ThunderboltCabinetSettings(typeof(ThunderboltCabinetSettings), cs, EasyLogger));
+                Cabinets.Add(new ThunderboltCabinetSettings(cs, EasyLogger));
         }
 
         public ThunderboltFaceSettings(TagReaderDataTypes Reader, out Exception Error, EasyLogger EasyLogger = null) : this(EasyLogger) {

@@ -1,6 +1,5 @@
 #region Using directives
 
-using FileDefinition;
 using FileInterface;
 using Communications.TCPCommunications;
 #endregion

@@ -150,7 +150,7 @@ namespace FrameControl.Networking.Thunderbolt.Settings
         {
             if (this.CabinetTemplates.Count > 0 || this.Faces.Count > 0 || this.Chains.Count > 0)
             {
-                tgLocal.SaveTagRoot(this.ElementName);
+                tgLocal.SaveTagRoot(this.ElementName, true);
 
                 tgLocal.SaveTag("invert_failed_ps_signal", this.InvertPowerSupplySignals.ToString());
 
