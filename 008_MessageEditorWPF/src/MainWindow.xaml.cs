@@ -22,25 +22,17 @@ using MessageEditor_WPF.AnimationItems;
 using MessageEditor_WPF.DesignItems.Properties.PvFontHelpers;
 using MessageEditor_WPF.DesignItems.Helpers;
 using MessageEditor_WPF.DesignItems;
-using MessageEditor_WPF.DesignItems.Listboxes;
 using MessageEditor_WPF.DesignItems.Properties;
 
 using MessageEditor_WPF.Utilities;
 using MessageEditor_WPF.FrameManager;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
-using Microsoft.Shell;
 using GUIElements;
 using ContextMenus = MessageEditor_WPF.Ribbon.ContextMenus;
 
 namespace MessageEditor_WPF
 {
-    /// <summary>
-    /// Takes the window about to be shown. The signature matches
-    /// ElementHost.EnableModelessKeyboardInterop from Windows Forms integration.
-    /// </summary>
-    public delegate void EnableModelessKeyboardInteropDelegate(Window window);
-
     public partial class MainWindow : Window
     {
         /// <summary>

@@ -4,17 +4,6 @@ using System.Windows.Controls;
 namespace MessageEditor_WPF.AnimationItems
 {
     /// <summary>
-    /// Values follow the item order of the speed combo box, so a value casts straight to a
-    /// SelectedIndex and back.
-    /// </summary>
-    public enum StoryboardConfigurationSpeeds
-    {
-        Slow = 0,
-        Normal = 1,
-        Fast = 2,
-        Extreme = 3
-    }
-    /// <summary>
     /// Values follow the item order of the easing combo box.
     /// </summary>
     enum StoryboardConfigurationEasings

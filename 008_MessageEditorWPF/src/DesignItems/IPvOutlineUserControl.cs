@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MessageEditor_WPF.Dialogs.Brushes;
 
 namespace MessageEditor_WPF.DesignItems
 {

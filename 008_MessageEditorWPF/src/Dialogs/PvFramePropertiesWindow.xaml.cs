@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 using MessageEditor_WPF.FrameManager;
 
-using Microsoft.WindowsAPICodePack.Dialogs;
 
 namespace MessageEditor_WPF.Dialogs
 {

@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Reflection;
 
 namespace MessageEditor_WPF.Dialogs

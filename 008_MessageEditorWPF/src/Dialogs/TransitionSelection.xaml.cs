@@ -151,7 +151,7 @@ namespace MessageEditor_WPF.Dialogs
 						else
 							comboBoxParameter.SelectedIndex = 0;
 						break;
-					case TransitionParameterTypes.Integer:
+					case TransitionParameterTypes.Slidebar:
 						sliderParameter.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(sliderParameter_ValueChanged);
 						sliderParameter.Visibility = Visibility.Visible;
 						textBlockValueParameter.Visibility = Visibility.Visible;

@@ -1,7 +1,6 @@
 using MessageEditor_WPF.AnimationItems;
 using MessageEditor_WPF.DesignItems;
 using MessageEditor_WPF.Dialogs;
-using MessageEditor_WPF.Logic;
 using MessageEditor_WPF.Panes.Animation;
 using System;
 using System.Collections.Generic;

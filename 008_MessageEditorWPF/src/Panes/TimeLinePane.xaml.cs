@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
+using System.Windows.Media.Imaging;
 using FileInterface;
 using MessageEditor_WPF.AnimationItems.Transitions;
 using MessageEditor_WPF.DesignItems;

@@ -1,4 +1,3 @@
-using MessageEditor_WPF.AnimationMaker;
 using System;
 using System.Collections.Generic;
 using System.Linq;

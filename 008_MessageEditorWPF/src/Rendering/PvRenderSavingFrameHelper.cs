@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using MessageEditor_WPF.MessageProperties.MessageFrameMisc;
 using MessageEditor_WPF.DesignItems;
 using System.Windows;
 using System.Windows.Media;
-using MessageEditor_WPF.DesignTools;
 
 namespace MessageEditor_WPF.Rendering
 {

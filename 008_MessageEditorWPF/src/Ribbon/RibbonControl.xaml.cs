@@ -1,5 +1,4 @@
 using System.Windows;
-using Microsoft.WindowsAPICodePack.Dialogs;
 
 using MessageEditor_WPF.Ribbon.Controls;
 

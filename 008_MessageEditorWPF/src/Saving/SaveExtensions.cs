@@ -97,7 +97,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function loads saves the Brush reads the tag and calls on necessary brushes
         /// </summary>
-        static public Brush LoadBrush(TagReaderDataTypes Reader) {
+        static public Brush LoadBrush(this TagReaderDataTypes Reader) {
             // Handles only the first tag read, so the caller must be positioned just before the
             // brush root. Radial brushes are not listed here and throw NotSupportedException. The
             // result is null when the stream ends or the first result is invalid.
@@ -126,7 +126,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function loads saves the Brush reads the tag and calls on necessary brushes
         /// </summary>
-        static public void LoadDesignerBrush(TagReaderDataTypes Reader, DependencyObject currentObject, DependencyProperty prop) {
+        static public void LoadDesignerBrush(this TagReaderDataTypes Reader, DependencyObject currentObject, DependencyProperty prop) {
             
             IPvDesignerBrush designerbrush = null;
 
@@ -302,7 +302,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function reads the reader for specific nodes within the color tag
         /// </summary>
-        static public Color LoadColor(TagReaderDataTypes Reader) {
+        static public Color LoadColor(this TagReaderDataTypes Reader) {
             // Starts transparent with every channel 0, so a missing channel stays 0. Tags a=255
             // and r=255 alone give opaque red (A 255, R 255, G 0, B 0).
             Color Result = Colors.Transparent;
@@ -342,7 +342,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function reads the reader for specific nodes within the gradient stop tag
         /// </summary>
-        static public GradientStop LoadGradientStop(TagReaderDataTypes Reader) {
+        static public GradientStop LoadGradientStop(this TagReaderDataTypes Reader) {
             // A missing offset stays 0 and a missing color keeps the GradientStop default.
             GradientStop stop = new GradientStop();
             while (Reader.ReadNextTag()) {
@@ -391,7 +391,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function loads a System.Windows.Point structure from the tag reader
         /// </summary>
-        static public System.Windows.Point LoadPoint(TagReaderDataTypes Reader) {
+        static public System.Windows.Point LoadPoint(this TagReaderDataTypes Reader) {
             // Reads the tag the reader is already on without advancing it, so the caller must have
             // read that tag first.
             string[] xy = Reader.Results.StringResult.Split(',');
@@ -404,7 +404,7 @@ namespace MessageEditor_WPF.Saving {
         /// <summary>
         /// This function loads a System.Windows.Size structure from the tag reader
         /// </summary>
-        static public System.Windows.Size LoadSize(TagReaderDataTypes Reader) {
+        static public System.Windows.Size LoadSize(this TagReaderDataTypes Reader) {
             string[] xy = Reader.Results.StringResult.Split(',');
             double width = System.Convert.ToDouble(xy[0]);
             double height = System.Convert.ToDouble(xy[1]);
@@ -424,7 +424,7 @@ namespace MessageEditor_WPF.Saving {
                 Reader.SaveTag(Tag, "Automatic");
         }
 
-        static public System.TimeSpan? LoadTimeSpan(TagReaderDataTypes Reader) {
+        static public System.TimeSpan? LoadTimeSpan(this TagReaderDataTypes Reader) {
             string content = Reader.Results.StringResult;
 
             System.TimeSpan? myTimeSpan = null;
@@ -476,7 +476,7 @@ namespace MessageEditor_WPF.Saving {
             }
         }
 
-        static public System.Windows.Media.Effects.Effect LoadEffect(TagReaderDataTypes Reader) {
+        static public System.Windows.Media.Effects.Effect LoadEffect(this TagReaderDataTypes Reader) {
             System.Windows.Media.Effects.Effect effect = null;
             // Dispatches on the tag already current, so the caller must be positioned on the
             // effect's root tag.

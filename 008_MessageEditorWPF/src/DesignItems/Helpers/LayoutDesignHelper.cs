@@ -1,5 +1,4 @@
 using MessageEditor_WPF.AnimationItems;
-using MessageEditor_WPF.DesignItems.DesignPhysics;
 using MessageEditor_WPF.Dialogs;
 using System.Windows;
 using System.Windows.Controls;

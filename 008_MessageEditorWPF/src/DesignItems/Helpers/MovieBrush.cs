@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 
-using AsfMojo.File.Asf;
 using System.IO;
 using System.Windows.Threading;
 using MessageEditor_WPF.AnimationItems;
@@ -14,7 +13,6 @@ using MessageEditor_WPF.DesignItems;
 
 using FileInterface;
 using MessageEditor_WPF.Saving;
-using MessageEditor_WPF.MediaPreview.Audio;
 
 using System.Windows.Markup;
 using System.IO.IsolatedStorage;

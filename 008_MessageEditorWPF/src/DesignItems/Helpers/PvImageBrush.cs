@@ -7,12 +7,9 @@ using MessageEditor_WPF.AnimationItems;
 using MessageEditor_WPF.DesignItems;
 using FileInterface;
 using MessageEditor_WPF.Saving;
-using MessageEditor_WPF.MediaPreview.Audio;
 using System.Windows.Markup;
 using System.Windows.Controls;
 
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace MessageEditor_WPF.DesignItems.Helpers
 {

@@ -1,8 +1,6 @@
 using MessageEditor_WPF.Dialogs;
 using MessageEditor_WPF.DesignItems;
-using MessageEditor_WPF.Ribbon.Bitmaps;
 using MessageEditor_WPF.Ribbon.Controls;
-using MessageEditor_WPF.Language;
 using System;
 using System.Windows;
 using System.Windows.Controls;
