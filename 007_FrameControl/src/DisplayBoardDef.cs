@@ -474,6 +474,36 @@ namespace FrameControl
                 iWidth = 16;
                 iHeight = 16;
             }
+            else if (DisplayType == DataEnum.DisplayBoardType.MBI5024GS_U5V5_24x16)
+            {
+                iWidth = 24;
+                iHeight = 16;
+            }
+            else if (DisplayType == DataEnum.DisplayBoardType.MBI5025A2_U5V5C_32x16)
+            {
+                iWidth = 32;
+                iHeight = 16;
+            }
+            else if (DisplayType == DataEnum.DisplayBoardType.MBI5025A2_U5V5C_32x32 || DisplayType == DataEnum.DisplayBoardType.MBI5025A2_U5V5C_32x32_Ispeed40 || DisplayType == DataEnum.DisplayBoardType.MBI5025A4_U5V5C_32x32_New)
+            {
+                iWidth = 32;
+                iHeight = 32;
+            }
+            else if (DisplayType == DataEnum.DisplayBoardType.MBI5053A8_U5V5C_64x64)
+            {
+                iWidth = 64;
+                iHeight = 64;
+            }
+            else if (DisplayType == DataEnum.DisplayBoardType.MBL5150_U5V5C_64x32)
+            {
+                iWidth = 64;
+                iHeight = 32;
+            }
+            else if (DisplayType == DataEnum.DisplayBoardType.SC84020MLH_U5V5C_40x20)
+            {
+                iWidth = 40;
+                iHeight = 20;
+            }
 
             // The 16 x 8 types get 8 chips, the 16 x 16 FTILE_SVC gets 16, and the 8 x 8 types
             // P6LXY, P4LXY and P6LM get 4. ChipsPerBoard has a setter, so this is only the

@@ -1053,8 +1053,9 @@ namespace E_ClientCS
         /// </summary>
         private void btnLiveView_Click(object sender, EventArgs e)
         {
-            LiveView lvView = new LiveView(new SignConfig(384, 256, 24, "Set", "111", "192.168.16.21", "1772", true, true, "000000", false, sLauncher.MyApplicationConfig), sWorkingDirectory);
+            LiveFeed lvView = new LiveFeed(sWorkingDirectory, new SignConfig(384, 256, 24, "Set", "111", "192.168.16.21", "1772", true, true, "000000", false, sLauncher.MyApplicationConfig), this);
             lvView.Show();
+            lvView.GetLiveFeed();
         }
 
         protected override void Dispose(bool disposing)

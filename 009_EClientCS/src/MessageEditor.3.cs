@@ -398,7 +398,7 @@ namespace E_ClientCS
 
 		private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			AboutBox1 aboutbox = new AboutBox1();
+			MessageEditor_WPF.Dialogs.About aboutbox = new MessageEditor_WPF.Dialogs.About();
 			aboutbox.Show();
 		}
 

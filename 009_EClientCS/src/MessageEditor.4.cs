@@ -713,6 +713,7 @@ namespace E_ClientCS
                 tCurrentTransition.dispose();
             }
             tCurrentTransition = new Transition();
+            tCurrentTransition.CreateTransition(sType, pTransitionPreview.Size, param1, param2, param3);
 
             // The timer starts only when the message has frames. Otherwise the UI enters preview
             // mode but no animation runs.
@@ -769,7 +770,7 @@ namespace E_ClientCS
 
                 if (tpList.Length >= 1)
                 {
-                    if (tpList[0].Type() == (int)TransitionParameter.TType.RANGE)
+                    if (tpList[0].Type() == (int)ControlDisplay.Increments)
                     {
                         hsbTControl1.Minimum = tpList[0].Min();
                         hsbTControl1.Maximum = tpList[0].Max();
@@ -802,7 +803,7 @@ namespace E_ClientCS
                 }
                 if (tpList.Length >= 2)
                 {
-                    if (tpList[1].Type() == (int)TransitionParameter.TType.RANGE)
+                    if (tpList[1].Type() == (int)ControlDisplay.Increments)
                     {
                         hsbTControl2.Minimum = tpList[1].Min();
                         hsbTControl2.Maximum = tpList[1].Max();
@@ -832,7 +833,7 @@ namespace E_ClientCS
                 }
                 if (tpList.Length >= 3)
                 {
-                    if (tpList[2].Type() == (int)TransitionParameter.TType.RANGE)
+                    if (tpList[2].Type() == (int)ControlDisplay.Increments)
                     {
                         hsbTControl3.Minimum = tpList[2].Min();
                         hsbTControl3.Maximum = tpList[2].Max();

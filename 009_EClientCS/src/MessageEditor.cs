@@ -7,15 +7,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Reflection;
 using System.Windows.Forms;
-using GifAnimator;
 using System.Deployment;
 using System.Deployment.Application;
 using Microsoft.Win32;
 using Transitions;
 using Communications;
 using FrameControl;
-using MessageEditor;
-using MW352Emulator;
 
 namespace E_ClientCS
 {

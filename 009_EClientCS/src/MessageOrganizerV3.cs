@@ -14,6 +14,7 @@ using System.Net;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows.Forms.Integration;
+using UserSelectedDirectory = System.Windows.Forms.FolderBrowserDialog;
 
 #endregion
 
@@ -2499,7 +2500,7 @@ namespace E_ClientCS
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            AboutBox1 ab1 = new AboutBox1();
+            MessageEditor_WPF.Dialogs.About ab1 = new MessageEditor_WPF.Dialogs.About();
             ab1.Show();
         }
 
@@ -2564,8 +2565,9 @@ namespace E_ClientCS
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            PvLiveView view = new PvLiveView(sWorkingDirectory, scSign);
+            LiveFeed view = new LiveFeed(sWorkingDirectory, scSign, this);
             view.Show();
+            view.GetLiveFeed();
         }
 
         private void updateSignFirmwareToolStripMenuItem_Click(object sender, EventArgs e)

@@ -581,7 +581,7 @@ namespace E_ClientCS
             ScheduleBuilder sb = new ScheduleBuilder(null, null, null, sWorkingDirectory, "");
 
             sb.LoadShedule(sWorkingDirectory);
-            sb.NateFlattenSchedule();
+            sb.TaltarenFlattenSchedule();
 
             if (Client1 != null)
             {
