@@ -264,6 +264,7 @@ namespace FrameControl
             this.iFrameID = fePassive.iFrameID;
             this.iFrameHoldTime = fePassive.iFrameHoldTime;
             this.iTransitionFrameNumber = fePassive.iTransitionFrameNumber;
+            this.tTransition = fePassive.tTransition;
             this.leDebug = fePassive.leDebug;
 
             if (fePassive.bmBackground != null)

@@ -232,13 +232,8 @@ namespace FrameControl
                 // bmTemp is created and disposed without being used in between.
                 Bitmap bmTemp = feCurrentFrame.GetFlattenedImageNoScaleNoLiveText(true);
                 
-                // Replaces the stored transition with a new default Transition. The values passed
-                // to SetFrameTransition come from that default object, not from the one read from
-                // the frame.
-                feCurrentFrame.SetTransition(Transit);
-
-                SetFrameTransition(Transit.GetTransitionType(), Transit.GetParameterValues()[0], Transit.GetParameterValues()[1],
-               Transit.GetParameterValues()[2]);
+                SetFrameTransition(TempTrans.GetTransitionType(), TempTrans.GetParameterValues()[0], TempTrans.GetParameterValues()[1],
+               TempTrans.GetParameterValues()[2]);
 
                 bmBackgroundCacheLocal.Dispose();
                 bmBackgroundCacheLocal = null;
@@ -445,10 +440,8 @@ namespace FrameControl
             {
                 Bitmap bmTemp = feCurrentFrame.GetFlattenedImageNoScaleNoLiveText(true);
 
-                feCurrentFrame.SetTransition(Transit);
-
-                SetFrameTransition(Transit.GetTransitionType(), Transit.GetParameterValues()[0], Transit.GetParameterValues()[1],
-               Transit.GetParameterValues()[2]);
+                SetFrameTransition(TempTrans.GetTransitionType(), TempTrans.GetParameterValues()[0], TempTrans.GetParameterValues()[1],
+               TempTrans.GetParameterValues()[2]);
 
                 bmBackgroundCacheLocal.Dispose();
                 bmBackgroundCacheLocal = null;
@@ -690,6 +683,7 @@ namespace FrameControl
                         Bitmap bmTemp = NextFrame.GetFlattenedImageNoScaleNoLiveText(true);
 
                         Transition tranNew = new Transition();
+                        tranNew.CreateTransition((string)oTrans[0], new Size(iSignSizeX, iSignSizeY), (int)oTrans[1], (int)oTrans[2], (int)oTrans[3]);
 
                         if (fePrevFrame != null)
                         {
@@ -704,8 +698,6 @@ namespace FrameControl
                             bmPrevFrameTransitionHold = fePrevFrame.GetFlattenedImageNoScaleNoLiveText(true);
                         }
 
-                        // A default Transition is stored. The type and parameters read into oTrans
-                        // are not applied to it.
                         NextFrame.SetTransition(tranNew);
 
                         bmTemp.Dispose();
@@ -1001,6 +993,7 @@ namespace FrameControl
                     Bitmap bmTemp = NextFrame.GetFlattenedImageNoScaleNoLiveText(false);
 
                     Transition tranNew = new Transition();
+                    tranNew.CreateTransition((string)oTrans[0], new Size(iSignSizeX, iSignSizeY), (int)oTrans[1], (int)oTrans[2], (int)oTrans[3]);
                     NextFrame.SetTransition(tranNew);
 
                     bmTemp.Dispose();

@@ -1062,7 +1062,6 @@ namespace FrameControl
         /// <summary>
         /// Keeps the previous frame's flattened image, without live text, as the starting picture
         /// of the transition. When there is no previous frame, a sign-sized black bitmap is used.
-        /// sType and the three parameters are not read here.
         /// </summary>
         public void SetFrameTransition(string sType, int param1, int param2, int param3)
         {
@@ -1071,6 +1070,7 @@ namespace FrameControl
                 tCurrentTransition = null;
             }
             tCurrentTransition = new Transition();
+            tCurrentTransition.CreateTransition(sType, new Size(iSignSizeX, iSignSizeY), param1, param2, param3);
 
             //first, get the bitmap of the previous frame
             if (bmPrevFrameTransitionHold != null)
