@@ -181,6 +181,11 @@ namespace FrameControl
                 Stage2UpdateTime();
                 StageDone();
             }
+            else
+            {
+                _ErrorsDuringUpdate = true;
+                StageDone();
+            }
         }
 
         private bool Stage2UpdateTime()

@@ -120,10 +120,10 @@ namespace Tests.Sign
                 Assert.Contains("Error connecting...shutting down", Find<RichTextBox>(suFirmware, "tbConsole").Text);
                 lfView.Close();
             }
-            Assert.Equal(-1, sumUpdate.Stage);
-            Assert.True(sumUpdate.ErrorsDuringUpdate);
             foreach (SignUpdateManager sum in new[] { sumUpdate, sumTime })
             {
+                Assert.Equal(-1, sum.Stage);
+                Assert.True(sum.ErrorsDuringUpdate);
                 Assert.StartsWith("Error connecting to sign: ", sum.ConsoleMessages.ElementAt(1));
             }
         }
