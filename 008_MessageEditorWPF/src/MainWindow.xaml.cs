@@ -801,6 +801,7 @@ namespace MessageEditor_WPF
             RELEASE_VERSION = version;
             // Must be set before MainWindow_Init, which fills an empty list with six defaults.
             this.FavoriteFontFamilies = FavoriteFontFamilies;
+            IsVirtualPixel = isVirtualPixel;
             if (IsVirtualPixel)
             {
                 Width = Width * 2;
@@ -815,8 +816,6 @@ namespace MessageEditor_WPF
             SignDirectory = null;
 
             // SET OTHER GLOBAL VARIABLES THAT ARE PASSED
-            IsVirtualPixel = isVirtualPixel;
-
             // The parameter has the same name as the property, hence this.
             this.IsMonochrome = IsMonochrome;
         }
@@ -824,6 +823,7 @@ namespace MessageEditor_WPF
         {
             RELEASE_VERSION = version;
             this.FavoriteFontFamilies = FavoriteFontFamilies;
+            IsVirtualPixel = isVirtualPixel;
             if (IsVirtualPixel)
             {
                 Width = Width * 2;
@@ -837,8 +837,6 @@ namespace MessageEditor_WPF
             SignDirectory = WorkingDirectory;
 
             // SET OTHER GLOBAL VARIABLES THAT ARE PASSED
-            IsVirtualPixel = isVirtualPixel;
-
             this.IsMonochrome = IsMonochrome;
             // paneDesign exists only after MainWindow_Init has run CreatePanes.
             paneDesign.IsMonochrome = IsMonochrome;

@@ -71,12 +71,12 @@ namespace MessageEditor_WPF.DesignItems {
 		public void SaveToConfigStream(TagReader TagReader) {
 			TagReader.SaveTagRoot("live", true);
 			SaveCommon(TagReader);
-			TagReader.SaveTag("livedatatype", MyLiveDataType.ToString());
+			TagReader.SaveTag("livetype", MyLiveDataType.ToString());
 			TagReader.SaveTagRoot("live", false);
 		}
 		public void LoadFromConfigStream(TagReaderDataTypes Reader) {
 			LoadUntil(Reader, "/live", Tag => {
-				if (Tag.Tag != "livedatatype")
+				if (Tag.Tag != "livetype")
 					return false;
 				MyLiveDataType = (LiveDataTypes)Enum.Parse(typeof(LiveDataTypes), Tag.StringResult);
 				return true;

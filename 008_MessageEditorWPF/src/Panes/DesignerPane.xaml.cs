@@ -396,6 +396,13 @@ namespace MessageEditor_WPF.Panes
 
             Layout.Children.Add(Control);
 
+            // A new text item starts with its measured size, so it can be scaled and aligned.
+            PvTextBlockControlBase textItem = Control as PvTextBlockControlBase;
+            if (textItem != null && Double.IsNaN(textItem.MySize.Width))
+            {
+                textItem.MySize = textItem.MyOriginalContentSize;
+            }
+
             // Lays out before raising events so listeners see measured sizes. ItemUpdateEvent is
             // raised before ItemChangeCommittedEvent.
             this.UpdateLayout();

@@ -451,7 +451,10 @@ namespace MessageEditor_WPF.Saving {
             TagReader Reader = new TagReader(new MemoryStream());
             Save(effect, Reader);
             Reader.SeekStart();
-            return LoadEffect(new TagReaderDataTypes(Reader));
+            TagReaderDataTypes Data = new TagReaderDataTypes(Reader);
+            // LoadEffect dispatches on the current tag, so the effect's root tag is read first.
+            Data.ReadNextTag();
+            return LoadEffect(Data);
         }
 
         /// <summary>

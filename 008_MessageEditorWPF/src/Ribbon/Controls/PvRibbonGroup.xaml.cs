@@ -1,6 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace MessageEditor_WPF.Ribbon.Controls
 {
 	public class PvRibbonGroup : ItemsControl
@@ -19,8 +21,8 @@ namespace MessageEditor_WPF.Ribbon.Controls
 
 		public PvRibbonGroup()
 		{
-			// Looks up the theme style keyed by this type; without it the plain ItemsControl look
-			// is used.
+			// Looks up the theme style keyed by this type (Themes/Generic.xaml), which gives the
+			// group its template.
 			this.DefaultStyleKey = typeof(PvRibbonGroup);
 		}
 	}
