@@ -292,14 +292,14 @@ namespace FrameControl
         /// </summary>
         public void Close()
         {
-            // The three blocks are freed without clearing the fields. A second Close would free
-            // them again, and the getters would keep returning the freed pointers.
+            // The fields are cleared once freed, so a second Close frees nothing.
             IntPtr tmp = GammTablePTR;
             try
             {
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(GammTablePTR);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(DestByteArrayPtr);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(GammaTableReversePTR);
+                GammTablePTR = DestByteArrayPtr = GammaTableReversePTR = IntPtr.Zero;
             }
             catch (Exception e)
             {

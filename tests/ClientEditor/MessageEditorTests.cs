@@ -69,7 +69,7 @@ namespace Tests.ClientEditor
         }
 
         [Fact]
-        public void NewMessageSavedAndReopenedKeepsFramesTextHoldTimeAndTransition()
+        public void NewMessageSavedReopenedAndSavedAgainKeepsFramesTextHoldTimeAndTransition()
         {
             SignConfig scSign = new SignConfig(32, 16, 8, "Test", "", "127.0.0.1", "1772", true, false, "", false, null);
             string sFile = sDir + "\\messages\\new.amf";
@@ -107,6 +107,25 @@ namespace Tests.ClientEditor
                 Assert.Equal("Frame: 2", Item(meEdit, "tsFrameControl", "tslblFrameCounter").Text);
                 Assert.Equal("3500", Find<Label>(meEdit, "nudHoldTime").Text);
                 Assert.Equal("Slide In", Find<ListBox>(meEdit, "lbTransitions").SelectedItem);
+
+                // A change saved with File > Save (the opened file is written over) reads back.
+                Find<Button>(meEdit, "btnSetHoldTime").PerformClick();
+                fHold = Application.OpenForms.OfType<FrameHoldTimeForm>().Single();
+                Find<NumericUpDown>(fHold, "nudHoldTime").Value = 4500;
+                fHold.btnSaveHT.PerformClick();
+                ((ToolStripMenuItem)Item(meEdit, "menuStrip1", "fileToolStripMenuItem")).DropDownItems["tsmiSave"].PerformClick();
+                DateTime dtEnd = DateTime.Now.AddSeconds(20);
+                while (!meEdit.Enabled && DateTime.Now < dtEnd)
+                    Application.DoEvents();
+                Assert.True(meEdit.Enabled);
+                meEdit.SupressSave = true;
+                meEdit.Close();
+
+                meEdit = new MessageEditor(scSign, sDir, fParent);
+                meEdit.Show();
+                meEdit.LoadMessage(sFile, true);
+                Item(meEdit, "tsFrameControl", "tsFrameNext").PerformClick();
+                Assert.Equal("4500", Find<Label>(meEdit, "nudHoldTime").Text);
                 meEdit.SupressSave = true;
                 meEdit.Close();
             }
