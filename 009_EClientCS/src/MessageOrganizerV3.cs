@@ -2750,6 +2750,9 @@ namespace E_ClientCS
         {
             PackingWindow packer = new PackingWindow(sWorkingDirectory, scSign);
             packer.ShowDialog();
+            // The .amf messages are packed by Pack, started by hand.
+            Pack pkMessages = new Pack(sWorkingDirectory, scSign, false, null);
+            pkMessages.ShowDialog();
         }
 
         /// <summary>

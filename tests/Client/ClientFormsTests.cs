@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using E_ClientCS;
@@ -177,6 +179,33 @@ namespace Tests.Client
                     Assert.Equal(expected.Item2, ((Timer)fiTimer.GetValue(pvPlay)).Interval);
                 }
             }
+        }
+
+        [Fact]
+        public void PackMessagesPacksAnAmfMessageWithItsFramesAndHoldTimes()
+        {
+            Tests.FrameControl.MessageTests.BuildMessage(sDir, Path.Combine(sDir, "messages", "m.amf"), false);
+            // Mono joins Directory.GetFiles' names with '/', so the name Pack cuts at the last
+            // backslash is "messages/m.amf": its pack and temp files go below these folders.
+            Directory.CreateDirectory(Path.Combine(sDir, "pack", "messages"));
+            Directory.CreateDirectory(Path.Combine(sDir, "temp_messages"));
+            SignConfig scSign = new SignConfig(32, 16, 32, "S", "", "127.0.0.1", "1772", true, false, "", false, new ApplicationConfig());
+            // As File > Pack Messages shows it: by hand (Start, then Done), no ServerUpdate parent.
+            using (Pack pkMessages = new Pack(sDir, scSign, false, null))
+            {
+                pkMessages.Show();
+                Button btnStart = Find<Button>(pkMessages, "btnStart");
+                btnStart.PerformClick();
+                DateTime dtEnd = DateTime.Now.AddSeconds(30);
+                while (btnStart.Text != "Done" && DateTime.Now < dtEnd)
+                    Application.DoEvents();
+                Assert.Equal("Done", btnStart.Text);
+                btnStart.PerformClick();
+                Assert.False(pkMessages.Visible);
+            }
+            List<object[]> tags = Tests.FrameControl.MessageTests.Tags(Path.Combine(sDir, "pack", "messages", "m.amf"));
+            Assert.Equal("2", tags.First(t => (string)t[0] == "framenumber")[1]);
+            Assert.Equal(new[] { "3000", "5000" }, tags.Where(t => (string)t[0] == "hold").Select(t => (string)t[1]));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Tests.FrameControl
 
         // Builds a two-frame 32x16 message as MessageEditor does (back layer, text layer, new frame,
         // image layer) and saves it through SaveMessageJPGCached.
-        static void BuildMessage(string dir, string file, bool vp)
+        internal static void BuildMessage(string dir, string file, bool vp)
         {
             const int w = 32, h = 16;
             FrameEdit fe = new FrameEdit(w, h, null, vp, null);
@@ -84,7 +84,7 @@ namespace Tests.FrameControl
             mb.dispose();
         }
 
-        static List<object[]> Tags(string file)
+        internal static List<object[]> Tags(string file)
         {
             List<object[]> tags = new List<object[]>();
             using (Stream s = File.OpenRead(file))

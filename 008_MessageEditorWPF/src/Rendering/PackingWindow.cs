@@ -42,6 +42,20 @@ namespace MessageEditor_WPF
             panel.Children.Add(progressHoldTimes);
             Content = panel;
             timerProgress.Tick += timerProgress_Tick;
+            Loaded += PackingWindow_Loaded;
+        }
+
+        /// <summary>
+        /// Shown with nothing begun (File > Pack Messages), it packs the messages that need it and
+        /// closes once they are written.
+        /// </summary>
+        private void PackingWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (Handle == null)
+            {
+                PackedHandler = (s, a) => Close();
+                BeginPackingRequiredMessages();
+            }
         }
 
         /// <summary>
@@ -57,7 +71,7 @@ namespace MessageEditor_WPF
 
         /// <summary>
         /// Packs one message (its name in messages\) and then calls Handler with this window as
-        /// the sender.
+        /// the sender. An .amf message is not rendered here (009's Pack packs it).
         /// </summary>
         public void BeginPackSingleMessage(string File, EventHandler Handler)
         {
@@ -73,7 +87,7 @@ namespace MessageEditor_WPF
 
         private void Enqueue(string File)
         {
-            if (!System.IO.File.Exists(PackedPath(File)))
+            if (Path.GetExtension(File).Equals(".amfx", StringComparison.OrdinalIgnoreCase) && !System.IO.File.Exists(PackedPath(File)))
                 Pending.Enqueue(File);
         }
 
