@@ -815,6 +815,7 @@ namespace E_ClientCS
                     sWaitingText += "Error connecting...shutting down\r\n";
                     bErrors = true;
                     Client1.Shutdown();
+                    Client1 = null;
                     bDone = true;
                 }
                 else

@@ -1,9 +1,8 @@
 // Stand-in for the sign's side of 001's TCPComV2 protocol (the sign's server is not in the repo).
-// It runs TCPComV2 in server mode, one client at a time, and answers each command as the client's
-// LiveFeed, ServerUpdate and the organizer's restart expect. Received files are kept in the sign
-// folder under the names they were sent with; GETLIVEFRAME answers with the folder's liveframe.png.
+// It runs TCPComV2 in server mode, one client at a time, and answers the commands the client sends:
+// its live view, firmware upload and restart. Received files are kept in the sign folder under the
+// names they were sent with; GETLIVEFRAME answers with the folder's liveframe.png.
 using System;
-using System.Drawing;
 using System.IO;
 using System.Threading;
 using Communications;
@@ -105,34 +104,6 @@ namespace Sign
             if (sVerb == "GETLIVEFRAME")
             {
                 SendFile(Path.Combine(sFolder, LiveFrameFile));
-            }
-            else if (sVerb == "GETSIGNCONFIG")
-            {
-                using (Bitmap b = new Bitmap(Path.Combine(sFolder, LiveFrameFile)))
-                {
-                    Server.Send("SIGNCONFIG=Width:" + b.Width + "|Height:" + b.Height);
-                }
-            }
-            else if (sVerb == "GETSTATS")
-            {
-                string sStats = Path.Combine(sFolder, "stats");
-                string[] sFiles = Directory.Exists(sStats) ? Directory.GetFiles(sStats) : new string[0];
-                if (sFiles.Length > 0)
-                {
-                    SendFile(sFiles[0]);
-                }
-                else
-                {
-                    Server.Send("NOSTATS");
-                }
-            }
-            else if (sVerb == "UPDATETOLIST")
-            {
-                Server.Send("LISTACCEPTED");
-            }
-            else if (sVerb == "UPDATETIME")
-            {
-                Server.Send("TIMEACCEPTED");
             }
             else if (sVerb == "RELOAD")
             {

@@ -1,13 +1,13 @@
 // Stand-in for the LED sign, which can't be had here: a console program that answers the client on
 // the two protocols the client speaks to a sign, both on ports given on the command line.
 //   Sign.exe <tcpcomv2-port> <console-port> <folder> [<width> <height>]
-// - TCPComV2 (LiveFeed, ServerUpdate, restart): ComV2Side.
+// - TCPComV2 (live view, firmware upload, restart): ComV2Side.
 // - Console protocol (SignUpdateManager): the project's own sign side from 007, ClientPool with a
 //   PeldeRoEndpoint for each client, created and started here; as the host program would, it
 //   turns the sign's frame output off and on when asked.
 // The folder is the sign's: received files are kept there, and it becomes the current folder, since
 // 007's sign side names its files relative to it. Without a liveframe.png there, a blank one of
-// <width> x <height> (default 96 x 32) is written: it is the live frame and gives the sign's size.
+// <width> x <height> (default 96 x 32) is written: it is the live frame.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

@@ -17,6 +17,7 @@ namespace Tests.Sign
     public class ClientSignTests : IDisposable
     {
         private readonly SignStandIn siSign = new SignStandIn();
+        private Exception exFirmware;
 
         public void Dispose()
         {
@@ -37,11 +38,14 @@ namespace Tests.Sign
         /// What btnUpdate_Click does in firmware mode; the click itself can't run under Mono, as
         /// the same method names 008's WPF PackingWindow.
         /// </summary>
-        private static void StartFirmwareUpload(ServerUpdate suFirmware)
+        private System.Threading.Thread StartFirmwareUpload(ServerUpdate suFirmware)
         {
             MethodInfo miSend = typeof(ServerUpdate).GetMethod("SendFirmwareUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
-            new System.Threading.Thread(() => miSend.Invoke(suFirmware, null)).Start();
+            // The worker's own exception is kept, as the client's crash report would see it.
+            System.Threading.Thread tSend = new System.Threading.Thread(() => { try { miSend.Invoke(suFirmware, null); } catch (TargetInvocationException e) { exFirmware = e.InnerException; } });
+            tSend.Start();
             ((Timer)typeof(ServerUpdate).GetField("tConsoleUpdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(suFirmware)).Enabled = true;
+            return tSend;
         }
 
         [Fact]
@@ -111,13 +115,15 @@ namespace Tests.Sign
                 lfView.GetLiveFeed();
                 suFirmware.SetToUpdateFirmware(new[] { siSign.ClientDir + "\\update.cff" });
                 suFirmware.Show();
-                StartFirmwareUpload(suFirmware);
+                System.Threading.Thread tSend = StartFirmwareUpload(suFirmware);
 
                 // TCPComV2 waits out its own 30 s connection timeout.
                 Label lblStatus = Find<Label>(lfView, "lblConnecting");
                 Assert.True(SignStandIn.WaitFor(() => lblStatus.Text == "Could not connect to the sign", 40000), lblStatus.Text);
                 Assert.True(SignStandIn.WaitFor(() => Find<Label>(suFirmware, "lblSend").Text == "Done with errors", 5000));
                 Assert.Contains("Error connecting...shutting down", Find<RichTextBox>(suFirmware, "tbConsole").Text);
+                Assert.True(tSend.Join(5000));
+                Assert.Null(exFirmware);
                 lfView.Close();
             }
             foreach (SignUpdateManager sum in new[] { sumUpdate, sumTime })
