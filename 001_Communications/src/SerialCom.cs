@@ -39,7 +39,7 @@ namespace Communications
             try
             {
                 spMain = new SerialPort(sPort, iBaud, Parity.None, 8, StopBits.One);
-                bConnected = true;
+                bConnected = false;
 
             }
             catch (Exception)
@@ -189,10 +189,10 @@ namespace Communications
         /// </returns>
         public int ReadByte()
         {
-            spMain.ReadTimeout = 1000;
             int iRead = -1;
             try
             {
+                spMain.ReadTimeout = 1000;
                 iRead = spMain.ReadByte();
             }
             catch (UnauthorizedAccessException)
@@ -253,6 +253,7 @@ namespace Communications
                 spMain.Dispose();
                 spMain = null;
             }
+            bConnected = false;
         }
     }
 }
