@@ -172,7 +172,7 @@ namespace Communications
                 }
                 catch (Exception)
                 {
-                    bError = true;
+                    bTimeoutExpire = true;
                 }
 
                 //Set the timer to make sure that we call off the udp port after 10 seconds.
@@ -276,7 +276,7 @@ namespace Communications
             }
             catch (Exception)
             {
-                bError = true;
+                bTimeoutExpire = true;
             }
 
             //Set the timer to make sure that we call off the udp port after 10 seconds.
@@ -394,6 +394,10 @@ namespace Communications
                     buffer = UDPClient.Receive(ref ipGroupIndividual);
 
                 }
+                catch (SocketException)
+                {
+                    buffer = null;
+                }
                 catch (Exception)
                 {
                     bError = true;
@@ -411,6 +415,10 @@ namespace Communications
                             for (int i = 6, j = 0; i < buffer.Length; j++, i++)
                             {
                                 TransferData[j] = buffer[i];
+                            }
+                            if (TransferData.Length != 4 && TransferData.Length != 16)
+                            {
+                                continue;
                             }
                             IPAddress TargetAddress = new IPAddress(TransferData);
                             IPEndPoint ipGroup = new IPEndPoint(TargetAddress, iPort);
