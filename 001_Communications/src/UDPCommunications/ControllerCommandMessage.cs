@@ -246,8 +246,8 @@ namespace Communications.UDPCommunications
                 byte bResponseSuccess = bResponse[x].Success;
                 byte bResponseFailure = bResponse[x].Failed;
 
-                // A failure code counts as an acknowledgement too, so it releases Wait without
-                // setting an error. Returning 0 marks the reply as consumed; a reply that matches
+                // A failure code counts as an acknowledgement too, so it releases Wait, and it
+                // also sets an error. Returning 0 marks the reply as consumed; a reply that matches
                 // nothing is returned unchanged.
                 if (Response == bResponseSuccess || Response == bResponseFailure)
                 {
@@ -255,6 +255,12 @@ namespace Communications.UDPCommunications
                         AddPayloadData(bPacket);
 
                     ResponseCode = 0;
+
+                    if (Response == bResponseFailure && bResponseFailure != 0)
+                    {
+                        bPacketError = true;
+                        sErrorDetail += "\r\nFailure response received: 0x" + Response.ToString("X2");
+                    }
 
                     // A multi-fragment response only wakes the waiter for each fragment's reply
                     // and never becomes handled, so the all-handled check below does not release
