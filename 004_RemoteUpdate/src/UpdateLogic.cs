@@ -141,8 +141,8 @@ namespace RemoteUpdate {
         }
 
         /// <summary>
-        /// Runs even when the backup folder is missing; that case sets the error flag, and the
-        /// later GetFiles throws, which lands in the outer catch.
+        /// Stops before touching the server files when the backup folder is missing or empty; that
+        /// case sets the error flag.
         /// </summary>
         public void RestoreBackup() {
             bool bExists;
@@ -153,9 +153,10 @@ namespace RemoteUpdate {
 
             //Note that it is not a read or actual write, but a logical check for the folder
             bExists = Directory.Exists(sBackupDirectory);
-            if (!bExists) {
-                Console.WriteLine("Backup doesn't exist");
+            if (!bExists || Directory.GetFiles(sBackupDirectory).Length == 0) {
+                Console.WriteLine("Backup doesn't exist or is empty");
                 bErrorState = true;
+                return;
             }
             sFiles = null;
 
@@ -369,7 +370,9 @@ namespace RemoteUpdate {
 
                         // Every entry name is resolved inside the update folder before a file is
                         // created.
-                        fsTemp = File.Open(GetUpdateEntryPath(sFileName), FileMode.Create);
+                        string sEntryPath = GetUpdateEntryPath(sFileName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(sEntryPath));
+                        fsTemp = File.Open(sEntryPath, FileMode.Create);
                         for (i = 0; i < nFileLength; i++) {
                             fsTemp.WriteByte((byte)fsUnpack.ReadByte());
                         }
