@@ -580,7 +580,7 @@ namespace FlowControls
 
             Item.Frame.MouseDown += Frame_MouseDown;
 
-            // Only Add hooks the double-click handler; tiles added through FastAdd do not raise
+            // Hooks the double-click handler, as FastAdd also does, so the tile raises
             // double-click events.
             Item.Frame.PreviewMouseDown += MainCanvas_PreviewMouseDown;
 
@@ -625,6 +625,7 @@ namespace FlowControls
                 throw new ArgumentNullException("Item", "Flick.ADD(Item): Parameter cannot be null.");
 
             Item.Frame.MouseDown += Frame_MouseDown;
+            Item.Frame.PreviewMouseDown += MainCanvas_PreviewMouseDown;
 
             Item.index = flickItems.Count;
             flickItems.Add(Item);
