@@ -155,9 +155,25 @@ namespace FlowControls
         public Canvas Thumbnail
         {
             get { return thumbnail; }
-            // Replacing this does not touch the frame's children, so the old thumbnail stays on
-            // screen.
-            set { thumbnail = value; }
+            // Replacing this swaps the thumbnail in the frame, keeping its z-order and position.
+            set
+            {
+                if (canvas != null && thumbnail != null)
+                {
+                    int i = canvas.Children.IndexOf(thumbnail);
+                    if (i >= 0)
+                    {
+                        canvas.Children.RemoveAt(i);
+                        if (value != null)
+                        {
+                            canvas.Children.Insert(i, value);
+                            Canvas.SetLeft(value, 3);
+                            Canvas.SetTop(value, 3);
+                        }
+                    }
+                }
+                thumbnail = value;
+            }
         }
 
         public int Index
