@@ -69,7 +69,7 @@ namespace FrameControl
         /// <summary>
         /// Loads settings from reader
         /// </summary>
-        public ALSSettings(TagReaderDataTypes Reader)
+        public ALSSettings(TagReaderDataTypes Reader) : this()
         {
             // Reads tags until the closing "/als_photocell" tag, the end of the reader or an
             // invalid result. Tags not named here are skipped.
