@@ -186,8 +186,14 @@ namespace FrameControl.Calibration
                 {
                     try
                     {
-                        // A zero-byte read would loop forever, because remain never drops.
+                        // A zero-byte read ends the loop with an error, because remain would never drop.
                         int read = s.Read(rawtable, idx, (int)remain);
+                        if (read == 0)
+                        {
+                            error = true;
+                            Retval.ErrorInTable = true;
+                            Retval.ErrorMsg = "Error reading data from stream: unexpected end of stream";
+                        }
                         idx += read;
                         remain -= read;
                     }
