@@ -81,9 +81,8 @@ namespace FrameControl.Calibration
         {
             foreach (DisplayBoardCalibration d in this.lDisplayBoardCalibrationTables)
             {
-                // Board positions are converted to coordinates local to the controller, with a
-                // one-pixel shift in x.
-                this._ControllerTable.DrawRectangle(d.PixelX - this.controller.XOffset + 1, d.PixelY - this.controller.YOffset, d.BoardTable);
+                // Board positions are converted to coordinates local to the controller.
+                this._ControllerTable.DrawRectangle(d.PixelX - this.controller.XOffset, d.PixelY - this.controller.YOffset, d.BoardTable);
             }
         }
     }
