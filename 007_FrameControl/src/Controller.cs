@@ -1042,9 +1042,8 @@ namespace FrameControl
         }
 
         /// <summary>
-        /// The board coordinates are sign-wide. The controller range check is global, but each
-        /// connector's start is compared in controller-local boards while its end is global, so the
-        /// two only agree when the controller sits at offset 0.
+        /// The board coordinates are sign-wide. The controller range check is global, and each
+        /// connector's start and end are also compared in global boards.
         /// </summary>
         public DISConnector GetServiceConnector(int iBoardX, int iBoardY)
         {
@@ -1070,9 +1069,9 @@ namespace FrameControl
                         int iConnectorBoardYGStart = iConnectorBoardYStart + iYStart;
                         int iConnectorX2 = iConnectorBoardXGStart + (dConnector.PixelWidth / ssdParent.DisplayBoard.Width);
                         int iConnectorY2 = iConnectorBoardYGStart + (dConnector.PixelHeight / ssdParent.DisplayBoard.Height);
-                        if (iConnectorBoardXStart <= iBoardX && iConnectorX2 > iBoardX)
+                        if (iConnectorBoardXGStart <= iBoardX && iConnectorX2 > iBoardX)
                         {
-                            if (iConnectorBoardYStart <= iBoardY && iConnectorY2 > iBoardY)
+                            if (iConnectorBoardYGStart <= iBoardY && iConnectorY2 > iBoardY)
                             {
                                 dConnectorReturn = dConnector;
                                 fFoundConnector = true;
