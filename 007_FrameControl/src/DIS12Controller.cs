@@ -172,9 +172,8 @@ namespace FrameControl
 
         public ClockSpeed GetNearestDataClock(ClockSpeed csSpeed)
         {
-            // Unlike the G clock search, the fallback here is (ClockSpeed)0 rather than the first
-            // list entry.
-            ClockSpeed csNear = (ClockSpeed)0;
+            // As in the G clock search, the fallback here is the first list entry.
+            ClockSpeed csNear = DIS12Controller.ValidDataClocks[0];
             int localClockSpeed = (int)csSpeed;
             int i = 0;
             bool bDone = false;
