@@ -788,11 +788,11 @@ namespace FrameControl
                 c = new ControllerCaps(true, false, true, true, true, true, true, true);
             else if (this.iFirmwareVersion == GetVersionInt("1.2.0.1"))
                 c = new ControllerCaps(true, false, true, true, true, true, true, true);
-            else if (this.iFirmwareVersion == GetVersionInt("1.2.0.0"))
+            else if (this.iFirmwareVersion >= GetVersionInt("1.2.0.0"))
                 c = new ControllerCaps(true, false, true, true, true, true, true, true);
             else if (this.iFirmwareVersion == GetVersionInt("1.1.0.1"))
                 c = new ControllerCaps(false, true, false, true, true, true, false, false);
-            else if (this.iFirmwareVersion == GetVersionInt("1.1.0.0"))
+            else if (this.iFirmwareVersion >= GetVersionInt("1.1.0.0"))
                 c = new ControllerCaps(false, true, false, true, true, true, false, false);
             else if (this.iFirmwareVersion < GetVersionInt("1.1.0.0"))
                 c = new ControllerCaps(false, false, false, true, false, false, false, false);
