@@ -63,8 +63,8 @@ namespace FrameControl
 
 		/// <summary>
 		/// Copy constructor: both bitmaps are redrawn into new Bitmap objects, so disposing either
-		/// layer leaves the other's images intact. The transition object is not carried over; if
-		/// the copy is mid-animation with bAnimateLoaded true, StepAnimation will not rebuild it.
+		/// layer leaves the other's images intact. The transition object is not carried over; a
+		/// copy made mid-animation rebuilds it at its next StepAnimation.
 		/// </summary>
 		public EditLayer(EditLayer OldLayer)
 		{
@@ -89,7 +89,7 @@ namespace FrameControl
 			this.bVisible = OldLayer.bVisible;
 			this.sName = OldLayer.sName;
 			this.bAnimate = OldLayer.bAnimate;
-			this.bAnimateLoaded = OldLayer.bAnimateLoaded;
+			this.bAnimateLoaded = false;
 			this.iSignWidth = OldLayer.iSignWidth;
 			this.iSignHeight = OldLayer.iSignHeight;
 			if (OldLayer.bmAnimate != null)
