@@ -56,6 +56,7 @@ namespace FrameControl
             if (fNewFont != null)
             {
                 sFontName = fNewFont.Name;
+                fSize = fNewFont.Size;
             }
         }
 
@@ -496,8 +497,9 @@ namespace FrameControl
                 }
                 iCountChar++;
             }
-            // An empty array makes every following AddCharacter take the grow path.
-            bmUsedCharacters = new Bitmap[0];
+            // One empty slot, as on construction: the first AddCharacter fills slot 0 and the
+            // rest take the grow path.
+            bmUsedCharacters = new Bitmap[1];
             iCountChar = 0;
             while (iCountChar < sResultCharacters.Length)
             {
