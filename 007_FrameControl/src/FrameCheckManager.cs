@@ -179,6 +179,7 @@ namespace FrameControl
                 byte[] PrevData = _PrevFrame.GetRawData();
                 byte[] NewData = NewFrame.GetRawData();
 
+                FrameDifferent = PrevData.Length != NewData.Length;
                 int iCoordinate = 0;
                 while (!FrameDifferent && iCoordinate < PrevData.Length)
                 {
@@ -202,6 +203,7 @@ namespace FrameControl
                 byte[] PrevData = _PrevFrame.GetRawData();
                 byte[] NewData = NewFrame.GetRawData();
 
+                FrameDifferent = PrevData.Length != NewData.Length;
                 int iCoordinate = 0;
                 while (!FrameDifferent && iCoordinate < PrevData.Length)
                 {
