@@ -308,6 +308,7 @@ namespace FrameControl
             if (fePassive.elLayers != null)
             {
                 this.elLayers = new EditLayer[fePassive.elLayers.Length];
+                bCacheValid = false;
                 for (iLayerCount = 0; iLayerCount < elLayers.Length; iLayerCount++)
                 {
                     if (fePassive.elLayers[iLayerCount] != null)
@@ -393,6 +394,7 @@ namespace FrameControl
             if (feActive.elLayers != null)
             {
                 elLayers = new EditLayer[feActive.elLayers.Length];
+                bCacheValid = false;
                 for (iLayerCount = 0; iLayerCount < elLayers.Length; iLayerCount++)
                 {
                     if (feActive.elLayers[iLayerCount] != null)
@@ -433,6 +435,7 @@ namespace FrameControl
             // This resets the layer state to what a constructor leaves: one empty slot, no layers
             // and no selection.
             elLayers = new EditLayer[1];
+            bCacheValid = false;
 
             iColorDepth = 24;
 
@@ -496,6 +499,16 @@ namespace FrameControl
             return bTimeOrText;
         }
 
+        /// <summary>
+        /// Selects the first layer of an empty frame while it is being added, before the layer count includes it.
+        /// </summary>
+        private void SelectAddedFirstLayer()
+        {
+            iLayerNum++;
+            SetSelectedLayer(0);
+            iLayerNum--;
+        }
+
         #region Layer Manipulation
 
         /// <summary>
@@ -552,11 +565,13 @@ namespace FrameControl
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             // Index 0 is drawn first and sits at the bottom; higher indices are drawn on top.
             elLayers[iLayerNum] = new EditLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, sNewname, iWidth, iHeight);
+            bCacheValid = false;
 
             // Only the very first layer is selected automatically. Later adds leave the current
             // selection unchanged.
             if (iLayerNum == 0)
             {
+                SelectAddedFirstLayer();
                 bmSelected.Dispose();
                 bmSelected = elLayers[iLayerNum].GetImage();
                 // The selected-layer preview is stored already scaled, so a 16x8 layer at scale 3
@@ -576,8 +591,6 @@ namespace FrameControl
                 bmSelected.Dispose();
                 bmSelected = bmTempBitmap;
                 g.Dispose();
-
-                SetSelectedLayer(iLayerNum);
             }
 
             iLayerNum++;
@@ -605,6 +618,7 @@ namespace FrameControl
 
 
             elLayers[iLayerNum] = new EditLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, sNewname, iWidth, iHeight);
+            bCacheValid = false;
 
             iLayerNum++;
         }
@@ -623,6 +637,7 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new EditLayer(vpbmNewLayer.Width, vpbmNewLayer.Height, 0, vpbmNewLayer, iWidth, sNewname, iWidth, iHeight);
+            bCacheValid = false;
             
             iLayerNum++;
         }
@@ -643,6 +658,7 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new TextLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, fNewFont, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
@@ -650,7 +666,7 @@ namespace FrameControl
                 // layer image.
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -672,12 +688,13 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new ScrollingText(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, fNewFont, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -698,12 +715,13 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new TimeLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, fNewFont, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -722,12 +740,13 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new TextLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -746,12 +765,13 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new ScrollingText(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -773,12 +793,13 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new TimeLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
@@ -801,6 +822,7 @@ namespace FrameControl
             // In sign mode the text is set before the font table. The font table is applied last,
             // after the first-layer selection.
             elLayers[iLayerNum] = new TextLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
             ((TextLayer)elLayers[iLayerNum]).SetTextVP(sText);
             ((TextLayer)elLayers[iLayerNum]).SetSignMode(true);
 
@@ -808,7 +830,7 @@ namespace FrameControl
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             ((TextLayer)elLayers[iLayerNum]).SetFontTable(ftNewTable);
@@ -830,6 +852,7 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new ScrollingText(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
             ((TextLayer)elLayers[iLayerNum]).SetTextVP(sText);
             ((TextLayer)elLayers[iLayerNum]).SetSignMode(true);
 
@@ -837,7 +860,7 @@ namespace FrameControl
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             ((TextLayer)elLayers[iLayerNum]).SetFontTable(ftNewTable);
@@ -860,13 +883,14 @@ namespace FrameControl
 
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = new TimeLayer(bmNewLayer.Width, bmNewLayer.Height, 0, bmNewLayer, iWidth, iWidth, iHeight, bVirtualPixelEnabled);
+            bCacheValid = false;
             ((TimeLayer)elLayers[iLayerNum]).SetSignMode(true);
 
             if (iLayerNum == 0)
             {
                 bmBackground.Dispose();
                 bmBackground = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             ((TimeLayer)elLayers[iLayerNum]).SetFontTable(ftNewTable);
@@ -908,6 +932,7 @@ namespace FrameControl
                 g.Dispose();
 
                 elLayers[iCurrentLayer].UpdateSize(iNewWidth, iNewHeight);
+                bCacheValid = false;
 
                 int iMoveX = 0;
                 int iMoveY = 0;
@@ -953,6 +978,7 @@ namespace FrameControl
         public void UpdateSize(int x, int y)
         {
             elLayers[iCurrentLayer].UpdateSize(x, y);
+            bCacheValid = false;
         }
 
         /// <summary>
@@ -969,6 +995,7 @@ namespace FrameControl
             int iMoveY = (int)(iYShift / iScale);  
 
             elLayers[iCurrentLayer].MoveLayer(iMoveX, iMoveY);
+            bCacheValid = false;
         }
 
          /// <summary>
@@ -983,6 +1010,7 @@ namespace FrameControl
             int iMoveY = (int)(iYShift / iScale);
 
             elLayers[iCurrentLayer].MoveLayer(iMoveX, iMoveY);
+            bCacheValid = false;
 
             // Only recomposites the cached background, selection and foreground; it does not
             // re-merge them. It assumes the current layer is still the one those caches were built
@@ -1687,6 +1715,7 @@ namespace FrameControl
         public void UpdateLayer(int LayerNum, Bitmap bmNewImage)
         {   
             elLayers[LayerNum].SetImage(bmNewImage);
+            bCacheValid = false;
         }
 
         /// <summary>
@@ -1899,9 +1928,9 @@ namespace FrameControl
         {
             bool bReturn = false;
 
-            // The guard checks the current selection, not iLayer. The cast requires iLayer to be a
+            // The guard checks iLayer. The cast requires iLayer to be a
             // time layer.
-            if (iCurrentLayer != -1 && elLayers[iLayer] != null)
+            if (elLayers[iLayer] != null)
             {
                 TimeLayer tLayer = (TimeLayer)elLayers[iLayer];
                 bReturn = tLayer.GetUseDate();
@@ -1914,7 +1943,7 @@ namespace FrameControl
         {
             bool bReturn = false;
 
-            if (iCurrentLayer != -1 && elLayers[iLayer] != null)
+            if (elLayers[iLayer] != null)
             {
                 TimeLayer tLayer = (TimeLayer)elLayers[iLayer];
                 bReturn = tLayer.GetUseTime();
@@ -1927,7 +1956,7 @@ namespace FrameControl
         {
             bool bReturn = false;
 
-            if (iCurrentLayer != -1 && elLayers[iLayer] != null)
+            if (elLayers[iLayer] != null)
             {
                 TimeLayer tLayer = (TimeLayer)elLayers[iLayer];
                 bReturn = tLayer.GetUseTemp();
@@ -2045,6 +2074,7 @@ namespace FrameControl
             }
 
             elLayers[iCount] = eTempLayer;
+            bCacheValid = false;
 
             SetSelectedLayer(iCount);
         }
@@ -2067,6 +2097,7 @@ namespace FrameControl
                 iCount--;
             }
             elLayers[iCount] = eTempLayer;
+            bCacheValid = false;
             SetSelectedLayer(iCount);
         }
 
@@ -2151,15 +2182,16 @@ namespace FrameControl
             {
                 elLayers[iCount].Dispose();
 
-                // Later layers shift down one place. The old top slot keeps its reference until it
-                // is overwritten by the next add.
+                // Later layers shift down one place, and the slots they leave are cleared.
                 while (iCount < iLayerNum - 1)
                 {
                     elLayers[iCount] = elLayers[iCount + 1];
+                    elLayers[iCount + 1] = null;
                     iCount++;
                 }
 
                 iLayerNum--;
+                bCacheValid = false;
 
                 if (iLayerNum >= 0)
                 {
@@ -2497,8 +2529,8 @@ namespace FrameControl
         {
             int iCount = 0;
 
-            // This result has the size of the clip, while layer positions are still
-            // frame-relative. Source reading starts at (iXPos,iYPos) inside each layer.
+            // This result has the size of the clip. Layer positions are frame-relative and are
+            // placed relative to the clip origin (iXPos,iYPos).
             VPBitmap vbmReturn = new VPBitmap(iClipWidth, iClipHeight);
 
 
@@ -2528,6 +2560,12 @@ namespace FrameControl
                     iDstY = 0;
                 }
 
+
+                iSrcX = Math.Max(iXPos - iDstX, 0);
+                iSrcY = Math.Max(iYPos - iDstY, 0);
+                iDstX = Math.Max(iDstX - iXPos, 0);
+                iDstY = Math.Max(iDstY - iYPos, 0);
+                int iRowDstX = iDstX, iRowSrcX = iSrcX;
 
                 while (iDstY < vbmReturn.Height && iSrcY < iSrcHeight)
                 {
@@ -2567,15 +2605,15 @@ namespace FrameControl
                         iSrcX++;
                     }
 
-                    // At the end of each row the destination column goes back to the clamped layer
-                    // X, and the source column goes back to the clip X.
-                    iDstX = pRelLoc.X;
+                    // At the end of each row the destination and source columns go back to where
+                    // the row started.
+                    iDstX = iRowDstX;
                     if (iDstX < 0)
                     {
                         iDstX = 0;
                     }
 
-                    iSrcX = iXPos;
+                    iSrcX = iRowSrcX;
 
                     iDstY++;
                     iSrcY++;
@@ -2826,7 +2864,7 @@ namespace FrameControl
         /// <param name="iNewTracking"></param>
         public void SetCurrentLayerTracking(int iNewTracking)
         {
-            if (elLayers != null && elLayers.Length > iCurrentLayer)
+            if (elLayers != null && iCurrentLayer >= 0 && elLayers.Length > iCurrentLayer)
             {
                 if (TimeOrText(elLayers[iCurrentLayer].GetType()))
                 {
@@ -3250,6 +3288,7 @@ namespace FrameControl
                 EditLayer[] elTemp = elLayers;
 
                 elLayers = new EditLayer[elTemp.Length];
+                bCacheValid = false;
                
                 int iDestCount = 0;
                 // Layers are regrouped as graphic, then text, then scroll, then time. Within each
@@ -3432,13 +3471,14 @@ namespace FrameControl
             // methods.
             Array.Resize<EditLayer>(ref elLayers, iLayerNum + 2);
             elLayers[iLayerNum] = eTempLayer;
+            bCacheValid = false;
 
             // Pasting into an empty frame selects the new layer. Otherwise the selection is kept.
             if (iLayerNum == 0)
             {
                 bmSelected.Dispose();
                 bmSelected = elLayers[iLayerNum].GetImage();
-                SetSelectedLayer(iLayerNum);
+                SelectAddedFirstLayer();
             }
 
             iLayerNum++;
