@@ -150,8 +150,14 @@ namespace FrameControl
             DecompressFile(fsTempFileHandle, CompressedFileHandle);
             fsTempFileHandle.Position = 0;
 
-            UnpackFilesFromTempFile();
-            DeleteTempFile();
+            try
+            {
+                UnpackFilesFromTempFile();
+            }
+            finally
+            {
+                DeleteTempFile();
+            }
         }
 
         void UnpackFilesFromTempFile()
@@ -185,6 +191,12 @@ namespace FrameControl
                     if (ReadCount == bPath.Length)
                     {
                         string s = System.Text.Encoding.ASCII.GetString(bPath);
+
+                        string sBase = Path.GetFullPath(Directory.GetCurrentDirectory()).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        if (!Path.GetFullPath(s).StartsWith(sBase, StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new InvalidDataException("Invalid entry path: " + s);
+                        }
 
                         ReadCount = fsTempFileHandle.Read(bFileLength, 0, bFileLength.Length);
                         if (ReadCount == bFileLength.Length)
@@ -232,7 +244,16 @@ namespace FrameControl
                                 }
                             }
                             catch (Exception)
-                            { }
+                            {
+                                try
+                                {
+                                    fsWriteHandle.Close();
+                                    sFile.Delete(s);
+                                }
+                                catch (Exception)
+                                { }
+                                throw;
+                            }
 
                             // close the file handle
                             try
