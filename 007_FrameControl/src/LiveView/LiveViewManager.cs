@@ -37,6 +37,7 @@ namespace FrameControl.LiveView
             this.StartupPoint = StartupPoint;
             this.DpiX = DpiX;
             this.DpiY = DpiY;
+            this.HideMouse = HideMouse;
             this.IsRunning = false;
         }
         
@@ -56,7 +57,8 @@ namespace FrameControl.LiveView
                     WindowStyle = WindowStyle.None,
                     Topmost = IsTopmost,
                 };
-                this.LiveViewWindow.MouseEnter += LiveViewWindow_MouseEnter;
+                if (HideMouse)
+                    this.LiveViewWindow.MouseEnter += LiveViewWindow_MouseEnter;
                 this.LiveViewWindow.MouseLeave += LiveViewWindow_MouseLeave;
                 myBitmap = new WriteableBitmap(Size.Width, Size.Height, DpiX, DpiY, PixelFormats.Pbgra32, BitmapPalettes.WebPalette);
                 System.Windows.Controls.Image i = new System.Windows.Controls.Image();
@@ -143,9 +145,8 @@ namespace FrameControl.LiveView
             // To set a pixel value, calculate a pointer to the corresponding pixel and assign a color to it. In this case, 
             // because we draw and entire frame, simply copy the data over
             IntPtr pBackBuffer = myBitmap.BackBuffer;
-            // Copies the whole array into the back buffer, so a longer array would write past the
-            // bitmap.
-            System.Runtime.InteropServices.Marshal.Copy(PixelData, 0, pBackBuffer, PixelData.Length);
+            // Copies the array into the back buffer, up to the size of the bitmap.
+            System.Runtime.InteropServices.Marshal.Copy(PixelData, 0, pBackBuffer, Math.Min(PixelData.Length, myBitmap.BackBufferStride * myBitmap.PixelHeight));
 
             // Directly specify a rectangular area of the WriteableBitmap that has changed. Otherwise, the 
             // entire surface is invalidated.
