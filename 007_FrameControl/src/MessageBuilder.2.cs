@@ -17,10 +17,6 @@ namespace FrameControl
             
             int iRealLayers;
             int iFrameLayerCount;
-            iRealLayers = feFrame.ReturnLiveTextLayerNum();
-            // The layer count in the header is the live text layers plus the one merged image
-            // layer. It has to match the number of layer tags written below.
-            iFrameLayerCount = iRealLayers + 1;
             bool bSaved;
             bSaved = false;
             // A frame with no layers gets a blank background, so that layer index zero always
@@ -35,6 +31,24 @@ namespace FrameControl
             //save the header for this frame
             int iLayerIndex;
             iLayerIndex = 0;
+
+            // The image is drawn before the header: drawing moves a scroll layer on, and so decides
+            // whether this is the last sub-frame, the only one that gets the time layers.
+            byte[] bData;
+            bData = null;
+            if (bSaveVP)
+            {
+                bData = SerialImageVirtualPixelCompleteFrame(feFrame);
+            }
+            else
+            {
+                bData = this.SerialImageNoVPSingleLayer(feFrame, iLayerIndex);
+            }
+
+            iRealLayers = feFrame.MoreFrames ? 0 : feFrame.ReturnLiveTextLayerNum();
+            // The layer count in the header is the time layers written on the last sub-frame plus
+            // the one merged image layer. It has to match the number of layer tags written below.
+            iFrameLayerCount = iRealLayers + 1;
             tgSaveFrame.SaveTagRoot("frame", true);
             tgSaveFrame.SaveTag("frameid", iFrameIndex.ToString());
             tgSaveFrame.SaveTag("backgroundcolor", Convert.ToString((uint)this.feCurrentFrame.GetBackgroundColor().ToArgb()));
@@ -70,18 +84,6 @@ namespace FrameControl
             tgSaveFrame.SaveTag("width", layerx.ToString());
             tgSaveFrame.SaveTag("height", layery.ToString());
          tgSaveFrame.SaveTag("name", feFrame.GetlayerName(iLayerIndex));
-
-
-            byte[] bData;
-            bData = null;
-            if (bSaveVP)
-            {
-                bData = SerialImageVirtualPixelCompleteFrame(feFrame);
-            }
-            else
-            {
-                bData = this.SerialImageNoVPSingleLayer(feFrame, iLayerIndex);
-            }
 
             tgSaveFrame.SaveTag("data", bData);
             
@@ -293,14 +295,14 @@ namespace FrameControl
                 {
                     tgSaveFrame.SaveTagRoot("layer", true);
                     tgSaveFrame.SaveTag("layerid", imageLayer.ToString());
-                    tgSaveFrame.SaveTag("layertype", feFrame.GetLayerType(iCounter));
-                    layerx = feFrame.GetLayerSize(iCounter).X / 2;
-                    layery = feFrame.GetLayerSize(iCounter).Y / 2;
+                    tgSaveFrame.SaveTag("layertype", feFrame.GetLayerType(index));
+                    layerx = feFrame.GetLayerSize(index).X / 2;
+                    layery = feFrame.GetLayerSize(index).Y / 2;
                     int posx, posy;
-                    posx = feFrame.GetLayerPosition(iCounter).X;
-                    posy = feFrame.GetLayerPosition(iCounter).Y;
+                    posx = feFrame.GetLayerPosition(index).X;
+                    posy = feFrame.GetLayerPosition(index).Y;
 
-                    if ((TimeOrText(feFrame.GetLayerType(iCounter))) & bSaveVP)
+                    if ((TimeOrText(feFrame.GetLayerType(index))) & bSaveVP)
                     {
                         posx = posx / 2;
                         posy = posy / 2;
@@ -318,31 +320,31 @@ namespace FrameControl
                     tgSaveFrame.SaveTag("height", layery.ToString());
 
 
-                    if (TimeOrText(feFrame.GetLayerType(iCounter)))
+                    if (TimeOrText(feFrame.GetLayerType(index)))
                     {
-                        SaveFontTable(feFrame.GetLayerFontTable(iCounter), tgSaveFrame);
+                        SaveFontTable(feFrame.GetLayerFontTable(index), tgSaveFrame);
 
-                        tgSaveFrame.SaveTag("fontguid", feFrame.GetLayerFontID(iCounter).ToString());
-                        tgSaveFrame.SaveTag("color", Convert.ToString((uint)this.feCurrentFrame.GetLayerTextColor(iCounter).ToArgb()));
+                        tgSaveFrame.SaveTag("fontguid", feFrame.GetLayerFontID(index).ToString());
+                        tgSaveFrame.SaveTag("color", Convert.ToString((uint)this.feCurrentFrame.GetLayerTextColor(index).ToArgb()));
 
-                        if (feFrame.GetLayerType(imageLayer).Equals("Time Layer"))
+                        if (feFrame.GetLayerType(index).Equals("Time Layer"))
                         {
-                            tgSaveFrame.SaveTag("time", feFrame.TimeLayerUseTime(iCounter).ToString().ToLower());
-                            tgSaveFrame.SaveTag("date", feFrame.TimeLayerUseDate(iCounter).ToString().ToLower());
-                            tgSaveFrame.SaveTag("temp", feFrame.TimeLayerUseTemp(iCounter).ToString().ToLower());
+                            tgSaveFrame.SaveTag("time", feFrame.TimeLayerUseTime(index).ToString().ToLower());
+                            tgSaveFrame.SaveTag("date", feFrame.TimeLayerUseDate(index).ToString().ToLower());
+                            tgSaveFrame.SaveTag("temp", feFrame.TimeLayerUseTemp(index).ToString().ToLower());
 
                         }
                     }
 
 
-                    if (feFrame.GetLayerType(imageLayer).Equals("Time Layer"))
+                    if (feFrame.GetLayerType(index).Equals("Time Layer"))
                     {
                         tgSaveFrame.SaveTag("name", "Time");
 
                     }
                     else
                     {
-                        tgSaveFrame.SaveTag("name", feFrame.GetlayerName(iCounter));
+                        tgSaveFrame.SaveTag("name", feFrame.GetlayerName(index));
                     }
 
 
@@ -351,11 +353,11 @@ namespace FrameControl
 
                     if (bSaveVP)
                     {
-                        bData = SerialImageVirtualPixel2(feFrame, bTransition, iCounter);
+                        bData = SerialImageVirtualPixel2(feFrame, bTransition, index);
                     }
                     else
                     {
-                        bData = this.SerialImageNoVPSingleLayer(feFrame, iCounter);
+                        bData = this.SerialImageNoVPSingleLayer(feFrame, index);
                     }
 
 
@@ -503,8 +505,8 @@ namespace FrameControl
 
             SelectFirstFrame();
             int i;
-            // Frame zero is not written here; the loop starts at one.
-            for (i = 1; i < iTempFrameNumber; ++i)
+            // Every frame from zero is written, matching the count in the header.
+            for (i = 0; i < iTempFrameNumber; ++i)
             {
                 FrameEdit feTemp2 = new FrameEdit(this.iSignSizeX, this.iSignSizeY, this.bVirtualPixelEnabled);
                 this.LoadNextFrameZero(feTemp2, true);
