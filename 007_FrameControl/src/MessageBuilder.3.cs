@@ -1137,13 +1137,12 @@ namespace FrameControl
         /// </summary>
         public bool LoadNextFrameVP(FrameEdit NextFrame)
         {
-            feCurrentFrame = NextFrame;
             iFrameHoldTime = 1000;
 
             iFrameNumber = iFrameNumber + 1;
 
-            // At this point feCurrentFrame is NextFrame, assigned two lines up. This disposes the
-            // frame the caller passed in, which is then filled by the loop below.
+            // Disposes the previous current frame before NextFrame takes its place and is filled
+            // by the loop below.
             if (feCurrentFrame != null)
             {
                 feCurrentFrame.Dispose();
@@ -1503,8 +1502,7 @@ namespace FrameControl
 
 
 
-                        // A layer with no "data" tag is not added, and reading continues past
-                        // "/layer" into the following tags.
+                        // A layer with no "data" tag is not added.
                         if (fRawImage != null)
                         {
                             if (bTextLayer)
@@ -1601,6 +1599,7 @@ namespace FrameControl
                             }
 
                         }
+                        bDone = true;
 
                     }
 
