@@ -313,7 +313,7 @@ namespace FrameControl
             int iCurY = 0;
 
             // Integer division floors odd sizes. With a 193x129 source the buffer holds 96*64
-            // pixels, while the loops step through ceil(193/2)*ceil(129/2) positions.
+            // pixels, and the loops skip a trailing odd row or column to match.
             byte[] bOut = new byte[(bmScaled.Width / 2) * (bmScaled.Height / 2)*4];
             int iOutputCount = 0;
             uint iUpperLeft = 0;
@@ -326,9 +326,9 @@ namespace FrameControl
             uint iBottom = 0;
             uint iBottomRight = 0;
             bool bSetTop = false;
-            while (iCurY < iSourceHeight)
+            while (iCurY + 1 < iSourceHeight)
             {
-                while (iCurX < iSourceWidth)
+                while (iCurX + 1 < iSourceWidth)
                 {
                     //Calc the current pixel
                     //TL T TR
@@ -537,9 +537,9 @@ namespace FrameControl
 
             int iCurX = vpthread.StartX;
             int iCurY = vpthread.StartY;
-            // The output offset for the band is Width*StartY bytes. That is (Width/2) pixels * 4
-            // bytes * (StartY/2) rows, so it lines up only when StartY is even and Width is even.
-            int iOutputCount = ((vpthread.Width) * (vpthread.StartY));
+            // The output offset for the band is (Width/2) pixels * 4 bytes * (StartY/2) rows,
+            // which lines up because StartY is even.
+            int iOutputCount = ((vpthread.Width / 2) * 4 * (vpthread.StartY / 2));
 
             uint iUpperLeft = 0;
             uint iTop = 0;
@@ -551,9 +551,9 @@ namespace FrameControl
             uint iBottom = 0;
             uint iBottomRight = 0;
             bool bSetTop = false;
-            while (iCurY < iSourceHeight && iCurY < vpthread.StopY)
+            while (iCurY + 1 < iSourceHeight && iCurY < vpthread.StopY)
             {
-                while (iCurX < iSourceWidth && iCurX < vpthread.StopX)
+                while (iCurX + 1 < iSourceWidth && iCurX < vpthread.StopX)
                 {
                     //Calc the current pixel
                     //TL T TR
