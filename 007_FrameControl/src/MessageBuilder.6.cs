@@ -662,7 +662,7 @@ namespace FrameControl
 			int l = 0;
 			while (l < bRetData.Length)
 			{
-				while (x < z)
+				while (x < bmTempSmall.Width * 2)
 				{
 					// x and y step by 2, so each output pixel is the top-left pixel of a 2x2
 					// source block.
@@ -1066,12 +1066,12 @@ namespace FrameControl
 			// ascending.
 			uint uiLocalPos = LocalTable[iPositionLocal];
 			bool bDone = false;
-			while (iPosition < iReverseGammaTable.Length && !bDone)
+			while (iPosition < uipBackwardsArray.Length && !bDone)
 			{
 				// Each output position records the current index into LocalTable. That index moves
 				// forward once the table value falls below the position, so runs of positions
 				// share one index.
-				iReverseGammaTable[iPosition] = iPositionLocal;
+				uipBackwardsArray[iPosition] = (uint)iPositionLocal;
 				if (uiLocalPos < iPosition)
 				{
 					if (iPositionLocal < LocalTable.Length - 1)
