@@ -880,10 +880,8 @@ namespace FrameControl
                     bSuccessfullLayerLoad = false;
                 }
             }
-            // Returns bEOFLayer, not bSuccessfullLayerLoad, so failures that stop the loop also
-            // return true. Only a "/layer" tag without data, followed by more tags, behaves
-            // differently.
-            return bEOFLayer;
+            // Returns bSuccessfullLayerLoad, so failures that stop the loop return false.
+            return bSuccessfullLayerLoad;
         }
 
         //Sets tag reader to start
