@@ -41,8 +41,8 @@ namespace FrameControl.Networking.CPS100Development
 
         /// <summary>
         /// Raised by SerialHelper after the serial number is programmed. It drops the old link and
-        /// dials the saved endpoint again. If the connect fails, tcpClient keeps pointing at the
-        /// interface that was shut down.
+        /// dials the saved endpoint again. If the connect fails, ClientDisconnected_Event tells the
+        /// owner that tcpClient still points at the interface that was shut down.
         /// </summary>
         private void Reconnect(object sender, EventArgs e1)
         {
@@ -59,7 +59,11 @@ namespace FrameControl.Networking.CPS100Development
             }
             catch (Exception)
             {
-
+                tcpc.Close();
+                if (ClientDisconnected_Event != null)
+                {
+                    ClientDisconnected_Event(this, new EventArgs());
+                }
             }
             
             if (tcpif != null)
