@@ -79,8 +79,15 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
         protected virtual void Done()
         {
             CommandDone = true;
-            // Closes the turn handle so the command cannot be signalled again after it has
-            // finished.
+            // Releases any thread still waiting for its turn, then closes the turn handle so the
+            // command cannot be signalled again after it has finished.
+            try
+            {
+                mreWaitForTurn.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
             mreWaitForTurn.Close();
         }
 
