@@ -183,7 +183,14 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.Overlay
         private void ChangeToTestPatternWorker(object o)
         {
             OverlayBuffer data = o as OverlayBuffer;
-            bool bResults = this.sbcEndpoint.ChangeToTestPattern(data.TestPattern, data.Position.X, data.Position.Y, data.Width, data.Height);
+            bool bResults = false;
+            try
+            {
+                bResults = this.sbcEndpoint.ChangeToTestPattern(data.TestPattern, data.Position.X, data.Position.Y, data.Width, data.Height);
+            }
+            catch (Exception)
+            {
+            }
             OverlayEventArgs oea = new OverlayEventArgs(bResults, data.TestPattern);
             if (this.ChangedToTestPattern != null)
             {
