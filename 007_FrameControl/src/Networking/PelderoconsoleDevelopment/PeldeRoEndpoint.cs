@@ -401,7 +401,11 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
                 catch (Exception) { }
             }
             SendFile cmd = new SendFile(tcp);
-            FileDownloadHelper downloader = new FileDownloadHelper(cmd.FilePath, cmd.FilePath);
+            string baseDir = Path.GetFullPath(Directory.GetCurrentDirectory()).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string localPath = cmd.FilePath == null ? null : Path.GetFullPath(Path.Combine(baseDir, cmd.FilePath));
+            if (localPath == null || !localPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                return;
+            FileDownloadHelper downloader = new FileDownloadHelper(cmd.FilePath, localPath);
             Thread SendFileThread = new Thread(SendFileWorker);
             SendFileThread.Start(downloader);
         }
