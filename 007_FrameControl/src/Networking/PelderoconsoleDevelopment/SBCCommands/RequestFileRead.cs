@@ -58,8 +58,8 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
                 }
                 else
                 {
-                    // The hash is reserved as 32 bytes but never copied into the reply payload, so
-                    // those bytes stay zero.
+                    // The hash is reserved as 32 bytes and copied after the length; any bytes
+                    // not covered by the hash stay zero.
                     int md5Length = 32;
                     int length = sizeof(Int64);
                     int RequestStatus = 1;
@@ -68,6 +68,10 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands
                     int index = RequestStatus + length;
 
                     payload = new byte[RequestStatus + sizeof(Int64) + md5Length];
+                    if (MD5Hash != null)
+                    {
+                        Array.Copy(MD5Hash, 0, payload, RequestStatus + length, Math.Min(MD5Hash.Length, md5Length));
+                    }
                     if (_RequestGranted)
                     {
                         // 0xff means granted; any other status byte is read as refused.
