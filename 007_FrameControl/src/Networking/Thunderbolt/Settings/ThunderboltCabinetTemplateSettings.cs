@@ -67,6 +67,8 @@ namespace FrameControl.Networking.Thunderbolt.Settings
 
                 // Example: boards at X = 2, 3 and 5 give 5 - 2 + 1 = 4 boards wide, even though
                 // only three boards exist.
+                if (intMinX == int.MaxValue)
+                    return 0;
                 return (intMaxX - intMinX) + 1;
             }
         }
@@ -96,6 +98,8 @@ namespace FrameControl.Networking.Thunderbolt.Settings
                 }
 
                 // Example: boards at Y = 0 and 3 give 3 - 0 + 1 = 4 boards high.
+                if (intMinY == int.MaxValue)
+                    return 0;
                 return (intMaxY - intMinY) + 1;
             }
         }
@@ -144,7 +148,10 @@ namespace FrameControl.Networking.Thunderbolt.Settings
                     case "controller_template":
                         // The nested reader consumes tags up to the controller's own closing tag,
                         // so this loop resumes after that controller.
-                        Controllers.Add(new ThunderboltControllerSettings(Reader, out Error, EasyLogger));
+                        Exception controllerError;
+                        Controllers.Add(new ThunderboltControllerSettings(Reader, out controllerError, EasyLogger));
+                        if (Error == null)
+                            Error = controllerError;
                         break;
 
                     // Unknown tags are skipped so that files carrying extra elements still load.
