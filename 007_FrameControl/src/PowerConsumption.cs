@@ -102,9 +102,9 @@ namespace FrameControl
 
             if (TotalCTC22 > targetRatio)
             {
-                // Returns the excess over the target scaled to 255, not a dimming level; an excess
-                // above 1 overflows the byte.
-                bDimmerReduceValue = (byte)(255 * (TotalCTC22 - targetRatio));
+                // Scales 255 by the ratio of target to load, so the dimmed load meets the target;
+                // the ratio stays below 1 here.
+                bDimmerReduceValue = (byte)(255 * (targetRatio / TotalCTC22));
             }
 
             return bDimmerReduceValue;
