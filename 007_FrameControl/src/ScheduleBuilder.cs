@@ -954,7 +954,7 @@ namespace FrameControl
 
             // Every thread is hidden first, so that only threads drawn in this pass report
             // Visible() true. EndDragDrop relies on this to find drop targets.
-            for (int i = 0; i < stLocal.Length; i++)
+            for (int i = 0; stLocal != null && i < stLocal.Length; i++)
             {
                 stLocal[i].Visible(false);
             }
@@ -1055,15 +1055,24 @@ namespace FrameControl
 
                     // In day mode a segment is one hour. Hours scale by the segment width, and
                     // minutes and seconds by segment/60. The start terms are recomputed from the
-                    // already truncated week-scale integers.
+                    // thread's own start offset.
                     if (bDay)
                     {
                         iStopHourTemp = iStopHour * ((double)iSegmentSize / (double)(1));
                         iStopMinutesTemp = iStopMinutes * ((double)iSegmentSize / (double)(60));
                         iStopSecondsTemp = iStopSeconds * ((double)iSegmentSize / (double)(60));
-                        iStartHourTemp = iStartHour * ((double)iSegmentSize / (double)(1));
-                        iStartMinutesTemp = iStartMinutes * ((double)iSegmentSize / (double)(60));
-                        iStartSecondsTemp = iStartSeconds * ((double)iSegmentSize / (double)(60));
+                        TimeSpan tsStartOffset = dtStartForThread - dtTimelineStartDate;
+                        if (tsStartOffset.Days < 0)
+                        {
+                            tsStartOffset = TimeSpan.Zero;
+                        }
+
+                        iStartHourTemp = tsStartOffset.Hours * ((double)iSegmentSize / (double)(1));
+                        iStartMinutesTemp = tsStartOffset.Minutes * ((double)iSegmentSize / (double)(60));
+                        iStartSecondsTemp = tsStartOffset.Seconds * ((double)iSegmentSize / (double)(60));
+                        iStartHour = (int)iStartHourTemp;
+                        iStartMinutes = (int)iStartMinutesTemp;
+                        iStartSeconds = (int)iStartSecondsTemp;
                     }
 
                     iStopHour = (int)iStopHourTemp;
@@ -1126,11 +1135,11 @@ namespace FrameControl
             // Exclusive-thread shading is drawn into a separate bitmap and blended once at 50%
             // alpha (Matrix33 = 0.5), so overlapping rectangles do not darken each other.
             Bitmap bmShadow = new Bitmap(iWidth, iHeight);
-            if (!bDay)
+            if (stLocal != null && !bDay)
             {
                 DrawThreadExclusiveShadow_Week(g, stLocal, StartDate, StopDate, iSegmentSize, bmShadow);
             }
-            else
+            else if (stLocal != null)
             {
                 DrawThreadExclusiveShadow_Day(g, stLocal, StartDate, StopDate, iSegmentSize, bmShadow);
             }
@@ -2765,9 +2774,9 @@ namespace FrameControl
                 stTimeline = new ScheduleThread[1];
                 stTimeline[0] = stNewThread;
                 stTimeline[0].SetThreadID(0);
-                // The flat array is created with one null slot the first time, so stTimelineFlat
+                // The flat array is created empty the first time, so stTimelineFlat
                 // is never null once a thread exists.
-                stTimelineFlat = new ScheduleThread[1];
+                stTimelineFlat = new ScheduleThread[0];
             }
         }
 
@@ -4107,7 +4116,11 @@ namespace FrameControl
             // The first thread is forced to the "add" type and each thread gets a priority
             // counting down from Length-1. Each matrix row then receives the threads in reverse
             // order.
-            ThreadArray[0].SetThreadType("add");
+            if (ThreadArray.Length > 0)
+            {
+                ThreadArray[0].SetThreadType("add");
+            }
+
             int iCountInte = ThreadArray.Length;
             for (int i = 0; i < ThreadArray.Length; i++)
             {
@@ -4156,6 +4169,11 @@ namespace FrameControl
             // After reversing, each later row is merged into row 0. Overlapped entries are cut
             // back, split or removed so that the newer thread wins its span.
             stMatrix.Reverse();
+            if (stMatrix.Count == 0)
+            {
+                stMatrix.Add(new List<ScheduleThread>());
+            }
+
             List<ScheduleThread> ListIndexed = stMatrix[0];
             for (int i = 1; i < stMatrix.Count; i++)
             {
@@ -4283,8 +4301,8 @@ namespace FrameControl
                 bReturn = false;
             }
 
-            // Always returns true, even when writing the file failed.
-            return true;
+            // Returns whether the flattened file was written.
+            return bReturn;
         }
 
         /// <summary>
