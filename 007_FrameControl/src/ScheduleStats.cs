@@ -242,8 +242,11 @@ namespace FrameControl
         /// </summary>
         public void RenderFast()
         {
-            grafx.Graphics.DrawImage(bmQuickBuffered, 0, 0, bmQuickBuffered.Width, bmQuickBuffered.Height);
-            grafx.Render(grOutput);
+            lock (bmBuffered)
+            {
+                grafx.Graphics.DrawImage(bmQuickBuffered, 0, 0, bmQuickBuffered.Width, bmQuickBuffered.Height);
+                grafx.Render(grOutput);
+            }
         }// RenderFast end
 
         /// <summary>
@@ -280,8 +283,8 @@ namespace FrameControl
             {
                 lock (gRender)
                 {
-                    iWidth = iNewWidth;
-                    iHeight = iNewHeight;
+                    iWidth = Math.Max(iNewWidth, 1);
+                    iHeight = Math.Max(iNewHeight, 1);
                     lock (bmBuffered)
                     {
                         DrawBars();
@@ -311,6 +314,7 @@ namespace FrameControl
                     lock (bmBuffered)
                     {
                         DrawBars();
+                        grafx.Graphics.DrawImage(bmBuffered, 0, 0, bmBuffered.Width, bmBuffered.Height);
                         grafx.Render(g);
                     }
                 }
@@ -564,7 +568,7 @@ namespace FrameControl
                         bReturn = true;                                         // success
                         // Only bars created here are added to the list; a supplied bar is already
                         // in it.
-                        if (sBar == null)
+                        if (sBar == null && sbTemp != null)
                         {
                             sbStats.Add(sbTemp);// add it to the list
                         }
@@ -671,7 +675,7 @@ namespace FrameControl
                     }
                     else
                     {
-                        sbStats[iSelected].Check(false);
+                        if (iSelected >= 0) sbStats[iSelected].Check(false);
                         sbStats[iNewSelected].Check(true);
                     }
                     DrawBars();
@@ -818,6 +822,9 @@ namespace FrameControl
         /// <returns>Which stat bar is open index</returns>
         public int Dispose()
         {
+            System.Threading.ManualResetEvent mreStopped = new System.Threading.ManualResetEvent(false);
+            if (tTimerAnimation.Dispose(mreStopped)) mreStopped.WaitOne();
+            mreStopped.Close();
             // The index of the checked bar is returned so the caller can pass it back to the
             // constructor with the remembered selection and reopen the same bar.
             if (sbStats.Count > 0)
