@@ -592,7 +592,8 @@ namespace FrameControl
             // <summary>
             // Combined color of both threads
             // </summary>
-            cReturn_ThreadColor = Color.FromArgb(0, ((stLower.GetThreadColor().R / 2) + (stHigher.GetThreadColor().R / 2)),
+            cReturn_ThreadColor = Color.FromArgb(((stLower.GetThreadColor().A / 2) + (stHigher.GetThreadColor().A / 2)),
+                    ((stLower.GetThreadColor().R / 2) + (stHigher.GetThreadColor().R / 2)),
                     ((stLower.GetThreadColor().G / 2) + (stHigher.GetThreadColor().G / 2)),
                     ((stLower.GetThreadColor().B / 2) + (stHigher.GetThreadColor().B / 2)));
 
