@@ -46,6 +46,7 @@ namespace FrameControl
                 }
                 else
                 {
+                    bSmallScrollDistance = false;
                     fScrollDistance = Math.Round(fScrollDistance);
                 }
 
@@ -576,6 +577,7 @@ namespace FrameControl
             bScrollEndVisible = false;
             iScrollPos = iSignWidth;
             dtLastUpdate = DateTime.Now;
+            iPassCount = 0;
         }
        
     }
