@@ -79,11 +79,12 @@ namespace FrameControl
         private void BackgroundWorker(object o)
         {
             
+            _Error = true;
             if (Stage1())
             {
                 // The command is sent only when the connection worked; StageDone always runs so
                 // the connection gets closed.
-                Stage2();
+                _Error = !Stage2();
             }
             StageDone();
         }
@@ -103,9 +104,16 @@ namespace FrameControl
                 ConsoleMessages.Enqueue(sMessage);
             }
             string ip = scConfig.GetIP();
-            // Parse throws on an empty or invalid IP, and nothing here catches it, so the thread
-            // ends.
-            IPAddress ipaddress = System.Net.IPAddress.Parse(ip);
+            // An empty or invalid IP adds a message to the log and ends the run.
+            IPAddress ipaddress;
+            if (!System.Net.IPAddress.TryParse(ip, out ipaddress))
+            {
+                lock (ConsoleMessages)
+                {
+                    ConsoleMessages.Enqueue("Invalid IP: " + ip);
+                }
+                return false;
+            }
             int port = 9760;
             try
             {
