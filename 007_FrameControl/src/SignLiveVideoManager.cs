@@ -74,8 +74,14 @@ namespace FrameControl
             // fires.
             if (Connected)
             {
-                MemoryStream ms = sce.GetLiveVideoFrame(false);
-                FrameStream = ms;
+                try
+                {
+                    MemoryStream ms = sce.GetLiveVideoFrame(false);
+                    FrameStream = ms;
+                }
+                catch (Exception)
+                {
+                }
             }
             if (GetFrame_Done != null)
                 GetFrame_Done(this, new EventArgs());
@@ -138,7 +144,16 @@ namespace FrameControl
                 sce = new PeldeRoEndpoint(client);
                 sce.ClientDisconnected_Event += ClientDisconnected;
 
-                GlobalIDHelper gId = sce.GetClientDeviceID();
+                GlobalIDHelper gId;
+                try
+                {
+                    gId = sce.GetClientDeviceID();
+                }
+                catch (Exception)
+                {
+                    client.shutdown();
+                    throw;
+                }
                 string verson = gId.Version[0].ToString() + "." +
                                 gId.Version[1].ToString() + "." +
                                 gId.Version[2].ToString() + "." +
