@@ -685,8 +685,8 @@ namespace FrameControl
             if (sNewText.Equals("\b"))  //if the character is a backspace then delete the last character in sText[0]
             {
                 {
-                    // The removal reads sText[0].Length, so it needs the text to be set first.
-                    if (sText[0].Length > 0) sText[0] = sText[0].Remove(sText[0].Length - 1);
+                    // The removal reads sText[0].Length, so nothing is removed while the text is unset.
+                    if (sText[0] != null && sText[0].Length > 0) sText[0] = sText[0].Remove(sText[0].Length - 1);
                 }
             }
             else
@@ -730,8 +730,8 @@ namespace FrameControl
 
 
                 // As in the other overload, a single backspace removes the last character, and it
-                // needs sText[0] not to be null.
-                if (sText[0].Length > 0) sText[0] = sText[0].Remove(sText[0].Length - 1);
+                // does nothing while sText[0] is null.
+                if (sText[0] != null && sText[0].Length > 0) sText[0] = sText[0].Remove(sText[0].Length - 1);
 
 
             }
