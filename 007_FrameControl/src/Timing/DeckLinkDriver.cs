@@ -469,6 +469,10 @@ namespace FrameControl.Timing
             while (!DriverSettings.ssd.LiveSignSettings.Shutdown)
             {
                 DriverSettings.mreWaitForMediaTimer1.WaitOne();
+                if (DriverSettings.ssd.LiveSignSettings.Shutdown)
+                {
+                    break;
+                }
 
                 // take a snapshot of the current output video frame
                 // and put in the one of the backup array
@@ -553,6 +557,10 @@ namespace FrameControl.Timing
             while (!DriverSettings.ssd.LiveSignSettings.Shutdown)
             {
                 DriverSettings.mreWaitForMediaTimer1.WaitOne();
+                if (DriverSettings.ssd.LiveSignSettings.Shutdown)
+                {
+                    break;
+                }
 
                 // I realize that the gamma brightness happens twice
                 // It really shouldn't
@@ -585,6 +593,10 @@ namespace FrameControl.Timing
             while (!DriverSettings.ssd.LiveSignSettings.Shutdown)
             {
                 DriverSettings.mreWaitForMediaTimer1.WaitOne();
+                if (DriverSettings.ssd.LiveSignSettings.Shutdown)
+                {
+                    break;
+                }
 
                 // Send the data needed to the controllers
                 if (DriverSettings.ssd.LiveSignSettings.VirtualPixel)
@@ -595,7 +607,7 @@ namespace FrameControl.Timing
                 else
                 {
                     // This is here to support the frame visualizer
-                    Array.Copy(DriverSettings.bSizedFrame1, DriverSettings.vpSizeFrame1.GetRawData(), DriverSettings.bSizedFrame1.Length);
+                    Array.Copy(DriverSettings.bSizedFrame2, DriverSettings.vpSizeFrame2.GetRawData(), DriverSettings.bSizedFrame2.Length);
                     // If not virtual pixel...
                     // then we just go ahead and load our bytearray of sized image data
                     LoadFrameDatatoControllers(DriverSettings.vpSizeFrame2, FrameArgs);
