@@ -45,6 +45,7 @@ namespace FrameControl.Timing
         public DriverOutput(SignSettingsData settings)
         {
             ssd = settings;
+            Init();
             
         }
 
