@@ -315,7 +315,7 @@ namespace FrameControl.Timing
             }
             else
             {
-                bool isapendingmessage = LoadNextMessage();
+                bool isapendingmessage = !CurrentSettings.ssd.LiveSignSettings.RunningBlank && LoadNextMessage();
                 if (!isapendingmessage)
                 {
                     frame = new VPBitmap(CurrentSettings.ssd.PixelWidth, CurrentSettings.ssd.PixelHeight);
