@@ -605,6 +605,11 @@ namespace FrameControl.Timing
                         DriverSettings.ssd.LiveSignSettings.Messages.AddMessage("Error creating virtual pixel process on screen shot!");
                     }
 
+                    if (!ReferenceEquals(bmLocal, o))
+                    {
+                        bmLocal.Dispose();
+                    }
+
                     bmLocal = null;
 
                     //now release the screen cap
