@@ -21,7 +21,7 @@ namespace FrameControl.Timing
         {
             ScreenRakeDriverSettings.StaticCreateHandle = (settings) =>
             {
-                return new ScreenRakeDriver((ScreenRakeDriverSettings)settings);
+                return new ScreenRakeDriver2((ScreenRakeDriverSettings)settings);
             };
         }
 
@@ -353,6 +353,7 @@ namespace FrameControl.Timing
                     catch (Exception ) { }
                 }
             }
+            ScreenBitMap.Dispose();
         }
 
 
