@@ -56,6 +56,7 @@ namespace FrameControl
                         free = true;
                     }
                     Status.InMainPipeline = value;
+                    free = free && !Status.InFreezeCheck;
                 }
                 
                 // Raised outside the lock, and only once both flags are clear.
@@ -82,6 +83,7 @@ namespace FrameControl
                         free = true;
                     }
                     Status.InFreezeCheck = value;
+                    free = free && !Status.InMainPipeline;
                 }
 
                 if (free && !InUse && BufferFree != null)
