@@ -210,7 +210,10 @@ namespace MessageEditor_WPF.AnimationItems
         }
         public void Dispose()
         {
-            this.MyUserControl.OnControlChanged -= new RoutedEventHandler(MyUserControl_OnControlChanged);
+            if (this.MyUserControl != null)
+            {
+                this.MyUserControl.OnControlChanged -= new RoutedEventHandler(MyUserControl_OnControlChanged);
+            }
         }
 
         public static StoryboardTemplate Empty()
