@@ -138,6 +138,10 @@ namespace MessageEditor_WPF.DesignItems.Helpers
             if (MyParentAsIPvAnimatedUserControl != null)
                 MyParentAsIPvAnimatedUserControl.RemoveStoryboardTemplate(MyStoryboardTemplate);
 
+            if (this.MyParentAsIPvUserControl != null && this.MyParentAsIPvUserControl.MyDesignerPane != null)
+                this.MyParentAsIPvUserControl.MyDesignerPane.OnSelectionChange -=
+                    new System.Windows.RoutedEventHandler(MyDesignerPane_OnSelectionChange);
+
             // Stop resets the frame and clock state. CloseVideoSource then disables the timer and
             // releases the AVI handles, so no tick decodes from a closed stream.
             Stop();
@@ -428,6 +432,8 @@ namespace MessageEditor_WPF.DesignItems.Helpers
                     break;
                 case PlayState.Stopped:
                     PlayOffsetTime = TimeSpan.Zero;
+                    if (swCurrentTime == null)
+                        swCurrentTime = new Stopwatch();
                     swCurrentTime.Reset();
                     break;
                 case PlayState.Uninitialized:
@@ -484,6 +490,7 @@ namespace MessageEditor_WPF.DesignItems.Helpers
             bool isValid = true;
             try
             {
+                CloseVideoSource();
                 // Init avi file
                 aviManager = new AviManager(this.Source.LocalPath, true);
                 // GetFrameOpen must succeed before GetBitmap can decode frames.
@@ -563,13 +570,16 @@ namespace MessageEditor_WPF.DesignItems.Helpers
         {
             // Converts the System.Drawing bitmap to a WPF image by writing BMP bytes to memory and
             // decoding them. Returns null when no stream is open.
-            System.IO.MemoryStream ms = new System.IO.MemoryStream();
-
-            if (streamVideo != null)
+            using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
             {
-                streamVideo.GetBitmap(iFrame).Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
-                ms.Flush();
-                return BitmapFrame.Create(ms);
+                if (streamVideo != null)
+                {
+                    using (var frameBitmap = streamVideo.GetBitmap(iFrame))
+                        frameBitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                    ms.Flush();
+                    ms.Position = 0;
+                    return BitmapFrame.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                }
             }
             return null;
         }
