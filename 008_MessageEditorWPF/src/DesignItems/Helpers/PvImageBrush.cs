@@ -37,13 +37,15 @@ namespace MessageEditor_WPF.DesignItems.Helpers
         {
             get
             {
-                // Returns placeholder text only when no brush is held.
+                // Returns placeholder text when no brush is held.
                 if (_MyBrush == null)
                     return "Invalid Source";
-                // Works only when ImageSource is a BitmapImage loaded from a URI. Any other image
-                // source makes the cast or UriSource null, and the access throws.
-                return
-                (_MyBrush.ImageSource as System.Windows.Media.Imaging.BitmapImage).UriSource.LocalPath;
+                // Gives a path only when ImageSource is a BitmapImage loaded from a URI. Any other image
+                // source also gives the placeholder text.
+                BitmapImage bitmap = _MyBrush.ImageSource as BitmapImage;
+                if (bitmap == null || bitmap.UriSource == null)
+                    return "Invalid Source";
+                return bitmap.UriSource.LocalPath;
             }
         }
 
