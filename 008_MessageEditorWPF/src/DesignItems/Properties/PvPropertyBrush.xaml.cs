@@ -122,8 +122,9 @@ namespace MessageEditor_WPF.DesignItems.Properties
         //Show the PvBrushSelectorDialog!
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            // Skips while the dialog is already loaded, so repeated clicks don't show it again.
-            if (pvNewDialog == null || pvNewDialog.IsLoaded == false)
+            // Shows the dialog held in pvNewDialog. Skips while none is set or it is already
+            // loaded, so repeated clicks don't show it again.
+            if (pvNewDialog != null && pvNewDialog.IsLoaded == false)
             {
                 pvNewDialog.Title = "";
                 IPvUserControl fe = (this.MyOwner as IPvUserControl);
