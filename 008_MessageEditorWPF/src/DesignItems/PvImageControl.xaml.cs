@@ -514,7 +514,7 @@ namespace MessageEditor_WPF.DesignItems {
 			};
 		}
 		/// <summary>
-		/// The browser is held only by this local variable and its commit handler; a committed
+		/// The browser is exposed as DefaultProperty; a committed
 		/// dialog sets MySource to the chosen file.
 		/// </summary>
 		void CreatePropertyItems() {
@@ -528,6 +528,7 @@ namespace MessageEditor_WPF.DesignItems {
 						RestoreDirectory = true
 					});
 			prop_FileBrowser.OnValueCommited += prop_FileBrowser_OnValueCommited;
+			this.DefaultProperty = prop_FileBrowser;
 		}
 		public void InvalidateProperties() {
 			this.CallPropertyChangedEvent();
