@@ -939,6 +939,8 @@ namespace MessageEditor_WPF.DesignItems
                         BeginTime = TimeSpan.Zero,
                         Duration = FileProperties.Duration
                     });
+
+                    MyStoryboardTemplates.Add(MyStoryboardTemplate);
                 }
                 else
                     SuccessfulLoad = false;
@@ -1129,7 +1131,8 @@ namespace MessageEditor_WPF.DesignItems
             switch (this.MyAnimatedImageType)
             {
                 case AnimatedImageTypes.AVI:
-                    return CaptureImage.Bitmap2BitmapSource(this.MyStreamVideo.GetBitmap(index));
+                    using (var frameBitmap = this.MyStreamVideo.GetBitmap(index))
+                        return CaptureImage.Bitmap2BitmapSource(frameBitmap);
                 case AnimatedImageTypes.GIF:
                     return MyGIFImage.GetImageSourceFromIndex(index);
                 case AnimatedImageTypes.WMV:
