@@ -58,6 +58,11 @@ namespace MessageEditor_WPF.Dialogs
 			borderMetroButton2.IsEnabled = true;
 			borderMetroButton1.Opacity = 1;
 			borderMetroButton2.Opacity = 1;
+			if (e.Error != null || e.Cancelled)
+			{
+				textBlockStatus.Text = "Download failed. Please try again.";
+				return;
+			}
 			borderMetroButton2.Visibility = Visibility.Hidden;
 			Utilities.CommandLine.ExecuteCommandSync(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\ffdShow-installer.exe" + " /silent");
 			AttemptedInstall = true;
