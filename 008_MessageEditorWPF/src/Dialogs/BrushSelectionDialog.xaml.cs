@@ -81,6 +81,7 @@ namespace MessageEditor_WPF.Dialogs
             this.Loaded += new RoutedEventHandler(BrushSelectionDialog_Loaded);
             this.listBoxStops.SelectionChanged += new SelectionChangedEventHandler(listBoxStops_SelectionChanged);
 
+            this.UnregisterEvents();
             this.RegisterEvents();
         }
 
@@ -237,7 +238,13 @@ namespace MessageEditor_WPF.Dialogs
             // Alpha is always taken from the current brush. Each channel keeps its current value
             // when its box does not convert to a byte, for example when it is empty, not a number,
             // or above 255.
-            var color = (this.SelectedBrush as SolidColorBrush).Color;
+            var solidBrush = this.SelectedBrush as SolidColorBrush;
+            var stopItem = this.listBoxStops.SelectedItem as ListBoxGradientStopItem;
+            if (solidBrush == null && stopItem == null)
+            {
+                return;
+            }
+            var color = solidBrush != null ? solidBrush.Color : stopItem.Color;
             var rt = tbR.Text.Trim();
             var gt = tbG.Text.Trim();
             var bt = tbB.Text.Trim();
@@ -578,7 +585,9 @@ namespace MessageEditor_WPF.Dialogs
 
                 if (color != temp)
                 {
+                    this.comboBox.SelectionChanged -= new SelectionChangedEventHandler(comboBox_SelectionChanged);
                     this.comboBox.SelectedIndex = 0;
+                    this.comboBox.SelectionChanged += new SelectionChangedEventHandler(comboBox_SelectionChanged);
 
                     // The Custom swatch is drawn fully opaque from R, G and B only. Transparency
                     // is shown on the slider.
