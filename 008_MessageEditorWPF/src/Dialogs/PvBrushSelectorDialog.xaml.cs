@@ -148,6 +148,7 @@ namespace MessageEditor_WPF.Dialogs
                 if (IsMonochrome)
                 {
                     tabSolidColorMonochrome.IsSelected = true;
+                    UpdateSafeValues_Monochrome(MySolidColorBrush.Color);
                 }
                 else
                 {
@@ -726,6 +727,10 @@ namespace MessageEditor_WPF.Dialogs
         {
             var senderChannelControl = sender as GUIElements.PvColorPicker.ContextColorChannelControl;
             var currentColor = senderChannelControl.CurrentColor;
+            if (senderChannelControl == controlBrightnessMonochrome)
+            {
+                currentColor.A = controlAlphaMonochrome.CurrentColor.A;
+            }
             UpdateSafeValues_Monochrome(currentColor);
 
             UnregisterMonochromeChannelSelecterEvents();
@@ -1154,7 +1159,6 @@ namespace MessageEditor_WPF.Dialogs
             var currentColor = senderChannelControl.CurrentColor;
             hSVControlGradient.OnColorChanged -= hSVControlGradient_OnColorChanged;
             hSVControlGradient.MyColor = currentColor;
-            UpdateSafeValues_Gradient(currentColor);
             hSVControlGradient.OnColorChanged += hSVControlGradient_OnColorChanged;
 
             UnregisterChannelSelecterEvents_Gradient();
@@ -1178,6 +1182,7 @@ namespace MessageEditor_WPF.Dialogs
             {
                 controlBrightness_Gradient.CurrentColor = currentColor;
             }
+            UpdateSafeValues_Gradient(currentColor);
             RegisterChannelSelecterEvents_Gradient();
         }
 
@@ -1249,10 +1254,10 @@ namespace MessageEditor_WPF.Dialogs
 
         private void button_Image_Select_OnClick(object sender, RoutedEventArgs e)
         {
-            FinalSelectionBrushType = typeof (PvGradientBrush);
             // With no image loaded, the dialog closes and the property keeps its current value.
             if (MyImageBrush != null)
             {
+                FinalSelectionBrushType = typeof (PvGradientBrush);
                 DependencyObject.SetValue(DependencyProperty, new PvImageBrush(MyImageBrush));
             }
             Close();
