@@ -181,6 +181,12 @@ namespace MessageEditor_WPF.Dialogs
 			this.Close();
 		}
 
+		protected override void OnClosed(EventArgs e)
+		{
+			borderMetroButtonStopPreview_OnClick(this, null);
+			base.OnClosed(e);
+		}
+
 		private TransitionHelper MyPreviewTransition
 		{
 			get
