@@ -604,9 +604,6 @@ namespace MessageEditor_WPF.FrameManager
                                                       DependencyPropertyChangedEventArgs e)
         {
             var MyControl = DependencyObject as PvFrameControl;
-            MyControl.Background = ((IPvDesignerBrush)e.NewValue).MyBrush;
-            if (MyControl.MyBackgroundPropertyChanged != null && MyControl.RegisteredEvents)
-                MyControl.MyBackgroundPropertyChanged(DependencyObject, e);
 
             // Same pattern as hold time: the specific event first, then the general one only if
             // unhandled.
