@@ -443,6 +443,7 @@ namespace MessageEditor_WPF.Panes
             Layout.Children.Remove(Control);
 
             UnregisterMouseEvents(Control);
+            (Control as IPvUserControl).OnControlChanged -= new RoutedEventHandler(UserControl_OnControlChanged);
 
             this.UpdateLayout();
 
@@ -1150,7 +1151,12 @@ namespace MessageEditor_WPF.Panes
         {
             UserControl uc = ((sender as MenuItem).Parent as ContextMenu).PlacementTarget as UserControl;
 
-            (uc as IPvUserControl).DefaultProperty.FocusProperty();
+            IPvUserControl item = uc as IPvUserControl;
+
+            if (item.DefaultProperty != null)
+            {
+                item.DefaultProperty.FocusProperty();
+            }
         }
 
         private void itemCut_U_Click(object sender, RoutedEventArgs e)
