@@ -69,7 +69,7 @@ namespace MessageEditor_WPF.Rendering
             animations.Insert(0, new TimeSpanHelper
             {
                 Animated = false,
-                BeginTime = TimeSpan.Zero,
+                BeginTime = RenderTime.BeginTime,
                 Duration = RenderTime.Duration,
             });
 
