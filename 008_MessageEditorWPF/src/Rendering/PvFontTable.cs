@@ -111,20 +111,19 @@ namespace MessageEditor_WPF.Rendering
 
                 using (img)
                 {
-                    // GetHbitmap creates a GDI object that must be freed with DeleteObject.
-                    // CreateBitmapSourceFromHBitmap copies the pixels, so the handle can be
-                    // deleted right afterwards.
-                    IntPtr imghandle = img.GetHbitmap();
+                    // The pixels are copied straight from the locked bitmap data, keeping the
+                    // per-pixel alpha, so the bits can be unlocked right afterwards.
+                    BitmapData imgdata = img.LockBits(new Rectangle(0, 0, img.Width, img.Height),
+                            ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                     try
                     {
-                        bmp = Imaging.CreateBitmapSourceFromHBitmap(imghandle,
-                                IntPtr.Zero,
-                                Int32Rect.Empty,
-                                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        bmp = BitmapSource.Create(imgdata.Width, imgdata.Height, 96, 96,
+                                System.Windows.Media.PixelFormats.Bgra32, null,
+                                imgdata.Scan0, imgdata.Stride * imgdata.Height, imgdata.Stride);
                     }
                     finally
                     {
-                        DeleteObject(imghandle);
+                        img.UnlockBits(imgdata);
                     }
                 }
 
