@@ -138,6 +138,7 @@ namespace MessageEditor_WPF.Rendering
                     {
                         LoadFrames(trdt);
                     }
+                    fs.Dispose();
                 }
             }
         }
@@ -338,6 +339,8 @@ namespace MessageEditor_WPF.Rendering
                 // this check.
                 throw new Exception("RENDER_AMFX_ERROR: I say no double dipping until you close the old one properly.");
             }
+            CompositionTarget.Rendering -= CompositionTarget_Rendering;
+            IsClosing = false;
 
             // Prepare SavingHelper.
             savingHelper = new PvRenderSavingHelper((int)MyRenderSize.Width, (int)MyRenderSize.Height, 32,
