@@ -273,10 +273,11 @@ namespace MessageEditor_WPF.Rendering
                                 }
                                 else if (lTemp.Count == 1) // If Merged into 1, remove both, replace with 1.
                                 {
-                                    // x is not advanced after a merge, because removing the entry
-                                    // moves the next one into position x.
+                                    // x goes back to the start after a merge, because the grown span
+                                    // may now overlap entries that were skipped earlier.
                                     lTimeSpansLeftToOrder.RemoveAt(x);
                                     tshToAdd = lTemp[0]; // Reset the current TSH: it has not been added yet.
+                                    x = 0;
                                 }
                                 else if (lTemp.Count == 2) // If Merged into 2, remove old from LL, replace the get new.
                                 {
