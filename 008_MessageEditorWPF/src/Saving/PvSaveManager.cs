@@ -28,7 +28,7 @@ namespace MessageEditor_WPF.Saving
         //fields
         public string CurrentFullPath { get; protected set; }
         /// <summary>
-        /// A path exists only after Save As or a Load that opened its file. New clears it, so the
+        /// A path exists only after Save As or a Load that accepted its file. New clears it, so the
         /// next Save goes through Save As.
         /// </summary>
         public bool IsSavable { get { return CurrentFullPath != null; } }
@@ -64,14 +64,15 @@ namespace MessageEditor_WPF.Saving
             if (IsSavable) {
                 FileStream file = null;
                 // result stays 0 only when the stream opened. The finally block writes only then,
-                // so a file that cannot be created is skipped with no message.
+                // so a file that cannot be created is reported and skipped.
                 int result = 0; // 1 = exception occurred
                 try {
                     //attempt to create a file
                     file = new FileStream(CurrentFullPath, FileMode.Create);
                 }
-                catch {
+                catch (Exception ex) {
                     result = 1;
+                    MessageBox.Show((Window)MyParent, ex.Message, "ERROR: File Could Not Be Saved", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 finally {
                     //if there were not exceptions, save the file
@@ -128,8 +129,9 @@ namespace MessageEditor_WPF.Saving
                 try {
                     file = new FileStream(SaveFile.FileName, FileMode.Create);
                 }
-                catch {
+                catch (Exception ex) {
                     result = 1;
+                    MessageBox.Show((Window)MyParent, ex.Message, "ERROR: File Could Not Be Saved", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 finally {
                     if (result == 0) {
@@ -194,7 +196,7 @@ namespace MessageEditor_WPF.Saving
             // A missing or locked file leaves file null. Nothing is read, CurrentFullPath is
             // unchanged, and the overlay is still hidden below.
             try {
-                file = new FileStream(FileName, FileMode.Open);
+                file = new FileStream(FileName, FileMode.Open, FileAccess.Read);
             }
             catch (Exception) {
                 //Could not find file
@@ -202,9 +204,6 @@ namespace MessageEditor_WPF.Saving
             finally {
                 // if no exceptions were thrown
                 if (file != null) {
-
-                    //point to the loaded file
-                    CurrentFullPath = FileName;
 
                     // canLoad stays false until the header holds a version no newer than
                     // FILE_VERSION. A frames block met before that shows errormessage instead of
@@ -232,6 +231,9 @@ namespace MessageEditor_WPF.Saving
                                         // current frames in place.
                                         MyParent.paneTimeline.DeleteAllFrames();
                                         MyParent.paneTimeline.LoadFromConfigStream(Reader);
+
+                                        //point to the loaded file
+                                        CurrentFullPath = FileName;
                                     }
                                     else
                                         MessageBox.Show((Window)MyParent, errormessage, "ERROR: File Version Incompatible", MessageBoxButton.OK, MessageBoxImage.Error);
