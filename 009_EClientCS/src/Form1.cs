@@ -90,17 +90,18 @@ namespace E_ClientCS
                             {
                                 Process.Start("shutdown", "/r /t 0");
                             }
-                            this.Close();
-                            break;
+                            this.Shown += new EventHandler(ERROR_Form1_CloseOnShown);
+                            return;
                         default:
                             MessageBox.Show("VC++ 2010 Failed to Install. Please contact Technical Support.", "Installation Failed");
-                            this.Close();
-                            break;
+                            this.Shown += new EventHandler(ERROR_Form1_CloseOnShown);
+                            return;
                     }
                 }
                 else
                 {
-                    this.Close();
+                    this.Shown += new EventHandler(ERROR_Form1_CloseOnShown);
+                    return;
                 }
             }
 
@@ -163,16 +164,19 @@ namespace E_ClientCS
             if (sWorkingDirectory != null)
             {
                 // The path is normalised and stripped of a trailing separator so the "\\" joins
-                // below give a single separator, e.g. "C:\Data\" becomes "C:\Data". The config is
-                // rewritten only when this changes the value.
-                string fullPathToWorkingDir = Path.GetFullPath(sWorkingDirectory).TrimEnd(Path.DirectorySeparatorChar);
+                // below give a single separator, e.g. "C:\Data\" becomes "C:\Data". A drive root
+                // keeps its separator in the config, e.g. "C:\". The config is rewritten only when
+                // this changes the stored value.
+                string fullPathToWorkingDir = Path.GetFullPath(sWorkingDirectory);
+                string storedWorkingDir = fullPathToWorkingDir == Path.GetPathRoot(fullPathToWorkingDir) ? fullPathToWorkingDir : fullPathToWorkingDir.TrimEnd(Path.DirectorySeparatorChar);
+                fullPathToWorkingDir = fullPathToWorkingDir.TrimEnd(Path.DirectorySeparatorChar);
 
-                if (fullPathToWorkingDir != sWorkingDirectory)
+                if (storedWorkingDir != sWorkingDirectory)
                 {
-                    sWorkingDirectory = fullPathToWorkingDir;
-                    ConfigManager.UpdateItem("ContentPath", sWorkingDirectory);
+                    ConfigManager.UpdateItem("ContentPath", storedWorkingDir);
                     ConfigManager.Save();
                 }
+                sWorkingDirectory = fullPathToWorkingDir;
             }
 
             // bReadConfig is false when loading failed and no wizard succeeded, or when the wizard
@@ -480,7 +484,7 @@ namespace E_ClientCS
 
             if (!bContinueWork)
             {
-                SaveSigns(sNewStream, scSigns);
+                bSucess = SaveSigns(sNewStream, scSigns);
             }
 
             if (sNewStream != null)
