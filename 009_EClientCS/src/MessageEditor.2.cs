@@ -116,14 +116,20 @@ namespace E_ClientCS
 
 
 					// The new bitmap takes the snapped size. A zero or negative size from a drag
-					// past the opposite edge makes the Bitmap constructor throw.
+					// past the opposite edge is ignored, and the box keeps its size.
+					if(iResizeX <= 0 || iResizeY <= 0)
+						return;
 					Bitmap bmResized = new Bitmap(iResizeX, iResizeY);
 					Bitmap bm = new Bitmap(this.pbActiveTextControl.Image);
 					// Width and height in sign pixels are read before Image is replaced, so they
 					// hold the control's current size.
 					this.iActiveTextControlWidth = this.pbActiveTextControl.Width/(int)iScale;
 					this.iActiveTextControlHeight = this.pbActiveTextControl.Height/(int)iScale;
+					Image imgOldResized = this.pbActiveTextControl.Image;
 					this.pbActiveTextControl.Image = bmResized;
+					if(imgOldResized != null)
+						imgOldResized.Dispose();
+					bm.Dispose();
 
 					this.pbActiveTextControl.Location = new Point(newX, newY);
 					this.iActiveTextControlRelX = newX/(int)iScale;
@@ -147,15 +153,30 @@ namespace E_ClientCS
 					int iBackgroundX = iNewX - this.pbCurrentFrame.Location.X;
 					int iBackgroundY = iNewY - this.pbCurrentFrame.Location.Y;
 
-					TextureBrush tbBack = new TextureBrush(this.pbCurrentFrame.Image, new System.Drawing.Rectangle(iBackgroundX, iBackgroundY, this.pbActiveTextControl.Width, this.pbActiveTextControl.Height));
+					System.Drawing.Rectangle rBack = System.Drawing.Rectangle.Intersect(new System.Drawing.Rectangle(iBackgroundX, iBackgroundY, this.pbActiveTextControl.Width, this.pbActiveTextControl.Height), new System.Drawing.Rectangle(0, 0, this.pbCurrentFrame.Image.Width, this.pbCurrentFrame.Image.Height));
+					TextureBrush tbBack = null;
+					if(rBack.Width > 0 && rBack.Height > 0)
+						tbBack = new TextureBrush(this.pbCurrentFrame.Image, rBack);
 					Bitmap bmTemp = new Bitmap(pbActiveTextControl.Width, pbActiveTextControl.Height);
+					Image imgOldBack = this.pbActiveTextControl.BackgroundImage;
 					this.pbActiveTextControl.BackgroundImage = new Bitmap(bmTemp);
+					if(imgOldBack != null)
+						imgOldBack.Dispose();
+					bmTemp.Dispose();
 					Graphics grpBack = Graphics.FromImage(this.pbActiveTextControl.BackgroundImage);
-					grpBack.FillRectangle(tbBack, new System.Drawing.Rectangle(0, 0, this.pbActiveTextControl.Width, this.pbActiveTextControl.Height));
-					tbBack.Dispose();
+					if(tbBack != null)
+					{
+						tbBack.TranslateTransform(rBack.X - iBackgroundX, rBack.Y - iBackgroundY);
+						grpBack.FillRectangle(tbBack, new System.Drawing.Rectangle(rBack.X - iBackgroundX, rBack.Y - iBackgroundY, rBack.Width, rBack.Height));
+						tbBack.Dispose();
+					}
+					grpBack.Dispose();
 
 					Bitmap bmOut = new Bitmap(pbActiveTextControl.Width, pbActiveTextControl.Height);
+					Image imgOldOut = this.pbActiveTextControl.Image;
 					this.pbActiveTextControl.Image = bmOut;
+					if(imgOldOut != null)
+						imgOldOut.Dispose();
 
 					Graphics grp = Graphics.FromImage(bmOut);
 					// iTransparent is the alpha of the white wash over the box, so the background
@@ -163,6 +184,7 @@ namespace E_ClientCS
 					Brush br = new SolidBrush(Color.FromArgb(iTransparent, Color.White));
 					grp.FillRectangle(br, new System.Drawing.Rectangle(0,0, this.pbActiveTextControl.Width, this.pbActiveTextControl.Height));
 					br.Dispose();
+					grp.Dispose();
 
 					Graphics grp2 = Graphics.FromImage(this.pbActiveTextControl.Image);
 					SolidBrush sbWhite = new SolidBrush(Color.FromArgb(255, 255,255));
@@ -203,6 +225,9 @@ namespace E_ClientCS
 					pen.Dispose();
 					sbWhite.Dispose();
 					sbBlack.Dispose();
+					grp2.Dispose();
+					bm.Dispose();
+					bmBackGround.Dispose();
 
 
 					// Only a move sets Location here; a resize already set it above, from the
