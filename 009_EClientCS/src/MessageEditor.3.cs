@@ -126,6 +126,7 @@ namespace E_ClientCS
 						tsbtnUnderline.Visible=true;
 						tsFontColor.Visible=true;
 						tsFontSize.Visible=true;
+						tbSpacing.Visible=true;
 						if(feCurrentFrame.GetLayerType(LayerN).Equals("Scroll Layer"))
 						{
 							btnScrollTextSpeed.Visible=true;
@@ -797,7 +798,7 @@ namespace E_ClientCS
 				bDirtyFrame=false;
 			}
 			// Picks a random .tmp name in the messages folder that is not in use. The message is
-			// written there first and later moved over the loaded file.
+			// written there first and later copied over the loaded file.
 			Random rSaveID = new System.Random();
 			string sTemp = rSaveID.Next().ToString();
 			sDirtyFileFullPath = sWorkingDirectory+"\\messages\\"+sTemp+".tmp";
@@ -834,7 +835,7 @@ namespace E_ClientCS
 		}
 		/// <summary>
 		/// Finishes a background save: replaces the loaded file with the temp file and reloads it.
-		/// If the delete or move fails, the reload is skipped.
+		/// If the copy fails, the loaded file is kept, a message is shown and the temp file is loaded instead.
 		/// </summary>
 		private void DoSaveB(bool bContinue)
 		{
@@ -846,8 +847,7 @@ namespace E_ClientCS
 					{
 						try
 						{
-							File.Delete(sLoadedFileName);
-							File.Move(sDirtyFileFullPath,sLoadedFileName);
+							File.Copy(sDirtyFileFullPath,sLoadedFileName,true);
 						}
 						catch(Exception event_e)
 						{
@@ -855,7 +855,19 @@ namespace E_ClientCS
 						}
 						if(bContinue)
 						{
+							try
+							{
+								File.Delete(sDirtyFileFullPath);
+							}
+							catch(Exception event_e)
+							{
+							}
 							LoadMessage(sLoadedFileName,true);
+						}
+						else
+						{
+							MessageBox.Show("The message could not be written to "+sLoadedFileName+". It was kept in "+sDirtyFileFullPath+".");
+							LoadMessage(sDirtyFileFullPath,true);
 						}
 					}
 				string sShortFileName = sLoadedFileName.Substring(sLoadedFileName.LastIndexOf("\\")+1);
