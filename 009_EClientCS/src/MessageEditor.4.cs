@@ -399,14 +399,27 @@ namespace E_ClientCS
                 bDirtyFrame = false;
             }
             iLoadedFrameNumber = 0;
-            // Frame 0 is loaded and then NextFrame is called. NextFrame advances from the
-            // message's frame number, so the final frame depends on where that load leaves it.
+            // Frame 0 is loaded, then its layer list, canvas and hold time are refreshed as
+            // NextFrame does for the frame it loads.
             feCurrentFrame = new FrameEdit(iSignSizeX, iSignSizeY, null, scSign.IsVP(), null);
             mbMessage.LoadArbitraryFrame(feCurrentFrame, true, 0);
             iLoadedFrameNumber = 0;
-            NextFrame();
+            clbLayers.Items.Clear();
+            for (int i = 0; i < feCurrentFrame.GetLayerNum(); i++)
+            {
+                feCurrentFrame.SetSelectedLayer(i);
+                feCurrentFrame.CurrentLayerActive(false);
+                clbLayers.Items.Add(feCurrentFrame.GetLayerType(i).Equals("Graphic Layer") ? feCurrentFrame.GetlayerName(i) : "'" + feCurrentFrame.GetlayerName(i) + "'");
+            }
+            feCurrentFrame.SetSelectedLayer(0);
+            clbLayers.SelectedIndex = 0;
+            iLayerNum = feCurrentFrame.GetLayerNum();
+            feCurrentFrame.SetScale(iScale);
+            feCurrentFrame.Update();
+            UpdateVisibleCanvas(feCurrentFrame.GetCurrentGraphicsFrame());
+            SetHoldTime();
             UpdatePreviewFrames();
-            // The label is built from the message's frame number after NextFrame, shown 1-based.
+            // The label is built from the message's frame number after the load, shown 1-based.
             tslblFrameCounter.Text = "Frame: " + (mbMessage.GetFrameNumber() + 1);
         }
 
@@ -456,10 +469,10 @@ namespace E_ClientCS
             bool isDone = false;
             try
             {
-                // sGotoFrame is passed straight to SeekFrame with no range check against the frame
-                // count.
-                iGoto = Convert.ToInt32(sGotoFrame);
-                isDone = true;
+                // sGotoFrame is 1-based like the frame counter; it is converted to an index and
+                // checked against the frame count.
+                iGoto = Convert.ToInt32(sGotoFrame) - 1;
+                isDone = iGoto >= 0 && iGoto < mbMessage.GetHeaderFrameNumber();
             }
             catch (Exception) { }
             if (isDone)
@@ -481,8 +494,13 @@ namespace E_ClientCS
 
         private void SeekFrame(int iGoto)
         {
-            // Loads any frame into a new FrameEdit. Pending edits on the current frame are not
-            // written back here, and the layer list and hold time are not refreshed.
+            // Loads any frame into a new FrameEdit. Pending edits on the current frame are
+            // written back first, but the layer list and hold time are not refreshed.
+            if (bDirtyFrame)
+            {
+                mbMessage.UpdateCurrentFrame();
+                bDirtyFrame = false;
+            }
             feCurrentFrame = new FrameEdit(iSignSizeX, iSignSizeY, null, scSign.IsVP(), null);
             mbMessage.LoadArbitraryFrame(feCurrentFrame, true, iGoto);
             feCurrentFrame.Update();
