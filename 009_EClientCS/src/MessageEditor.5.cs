@@ -113,10 +113,11 @@ namespace E_ClientCS
             if ((sLoadedFileName != null) && (sLoadedFileName != ""))
             {
                 // The title is the file name after the last backslash, cut at its first dot, so
-                // "C:\msgs\Shop.v2.msg" gives "Shop". A name with no dot makes Substring throw.
+                // "C:\msgs\Shop.v2.msg" gives "Shop". A name with no dot is used whole.
                 string sTitle = sLoadedFileName.Substring(sLoadedFileName.LastIndexOf("\\") + 1);
 
-                sTitle = sTitle.Substring(0, sTitle.IndexOf('.'));
+                if (sTitle.IndexOf('.') >= 0)
+                    sTitle = sTitle.Substring(0, sTitle.IndexOf('.'));
 
 				FileStream fr = null;
 
