@@ -1804,7 +1804,7 @@ namespace E_ClientCS
                                 {
                                     // Same index shift as in the single-thread case below, applied
                                     // before each removal.
-                                    if (iEmptyList[j] > stCurrent.GetThreadID())
+                                    if (iEmptyList[j] > iEmptyList[iSelection - 1 + i])
                                     {
                                         iEmptyList[j]--;
                                     }
@@ -1815,7 +1815,7 @@ namespace E_ClientCS
                             }
                             try
                             {
-                                sbTimeline.RemoveThreadAt((int)stCurrent.GetThreadID());
+                                sbTimeline.RemoveThreadAt(iEmptyList[iSelection - 1 + i]);
                             }
                             catch (Exception EE)
                             {
