@@ -90,7 +90,7 @@ namespace E_ClientCS
 
                 // The stack trace is cut to its first 1400 characters, so a 3000-character trace
                 // contributes only 1400 characters to the report.
-                if (exception_from_thread.StackTrace.Length > 1400)
+                if (exception_from_thread.StackTrace != null && exception_from_thread.StackTrace.Length > 1400)
                 {
                     report_bug.Message += "\r\n\r\n" + exception_from_thread.StackTrace.Substring(0, 1400);
                 }
@@ -181,7 +181,8 @@ namespace E_ClientCS
             exception_from_thread = e.Exception;
             // Closing the main form ends Application.Run in Main, which then shows the report with
             // restart allowed.
-            app.Close();
+            if (app.IsHandleCreated)
+                app.BeginInvoke(new MethodInvoker(app.Close));
         }
         static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
