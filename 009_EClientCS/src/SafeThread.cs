@@ -35,7 +35,7 @@ namespace E_ClientCS
             // The dialog blocks here, so shutdown only begins after the user closes the report.
             dlg.ShowDialog();
 
-            Application.Current.Shutdown();
+            System.Windows.Forms.Application.Exit();
         }
 
         private static void SafeExecute(ParameterizedThreadStart test, object obj, Action<Exception> handler)
