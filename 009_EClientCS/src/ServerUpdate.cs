@@ -121,6 +121,7 @@ namespace E_ClientCS
                 Thread tUpdateFirmware = new Thread(new ThreadStart(SendFirmwareUpdate));
                 tUpdateFirmware.Start();
                 btnCancel.Enabled = false;
+                btnUpdate.Enabled = false;
                 tConsoleUpdate.Enabled = true;
             }
             else
@@ -611,6 +612,8 @@ namespace E_ClientCS
                         {
                             Client1.Send(fsSchedule, @"schedule\schedule.cff");
                         }
+                        fsSchedule.Close();
+                        fsSchedule = null;
                         sWaitingText += " Sent...";
                         Client1.DataAvailable();
                         Client1.WaitForData();
@@ -954,15 +957,16 @@ namespace E_ClientCS
                         iFileNumber++;
                     }
                 }
-                bDone = true;
                 Client1.Send("ENDUPDATE");
                 SendReload();
                 Client1.Shutdown();
+                bDone = true;
             }
             else
             {
                 sWaitingText += "Not connected to server\r\n";
                 bErrors = true;
+                bDone = true;
             }
         }
 
