@@ -16,10 +16,10 @@ namespace E_ClientCS.Utilities
             // Member is used.
             PropertyInfo propertyInfo = (property.Body as MemberExpression).Member as PropertyInfo;
 
-            // The control's type must derive from the property's reflected type and have a
+            // The control's type must be or derive from the property's reflected type and have a
             // property of that name and type. Otherwise ArgumentException is thrown.
             if (propertyInfo == null ||
-                !control.GetType().IsSubclassOf(propertyInfo.ReflectedType) ||
+                !propertyInfo.ReflectedType.IsAssignableFrom(control.GetType()) ||
                 control.GetType().GetProperty(propertyInfo.Name, propertyInfo.PropertyType) == null)
             {
                 throw new ArgumentException("The lambda expression 'property' must reference a valid property on this Control.");
