@@ -195,7 +195,7 @@ namespace EvlaRen
             ImageFormat pixelFMT = new ImageFormat(ChannelOrder.BGRA, ChannelType.Unsigned_Int8);
             // sourceImage must hold originalWidth * originalHeight * 4 bytes in BGRA order.
             // Unsigned_Int8 means the kernel reads integer channels rather than normalized floats.
-            imageSource = Cl.CreateImage2D(context, MemFlags.ReadOnly | MemFlags.AllocHostPtr, pixelFMT, new IntPtr(originalWidth), new IntPtr(originalHeight), IntPtr.Zero, sourceImage, out error);
+            imageSource = Cl.CreateImage2D(context, MemFlags.ReadOnly | MemFlags.CopyHostPtr, pixelFMT, new IntPtr(originalWidth), new IntPtr(originalHeight), IntPtr.Zero, sourceImage, out error);
             CheckError(error, "CreateImage2D(input)");
             imageDest = Cl.CreateImage2D(context, MemFlags.WriteOnly | MemFlags.CopyHostPtr, pixelFMT, new IntPtr(resizeWidth), new IntPtr(resizeHeight), IntPtr.Zero, outImageArray, out error);
             CheckError(error, "CreateImage2D(output)");
@@ -215,8 +215,10 @@ namespace EvlaRen
             // A blocking write, so the source data is on the device before the kernel is enqueued.
             error = Cl.EnqueueWriteImage(queue, imageSource, Bool.True, originPtr, regionPtrInput, IntPtr.Zero, IntPtr.Zero, sourceImage, 0, null, out clevent);
             CheckError(error, "EnqueueWriteImage");
+            Cl.ReleaseEvent(clevent);
             error = Cl.EnqueueNDRangeKernel(queue, kernel, 2, null, workgroupSizePtr, null, 0, null, out clevent);
             CheckError(error, "EnqueueNDRangeKernel");
+            Cl.ReleaseEvent(clevent);
             // Finish makes the kernel complete before the blocking read, so outImageArray is fully
             // written when it is returned.
             CheckError(Cl.Finish(queue), "Finish");
