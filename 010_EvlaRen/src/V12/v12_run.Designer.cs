@@ -58,7 +58,7 @@ uint4 getPixel( __global  uchar*    source,
 }
 
 
-__kernel void v12_run(__read_only  image2d_t*  source,__global      uchar*  result,__global     ushort*  g8to16,__global      uchar*  g16to8,__global       uint*  lookup)
+__kernel void v12_run(__read_only  image2d_t  source,__global      uchar*  result,__global     ushort*  g8to16,__global      uchar*  g16to8,__global       uint*  lookup)
 {
 	int2  coor = (int2)( get_global_id( 0 ), get_global_id( 1 ) );		
 	int2  size = (int2)( get_global_size( 0 ), get_global_size( 1 ) );	
@@ -92,12 +92,12 @@ __kernel void v12_run(__read_only  image2d_t*  source,__global      uchar*  resu
 	int index_BR = index + stride + 4;
 	
 	
-	if ( coorSource.x == 0 ) {
+	if ( coor.x == 0 ) {
 		index_TL += 4;
 		index_L  += 4;
 		index_BL += 4;
 	}
-	if ( coorSource.y == 0 ) {
+	if ( coor.y == 0 ) {
 		index_TL += stride;
 		index_T  += stride;
 		index_TR += stride;
