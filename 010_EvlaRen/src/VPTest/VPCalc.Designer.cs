@@ -49,8 +49,8 @@ __kernel void VPCalc(__global  uchar*    source,__global  uchar*    result,__glo
 	int width = get_global_size( 0 );
 	int height = get_global_size( 1 );
 	
-	int index = 4 * ( coorSource.x + ( coorSource.y * width ) );
-	int stride = width * 4;
+	int index = 4 * ( coorSource.x + ( coorSource.y * width * 2 ) );
+	int stride = width * 8;
 
 	
 	
@@ -98,7 +98,7 @@ __kernel void VPCalc(__global  uchar*    source,__global  uchar*    result,__glo
 	ushort red2 = (ushort)( ( pixel_C.z + pixel_B.z + pixel_BR.z + pixel_R.z ) >> 2 );
 	
 	
-	int indexResult = 4 * ( coorResult.x + ( coorResult.y * ( width >> 2 ) ) );
+	int indexResult = 4 * ( coorResult.x + ( coorResult.y * width ) );
 	
 	result[   indexResult   ] = g16to8[ red1 ];
 	result[ indexResult + 1 ] = g16to8[ gren ];
