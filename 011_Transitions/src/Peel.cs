@@ -5,8 +5,8 @@ using System.IO;
 namespace Transitions
 {
     /// <summary>
-    /// A page image slides up from the bottom. Above its top edge the new picture shows, and below
-    /// it the old one.
+    /// A page image slides up from the bottom. Above its top edge the old picture shows, and below
+    /// it the new one.
     /// </summary>
     class Peel : BaseTransition
     {
@@ -61,11 +61,13 @@ namespace Transitions
                 graphics = Graphics.FromImage(bmWaiting);
                 iPictureHeight = (int)(dMoveAmount * iIteration);
 
-                // Shows the new picture only down to the page's lower edge. The old picture's
-                // pixels stay visible below it.
-                if (dX + iPageHeight < tmpNextFrame.Height)
-                    graphics.DrawImageUnscaledAndClipped(tmpNextFrame, new
-                        Rectangle(0, 0, tmpPrevFrame.Width, (int)(dX + iPageHeight)));
+                // Shows the new picture only from the page's top edge down. The old picture's
+                // pixels stay visible above it.
+                if (dX > 0)
+                    graphics.DrawImage(tmpNextFrame,
+                        new Rectangle(0, (int)dX, tmpPrevFrame.Width, tmpNextFrame.Height - (int)dX),
+                        new Rectangle(0, (int)dX, tmpPrevFrame.Width, tmpNextFrame.Height - (int)dX),
+                        GraphicsUnit.Pixel);
                 else 
                     graphics.DrawImage(tmpNextFrame, 0, 0);
 
