@@ -81,10 +81,9 @@ namespace Transitions
             // For example, with an 800x600 frame and BlockSize 1, iBlock = 800 / 12 + 0.5 → 67 and
             // iBlockHeight = 600 / 67 + 0.9 → 9. mList[9] is 45, so at speed 2 this gives 67 * 45
             // * (2 / 2 + 1) = 6030.
-            TotalMoveAmount = (int)((double)iBlock * (double)mList[(int)iBlockHeight] * (2.0 / (double)iSpeed + 1.0));
+            TotalMoveAmount = (int)((double)iBlock * (double)mList[Math.Min((int)iBlockHeight, mList.Count - 1)] * (2.0 / (double)iSpeed + 1.0));
             // The per-frame step scales with both the distance and the speed, so a higher speed
-            // ends in fewer frames, as GetFrameCount assumes. iBlockHeight is used as an index
-            // into mList, so it must stay within that list's range.
+            // ends in fewer frames, as GetFrameCount assumes.
             dChange = (double)TotalMoveAmount * (double)iSpeed * RATIO;
         }
 
@@ -832,7 +831,7 @@ namespace Transitions
   
 
             // mList is indexed by the frame height in blocks and used only to scale
-            // TotalMoveAmount, so it needs an entry for every block height a frame can produce.
+            // TotalMoveAmount; its last entry counts every piece, so taller frames use it too.
             mList.Add(0);	
 	mList.Add(12);	
 	mList.Add(14);	
