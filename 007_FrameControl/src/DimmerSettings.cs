@@ -34,7 +34,7 @@ namespace FrameControl
 
         #region Constructor - settings from TagReaderDataTypes
 
-        public DimmerSettings(TagReaderDataTypes Reader)
+        public DimmerSettings(TagReaderDataTypes Reader) : this()
         {
             bool Done = false;
             while (!Done)
