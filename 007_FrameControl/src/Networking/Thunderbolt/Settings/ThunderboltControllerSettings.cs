@@ -76,9 +76,12 @@ namespace FrameControl.Networking.Thunderbolt.Settings {
                     case "monitor_ps_2": MonitorPowerSupply2 = Reader.Results.BoolResult; break;
                     case "monitor_ps_3": MonitorPowerSupply3 = Reader.Results.BoolResult; break;
                     case "monitor_ps_4": MonitorPowerSupply4 = Reader.Results.BoolResult; break;
-                    // A failing output overwrites Error, and a later output that reads cleanly
-                    // resets it to null, so only the last output's error survives.
-                    case "controller_output": Outputs.Add(new ThunderboltOutputSettings(Reader, out Error, EasyLogger)); break;
+                    case "controller_output":
+                        Exception outputError;
+                        Outputs.Add(new ThunderboltOutputSettings(Reader, out outputError, EasyLogger));
+                        if (Error == null)
+                            Error = outputError;
+                        break;
                     default:
                         if (EasyLogger != null) EasyLogger.AddVerboseMessage("Warning: Unsupported tag <" + lastTagRead + "> in '" + ElementName + "'. (.NET Type: " + GetType().ToString() + ")");
                     break;
