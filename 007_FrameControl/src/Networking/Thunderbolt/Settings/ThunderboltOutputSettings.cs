@@ -47,9 +47,10 @@ namespace FrameControl.Networking.Thunderbolt.Settings
                     // The board constructor consumes tags up to its own end tag, so this loop
                     // resumes after the nested element.
                     case "led_board":
-                        // Error is overwritten by each board, so an error from an earlier board is
-                        // lost if a later board reads cleanly.
-                        Boards.Add(new ThunderboltLEDBoardSettings(Reader, out Error, EasyLogger));
+                        Exception boardError;
+                        Boards.Add(new ThunderboltLEDBoardSettings(Reader, out boardError, EasyLogger));
+                        if (Error == null)
+                            Error = boardError;
                         break;
                     default:
                         if (EasyLogger != null) EasyLogger.AddVerboseMessage("Warning: Unsupported tag <" + prevTag + "> in '" + ElementName + "'. (.NET Type: " + this.GetType().ToString() + ")");
