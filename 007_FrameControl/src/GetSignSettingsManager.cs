@@ -82,9 +82,15 @@ namespace FrameControl
         {
             if(Connected)
             {
-                MemoryStream msSettings = sce.GetSignSettings();
+                try
+                {
+                    MemoryStream msSettings = sce.GetSignSettings();
 
-                SettingsStream = msSettings;
+                    SettingsStream = msSettings;
+                }
+                catch (Exception)
+                {
+                }
             }
             if (GetSettings_Done != null) GetSettings_Done(this, new EventArgs());
         }
@@ -138,7 +144,16 @@ namespace FrameControl
                 sce = new PeldeRoEndpoint(client);
 
                 sce.ClientDisconnected_Event += new EventHandler(ClientDisconnected);
-                GlobalIDHelper idDevice = sce.GetClientDeviceID();
+                GlobalIDHelper idDevice;
+                try
+                {
+                    idDevice = sce.GetClientDeviceID();
+                }
+                catch (Exception)
+                {
+                    client.shutdown();
+                    throw;
+                }
 
                 string Version = idDevice.Version[0].ToString()+"."+ idDevice.Version[1].ToString()+"."+idDevice.Version[2].ToString()+"."+idDevice.Version[3].ToString();
                 if (idDevice.DetectedDevice != Communications.CommandSet.DeviceID.DeltaComputers)
