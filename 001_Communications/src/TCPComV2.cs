@@ -93,7 +93,11 @@ namespace Communications
         public void DoBeginConnect(string host, int port, TcpClient t)
         {
             // Convert the host string into an IP address.
-            IPAddress IPAddr = IPAddress.Parse(host);
+            IPAddress IPAddr;
+            if (!IPAddress.TryParse(host, out IPAddr))
+            {
+                return;
+            }
             //Start connecting
             t.BeginConnect(IPAddr, iPort, new AsyncCallback(ConnectCallback), t);
 
