@@ -331,8 +331,7 @@ namespace FrameControl
                     else if (((string)temp[0]).Equals("/layer"))
                     {
                         // With no "data" tag the layer is rejected, even for text, time and scroll
-                        // layers whose picture is never used. In that case the loop keeps reading
-                        // tags after "/layer".
+                        // layers whose picture is never used.
                         if (bData != null)
                         {
                             // Text, time and scroll layers start from a blank bitmap sized width
@@ -435,8 +434,7 @@ namespace FrameControl
                         }
                         else
                         {
-                            // bEOFLayer stays false here, so reading goes on past this "/layer"
-                            // tag.
+                            bEOFLayer = true;
                             bSuccessfullLayerLoad = false;
                         }
                     }
@@ -872,6 +870,7 @@ namespace FrameControl
                             bSuccessfullLayerLoad = true;
 
                         }
+                        bEOFLayer = true;
                     }
                 }
                 else
