@@ -65,8 +65,8 @@ namespace FrameControl
 
             FontTable ft = null;
 
-            // The loop ends on any parse failure, on "/layer" with image data, or on a null tag. A
-            // "/layer" seen before any "data" tag does not end the loop.
+            // The loop ends on any parse failure, on "/layer", or on a null tag. A layer without a
+            // "data" tag is not added.
             while (!bDone)
             {
                 oData = trGlobal.ReturnNextTag();
@@ -457,6 +457,7 @@ namespace FrameControl
                             bDone = true;
                             bPass = true;
                         }
+                        bDone = true;
                     }
                 }
 
