@@ -1294,8 +1294,7 @@ namespace FrameControl
         /// <summary>
         /// Reads one layer's tags from trGlobal up to "/layer" and adds it to CurrentFrame. Text
         /// layers are rebuilt from name, font and colour, and image layers from raw RGBA bytes.
-        /// Returns bDone, not bSuccess, so a parse error that ends the loop still returns true,
-        /// while only end of stream returns false.
+        /// Returns false on a parse error, at the end of the stream, or when no layer is added.
         /// </summary>
         private bool LoadLayer(FrameEdit CurrentFrame)
         {
@@ -1615,7 +1614,7 @@ namespace FrameControl
                 }
             }
 
-            return bDone;
+            return bSuccess;
 
         }
 
