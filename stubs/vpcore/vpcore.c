@@ -42,8 +42,8 @@ void FastConvert(int width, int height, const uint32_t *src, uint8_t *dst,
 {
     int out = 0;
     (void)reverseGamma;
-    for (int y = 0; y < height; y += 2) {
-        for (int x = 0; x < width; x += 2) {
+    for (int y = 0; y + 1 < height; y += 2) {
+        for (int x = 0; x + 1 < width; x += 2) {
             int cur = y * width + x, top = (y - 1) * width + x, bot = (y + 1) * width + x;
             int tl = top - 1, tr = top + 1, bl = bot - 1, br = bot + 1, l = cur - 1, r = cur + 1;
             if (top < 0) top = cur;
