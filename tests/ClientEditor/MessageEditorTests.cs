@@ -149,5 +149,90 @@ namespace Tests.ClientEditor
                 Assert.Equal(new int[] { 0x0000FF }, cpgPick.CustomColors);
             }
         }
+
+        // Saves a new message with one text layer per frame ("A", "B", ...) as sFile.
+        private static void SaveTextFrames(SignConfig scSign, string sDir, Form fParent, string sFile, params string[] sTexts)
+        {
+            MessageEditor meEdit = new MessageEditor(scSign, sDir, fParent);
+            meEdit.Show();
+            for (int i = 0; i < sTexts.Length; i++)
+            {
+                if (i > 0)
+                    Item(meEdit, "tsFrameControl", "tsFrameNew").PerformClick();
+                Item(meEdit, "tsFontOption", "tsbInsertText").PerformClick();
+                Type(meEdit, sTexts[i]);
+            }
+            AnswerSaveAs(sFile);
+            ((ToolStripMenuItem)Item(meEdit, "menuStrip1", "fileToolStripMenuItem")).DropDownItems["tsmiSaveAs"].PerformClick();
+            meEdit.SupressSave = true;
+            meEdit.Close();
+        }
+
+        [Fact]
+        public void FrameButtonsShowTheFrameTheCounterNamesAndKeepItsEdits()
+        {
+            SignConfig scSign = new SignConfig(32, 16, 8, "Test", "", "127.0.0.1", "1772", true, false, "", false, null);
+            string sFile = sDir + "\\messages\\abc.amf";
+            string sCopy = sDir + "\\messages\\abc2.amf";
+            using (Form fParent = new Form())
+            {
+                SaveTextFrames(scSign, sDir, fParent, sFile, "A", "B", "C");
+                MessageEditor meEdit = new MessageEditor(scSign, sDir, fParent);
+                meEdit.Show();
+                meEdit.LoadMessage(sFile, true);
+                CheckedListBox clbLayers = Find<CheckedListBox>(meEdit, "clbLayers");
+                ToolStripItem tsiCounter = Item(meEdit, "tsFrameControl", "tslblFrameCounter");
+                Item(meEdit, "tsFrameControl", "tsFrameNext").PerformClick();
+                Item(meEdit, "tsFrameControl", "tsFrameNext").PerformClick();
+
+                Item(meEdit, "tsFrameControl", "tsFrameFirst").PerformClick();
+                Assert.Equal("Frame: 1", tsiCounter.Text);
+                Assert.Contains(clbLayers.Items.Cast<string>(), s => s.Contains("A"));
+                Item(meEdit, "tsFontOption", "tsbInsertText").PerformClick();
+                Type(meEdit, "Z");
+
+                // Goto takes the number the counter shows: after "2", Next shows frame 3.
+                Item(meEdit, "tsFrameControl", "tstbGotoFrame").Text = "2";
+                Item(meEdit, "tsFrameControl", "tsbtnGoto").PerformClick();
+                Item(meEdit, "tsFrameControl", "tsFrameNext").PerformClick();
+                Assert.Equal("Frame: 3", tsiCounter.Text);
+                Assert.Contains(clbLayers.Items.Cast<string>(), s => s.Contains("C"));
+                AnswerSaveAs(sCopy);
+                ((ToolStripMenuItem)Item(meEdit, "menuStrip1", "fileToolStripMenuItem")).DropDownItems["tsmiSaveAs"].PerformClick();
+                meEdit.SupressSave = true;
+                meEdit.Close();
+
+                // The text typed on frame 1 before Goto was kept.
+                meEdit = new MessageEditor(scSign, sDir, fParent);
+                meEdit.Show();
+                meEdit.LoadMessage(sCopy, true);
+                Assert.Contains(Find<CheckedListBox>(meEdit, "clbLayers").Items.Cast<string>(), s => s.Contains("Z"));
+                meEdit.SupressSave = true;
+                meEdit.Close();
+            }
+        }
+
+        [Fact]
+        public void SavingAMessageWhoseNameHasNoDotWritesItsStats()
+        {
+            SignConfig scSign = new SignConfig(32, 16, 8, "Test", "", "127.0.0.1", "1772", true, false, "", false, null);
+            string sFile = sDir + "\\messages\\plain";
+            using (Form fParent = new Form())
+            {
+                SaveTextFrames(scSign, sDir, fParent, sFile + ".amf", "A");
+                File.Move(Path.Combine(sDir, "messages", "plain.amf"), Path.Combine(sDir, "messages", "plain"));
+                MessageEditor meEdit = new MessageEditor(scSign, sDir, fParent);
+                meEdit.Show();
+                meEdit.LoadMessage(sFile, true);
+                ((ToolStripMenuItem)Item(meEdit, "menuStrip1", "fileToolStripMenuItem")).DropDownItems["tsmiSave"].PerformClick();
+                DateTime dtEnd = DateTime.Now.AddSeconds(20);
+                while (!meEdit.Enabled && DateTime.Now < dtEnd)
+                    Application.DoEvents();
+                Assert.True(meEdit.Enabled);
+                Assert.True(File.Exists(Path.Combine(sDir, "stats", "plain.stat")));
+                meEdit.SupressSave = true;
+                meEdit.Close();
+            }
+        }
     }
 }

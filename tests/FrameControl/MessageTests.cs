@@ -141,5 +141,67 @@ namespace Tests.FrameControl
             Assert.Equal(new byte[] { k, k, 255, k }, vp.Skip((2 * 16 + 3) * 4).Take(4));
             Assert.Equal(new byte[] { k, k, k, k }, vp.Skip((6 * 16 + 6) * 4).Take(4));
         }
+
+        // A scrolling frame packs as a run of sub-frames; its time layer goes on the last one
+        // only. Each sub-frame's layernum must count the layer tags it holds.
+        [Fact]
+        public void PackedSubFramesDeclareTheLayersTheyHold()
+        {
+            const int w = 32, h = 16;
+            string packFile = Path.Combine(dir, "pack.amf");
+            FontTable ft = new FontTable(new Font("DejaVu Sans", 8));
+            FrameEdit fe = new FrameEdit(w, h, true);
+            fe.AddLayer(Solid(w, h, Color.Black), "Back");
+            fe.AddScrollLayer(new Bitmap(w / 2, h / 2), ft, "Hi");
+            fe.AddTimeLayer(new Bitmap(w / 2, h / 2), ft);
+            MessageBuilder mb = new MessageBuilder(new MemoryStream(), fe, w, h, true);
+            using (Stream pack = File.Create(packFile))
+            {
+                TagReader tr = new TagReader(pack);
+                fe.ResetScrollingOnAllLayers();
+                int z = 0;
+                while (mb.SaveFrameVPSingleLayer(fe, z++, tr, false, true)) { }
+            }
+            mb.dispose();
+
+            int declared = 0, layers = 0;
+            foreach (object[] t in Tags(packFile))
+            {
+                if ((string)t[0] == "layernum") { declared = int.Parse((string)t[1]); layers = 0; }
+                else if ((string)t[0] == "layer") layers++;
+                else if ((string)t[0] == "/frame") Assert.Equal(declared, layers);
+            }
+        }
+
+        // Deleting a layer, then adding one, keeps the other layers' pictures; the first layer
+        // added to a frame is selected.
+        [Fact]
+        public void FrameEditKeepsItsLayersThroughDeleteAndAdd()
+        {
+            FrameEdit fe = new FrameEdit(8, 4, false);
+            fe.AddLayer(Solid(8, 4, Color.Black), "Back");
+            Assert.Equal(0, fe.GetSelectedLayerNum());
+            fe.AddLayer(Solid(2, 2, Color.Blue), "Blue");
+            fe.SetSelectedLayer(0);
+            fe.DeleteLayer();
+            fe.AddLayerFast(Solid(2, 2, Color.Red), "Red");
+            Assert.Equal(Color.Blue.ToArgb(), fe.GetLayerUnscaled(0).GetPixel(1, 1).ToArgb());
+        }
+
+        // What the editor does with each key typed into a new text layer, and a font table that
+        // is empty or built from a font alone.
+        [Fact]
+        public void TextLayerAndFontTableTakeTypedKeys()
+        {
+            Font font = new Font("DejaVu Sans", 8);
+            TextLayer tl = new TextLayer(32, 16, 0, new Bitmap(32, 16), 32, font, 32, 16, false);
+            foreach (string sKey in new[] { "\b", "H", "i", "\b" })
+                tl.AppendText(sKey, font, Color.Red);
+            Assert.Equal("H", tl.GetText(0));
+            FontTable ft = new FontTable();
+            ft.ChangeFont(font);
+            Assert.Null(ft.GetCharacter("A"));
+            Assert.True(new FontTable(font).IsCompatible(new FontTable(font)));
+        }
     }
 }

@@ -73,5 +73,22 @@ namespace Tests.FrameControl
             Assert.Empty(RunningAt(flat, day.AddDays(1).AddHours(20)));
             Assert.DoesNotContain("Old", flat.GetThreadNames());
         }
+
+        [Fact]
+        public void DayViewPlacesTasksAtTheirHours()
+        {
+            // A day 960 px wide has 40 px an hour; with no schedule loaded it draws empty.
+            DateTime day = DateTime.Today;
+            ScheduleBuilder sb = new ScheduleBuilder(null, null, null, dir, "");
+            using (Bitmap bm = new Bitmap(960, 300))
+            using (Graphics g = Graphics.FromImage(bm))
+            {
+                sb.Update(960, 300, day, g);
+                sb.AddThread(Task("Morning", day.AddHours(6), day.AddHours(8), "add", "a.amf"));
+                sb.Update(960, 300, day, g);
+            }
+            Assert.Equal(6 * 40, sb.GetThread(0).GetXPosition());
+            Assert.Equal(2 * 40, sb.GetThread(0).GetLength());
+        }
     }
 }

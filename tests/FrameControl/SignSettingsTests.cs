@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using DataEnum;
 using FileInterface;
 using FrameControl;
+using FrameControl.Calibration;
 using FrameControl.Networking;
 using FrameControl.Networking.LM100Development;
 using Xunit;
@@ -78,6 +80,27 @@ namespace Tests.FrameControl
                     Assert.Equal(new[] { 8, 0, 32, 2, 1 }[r], At(payload, 192 + 4 * r));
                 }
             }
+        }
+
+        // A calibration stream handed over past its end reads nothing: the load ends with an error.
+        [Fact]
+        public void CalibrationTableStreamNotAtStartEndsWithError()
+        {
+            MemoryStream ms = new MemoryStream();
+            ms.Write(new byte[2 * 2 * 4], 0, 16);
+            Task<CalibrationTable> load = Task.Run(() => CalibrationTable.LoadTables(ms, 2, 2));
+            Assert.True(load.Wait(5000));
+            Assert.True(load.Result.ErrorInTable);
+        }
+
+        // Firmware between two listed releases gets the capabilities of the release below it.
+        [Fact]
+        public void Dis14FirmwareBetweenListedReleasesHasCaps()
+        {
+            SignSettingsData ssd = new SignSettingsData();
+            DIS14Controller c = new DIS14Controller("c", ssd.DisplayBoard, ssd, null);
+            c.FirmwareVersion = "1.2.0.2";
+            Assert.True(c.GetControllerCaps().CalTable);
         }
     }
 }

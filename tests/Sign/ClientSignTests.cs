@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using E_ClientCS;
 using FrameControl;
+using FrameControl.Networking.PelderoconsoleDevelopment.Overlay;
+using FrameControl.Networking.PelderoconsoleDevelopment.SBCCommands;
 using Xunit;
 
 namespace Tests.Sign
@@ -107,6 +109,14 @@ namespace Tests.Sign
             sumUpdate.StartUpdate();
             SignUpdateManager sumTime = new SignUpdateManager(siSign.ClientDir, scNobody);
             sumTime.UpdateTime();
+            // A new sign config has no IP yet; the run ends with an error instead of ending the program.
+            SignEnvironmentControlManager secmNoIP = new SignEnvironmentControlManager(new SignConfig());
+            secmNoIP.SendEnvControl(EnvControl.REINIT_PELDERO);
+            // A test pattern asked for before any connect is reported as failed.
+            TestPatternManager tpmUnconnected = new TestPatternManager();
+            OverlayEventArgs oeaPattern = null;
+            tpmUnconnected.ChangedToTestPattern += delegate (object o, OverlayEventArgs e) { oeaPattern = e; };
+            tpmUnconnected.ChangeToTestPattern(TestPatterns.RED_FULL, 0, 0, 4, 4);
             using (Form fParent = new Form())
             using (ServerUpdate suFirmware = new ServerUpdate(siSign.ClientDir, scNobody, null))
             {
@@ -132,6 +142,10 @@ namespace Tests.Sign
                 Assert.True(sum.ErrorsDuringUpdate);
                 Assert.StartsWith("Error connecting to sign: ", sum.ConsoleMessages.ElementAt(1));
             }
+            Assert.True(SignStandIn.WaitFor(() => secmNoIP.Stage == -1, 10000));
+            Assert.True(secmNoIP.Error);
+            Assert.True(SignStandIn.WaitFor(() => oeaPattern != null, 10000));
+            Assert.False(oeaPattern.OverlayChangeSuccess);
         }
     }
 }

@@ -45,5 +45,20 @@ namespace Tests.Transitions
                 for (int y = 0; y < size.Height; y++)
                     Assert.Equal(Color.Blue.ToArgb(), last.GetPixel(x, y).ToArgb());
         }
+
+        // Small blocks on a square frame: the frame is 24 blocks high, taller than the piece table.
+        [Fact]
+        public void BuildingBlocksRunsOnASquareFrame()
+        {
+            Transition t = new Transition();
+            Size size = new Size(24, 24);
+            t.CreateTransition("Building Blocks", size, 3, 2, 0);
+            Bitmap prev = Solid(size, Color.Red), next = Solid(size, Color.Blue);
+            int frames = 0;
+            while (frames < 1000 && t.CalculateNextFrame(next, prev))
+                frames++;
+            Assert.InRange(frames, 1, 999);
+            Assert.Equal(Color.Blue.ToArgb(), t.GetFrame().GetPixel(12, 12).ToArgb());
+        }
     }
 }
