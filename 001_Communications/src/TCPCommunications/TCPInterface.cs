@@ -434,10 +434,10 @@ namespace Communications.TCPCommunications
                         if (this.PacketRecieved != null)
                             this.PacketRecieved(this, new System.EventArgs());
 
-                        // MushedData holds the bytes that follow the first packet in the buffer;
+                        // LeftoverData holds the bytes that follow the first packet in the buffer;
                         // they are parsed in the loop below.
-                        if (msg.MushedData != null)
-                            this.ExtraData = msg.MushedData;
+                        if (msg.LeftoverData != null)
+                            this.ExtraData = msg.LeftoverData;
                         else
                             this.ExtraData = null;
                         // Each pass parses one more packet from the remaining bytes and raises
@@ -448,7 +448,7 @@ namespace Communications.TCPCommunications
                         {
                             byte[] tmp = this.ExtraData;
                             msg = new TCPPacket(tmp);
-                            this.ExtraData = msg.MushedData;
+                            this.ExtraData = msg.LeftoverData;
 
                             if (!msg.SizeError_Small)
                             {
@@ -460,7 +460,7 @@ namespace Communications.TCPCommunications
                         }
                     }
                     else {
-                        this.ExtraData = msg.MushedData;
+                        this.ExtraData = msg.LeftoverData;
                     }
                 }
                 else

@@ -17,7 +17,7 @@ public class TCPPacket
     private bool _SizeError_Large = false;
     private int iCommand = 0;
 
-    private byte[] _MushedData;
+    private byte[] _LeftoverData;
 
     //Returns true if packet is wrong size
     public bool Invalid
@@ -261,9 +261,9 @@ public class TCPPacket
         }
     }
 
-    public byte[] MushedData
+    public byte[] LeftoverData
     {
-        get { return (this._MushedData); }
+        get { return (this._LeftoverData); }
     }
 
 
@@ -378,7 +378,7 @@ public class TCPPacket
     }
     public TCPPacket(byte[] PacketData)
     {
-        // Anything shorter than the 14-byte header is kept whole in MushedData and flagged too
+        // Anything shorter than the 14-byte header is kept whole in LeftoverData and flagged too
         // small, with no fields parsed.
         if ((PacketData != null) && (PacketData.Length > 13))
         {
@@ -431,7 +431,7 @@ public class TCPPacket
             if ((iPacketSize < 0) || (iAvailable < iPacketSize))
             {
                 _SizeError_Small = true;
-                _MushedData = PacketData;
+                _LeftoverData = PacketData;
 
                 // only keep the bytes actually received; the rest
                 // arrives through PacketContinuation
@@ -447,14 +447,14 @@ public class TCPPacket
             }
 
             // Bytes past the announced payload belong to a following packet; they are kept in
-            // MushedData and SizeError_Large is set so the caller can start a new packet from
+            // LeftoverData and SizeError_Large is set so the caller can start a new packet from
             // them.
             if (PacketData.Length > loop)
             {
                 byte[] grabage = new byte[PacketData.Length - loop];
                 Array.Copy(PacketData, loop, grabage, 0, grabage.Length);
 
-                _MushedData = grabage;
+                _LeftoverData = grabage;
                 _SizeError_Large = true;
             }
             data = bData;
@@ -462,7 +462,7 @@ public class TCPPacket
         else
         {
             _SizeError_Small = true;
-            _MushedData = PacketData;
+            _LeftoverData = PacketData;
         }
     }
     private TCPPacket()
