@@ -776,7 +776,7 @@ namespace FrameControl
             int j = 0;
             int pos = 0;
 
-            bool bWhotSpot = false;
+            bool bBlankPixel = false;
 
             for (j = 0; j < _bitmapscaled.Height; j++)
             {
@@ -794,18 +794,18 @@ namespace FrameControl
 
                     // Every other pixel is blacked out. Flipping the flag at the end of each row
                     // shifts the pattern by one pixel per row, which gives a checkerboard.
-                    if (bWhotSpot)
+                    if (bBlankPixel)
                     {
                         red = 0x00;
                         green = 0x00;
                         blue = 0x00;
 
-                        bWhotSpot = false;
+                        bBlankPixel = false;
                     }
 
                     else
                     {
-                        bWhotSpot = true;
+                        bBlankPixel = true;
                     }
 
                     data[pos++] = (byte)red;
@@ -816,7 +816,7 @@ namespace FrameControl
 
                 // The flip is needed because the width of 192 is even. Without it every row would
                 // blank the same columns.
-                bWhotSpot = !bWhotSpot;
+                bBlankPixel = !bBlankPixel;
 
                 i = 0;
             }
@@ -907,7 +907,7 @@ namespace FrameControl
                     {
                         int alpha;
                         int pixel = VPintCopy.GetPixel(e, f).ToArgb();
-                        int BoyCrap = VPintCopy.GetPixel(e, f).A;
+                        int iAlpha = VPintCopy.GetPixel(e, f).A;
 
                         int red = pixel & 0xff0000;
                         int green = pixel & 0x00ff00;
@@ -916,7 +916,7 @@ namespace FrameControl
                         green = green >> 8;
                         // The alpha channel is sent first, and the colors follow in the order G,
                         // B, R, which differs from the other serializers.
-                        data[pos++] = (byte)BoyCrap;
+                        data[pos++] = (byte)iAlpha;
 
                         data[pos++] = (byte)green;
                         data[pos++] = (byte)blue;
@@ -990,10 +990,10 @@ namespace FrameControl
             int iTestIntY = _bitmap.Height;
 
             _bitmapbackground = new Bitmap(iSignSizeX, iSignSizeY);
-            Graphics GHZZ = Graphics.FromImage(_bitmapbackground);
+            Graphics gBackground = Graphics.FromImage(_bitmapbackground);
 
-            GHZZ.DrawImage(_bitmap, feVPFrame.GetLayerPosition(iFrameNumber).X, feVPFrame.GetLayerPosition(iFrameNumber).Y, iTestIntX, iTestIntY);
-            GHZZ.Dispose();
+            gBackground.DrawImage(_bitmap, feVPFrame.GetLayerPosition(iFrameNumber).X, feVPFrame.GetLayerPosition(iFrameNumber).Y, iTestIntX, iTestIntY);
+            gBackground.Dispose();
             _bitmap.Dispose();
 
             byte[] data = new byte[(_bitmapbackground.Width / 2) * (_bitmapbackground.Height / 2) * 4];
@@ -1016,14 +1016,14 @@ namespace FrameControl
                     {
                         int alpha;
                         int pixel = VPintCopy.GetPixel(e, f).ToArgb();
-                        int BoyCrap = VPintCopy.GetPixel(e, f).A;
+                        int iAlpha = VPintCopy.GetPixel(e, f).A;
 
                         int red = pixel & 0xff0000;
                         int green = pixel & 0x00ff00;
                         int blue = pixel & 0x0000ff;
                         red = red >> 16;
                         green = green >> 8;
-                        data[pos++] = (byte)BoyCrap;
+                        data[pos++] = (byte)iAlpha;
 
                         data[pos++] = (byte)green;
                         data[pos++] = (byte)blue;
@@ -1141,14 +1141,14 @@ namespace FrameControl
                     {
                         int alpha;
                         int pixel = VPint.GetPixel(e, f).ToArgb();
-                        int BoyCrap = VPint.GetPixel(e, f).A;
+                        int iAlpha = VPint.GetPixel(e, f).A;
 
                         int red = pixel & 0xff0000;
                         int green = pixel & 0x00ff00;
                         int blue = pixel & 0x0000ff;
                         red = red >> 16;
                         green = green >> 8;
-                        data[pos++] = (byte)BoyCrap;
+                        data[pos++] = (byte)iAlpha;
 
                         data[pos++] = (byte)green;
                         data[pos++] = (byte)blue;
@@ -1168,7 +1168,7 @@ namespace FrameControl
         /// </summary>
         public byte[] SerialImageVirtualPixelStaggeredlayout(int iFrame, bool bVPDemo)
         {
-            bool bWhotSpot = false;
+            bool bBlankPixel = false;
 
             feCurrentFrame.SetSelectedLayer(0);
             Bitmap _bitmapbackground = feCurrentFrame.GetFlattenedImageNoScaleBackground();
@@ -1254,7 +1254,7 @@ namespace FrameControl
                     {
                         int alpha;
                         int pixel = VPintTest.GetPixel(u, y).ToArgb();
-                        int BoyCrap = VPintTest.GetPixel(u, y).A;
+                        int iAlpha = VPintTest.GetPixel(u, y).A;
 
                         int red = pixel & 0xff0000;
                         int green = pixel & 0x00ff00;
@@ -1262,21 +1262,21 @@ namespace FrameControl
                         red = red >> 16;
                         green = green >> 8;
 
-                        // BoyCrap is cleared here, but the stream writes a constant 0 in its
+                        // iAlpha is cleared here, but the stream writes a constant 0 in its
                         // place.
-                        if (bWhotSpot)
+                        if (bBlankPixel)
                         {
-                            BoyCrap = 0x00;
+                            iAlpha = 0x00;
                             red = 0x00;
                             green = 0x00;
                             blue = 0x00;
 
-                            bWhotSpot = false;
+                            bBlankPixel = false;
                         }
 
                         else
                         {
-                            bWhotSpot = true;
+                            bBlankPixel = true;
                         }
 
                         data[pos++] = 0x00;
@@ -1288,7 +1288,7 @@ namespace FrameControl
 
                     // Flipping the flag at each row start shifts the checkerboard one column per
                     // row. This works when the width is even.
-                    bWhotSpot = !bWhotSpot;
+                    bBlankPixel = !bBlankPixel;
                     u = 0;
                 }
             }

@@ -817,39 +817,39 @@ namespace FrameControl
             
             // This constructor resamples to a fixed 192x128 whatever the sign size. The buffer
             // below is sized for exactly that.
-            Bitmap bmEvrovel = new Bitmap(bmScaled, 192, 128);
-            byte[] bReturn = new byte[bmEvrovel.Width * bmEvrovel.Height * 4];
+            Bitmap bmResized = new Bitmap(bmScaled, 192, 128);
+            byte[] bReturn = new byte[bmResized.Width * bmResized.Height * 4];
             int x = 0;
             int y = 0;
-            int iReturnCantor = 0;
+            int iReturnIndex = 0;
             int iAllRowNumber = 0;
             // This loop uses <= while the right-half loop uses <. The loop ends because y is 127
             // after the row-7 pass, and adding 8 leaves it out of range.
-            while(y<=bmEvrovel.Height)
+            while(y<=bmResized.Height)
             {
-                while(x < bmEvrovel.Width/2)
+                while(x < bmResized.Width/2)
                 {
-                    int iColor = bmEvrovel.GetPixel(x, y).ToArgb();
+                    int iColor = bmResized.GetPixel(x, y).ToArgb();
                     int A = 0;
                     int R = iColor & 0x00FF0000;
                     int G = iColor & 0x0000FF00;
                     int B = iColor & 0x000000FF;
                     R = R >> (16);
                     G = G >> (8);
-                    bReturn[iReturnCantor] = (byte)A;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)R;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)G;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)B;
-                    iReturnCantor++;
+                    bReturn[iReturnIndex] = (byte)A;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)R;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)G;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)B;
+                    iReturnIndex++;
                     x++;
                 }
                 // After the row-offset-7 pass, iAllRowNumber reaches 8 and y is no longer reset.
                 // Being at or past the height then ends the half.
                 y = y + 8;
-                if (y >= bmEvrovel.Height)
+                if (y >= bmResized.Height)
                 {
                     iAllRowNumber++;
                     if (iAllRowNumber < 8)
@@ -861,32 +861,32 @@ namespace FrameControl
             }
             // The right half starts at column 96. Its bytes follow all the left-half bytes in the
             // same buffer.
-            x = bmEvrovel.Width / 2;
+            x = bmResized.Width / 2;
             y = 0;
             iAllRowNumber = 0;
-            while (y < bmEvrovel.Height)
+            while (y < bmResized.Height)
             {
-                while (x < bmEvrovel.Width)
+                while (x < bmResized.Width)
                 {
-                    int iColor = bmEvrovel.GetPixel(x, y).ToArgb();
+                    int iColor = bmResized.GetPixel(x, y).ToArgb();
                     int A = 0;
                     int R = iColor & 0x00FF0000;
                     int G = iColor & 0x0000FF00;
                     int B = iColor & 0x000000FF;
                     R = R >> (16);
                     G = G >> (8);
-                    bReturn[iReturnCantor] = (byte)A;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)R;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)G;
-                    iReturnCantor++;
-                    bReturn[iReturnCantor] = (byte)B;
-                    iReturnCantor++;
+                    bReturn[iReturnIndex] = (byte)A;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)R;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)G;
+                    iReturnIndex++;
+                    bReturn[iReturnIndex] = (byte)B;
+                    iReturnIndex++;
                     x++;
                 }
                 y = y + 8;
-                if (y >= bmEvrovel.Height)
+                if (y >= bmResized.Height)
                 {
                     iAllRowNumber++;
                     if (iAllRowNumber < 8)
@@ -894,10 +894,10 @@ namespace FrameControl
                         y = iAllRowNumber;
                     }
                 }
-                x = bmEvrovel.Width / 2;
+                x = bmResized.Width / 2;
             }
 
-            bmEvrovel.Save("Test.bmp");
+            bmResized.Save("Test.bmp");
             // Each call alternates between two markers. The first call sets byte 1 to 255 and the
             // next sets byte 5, so the panel can tell consecutive frames apart. Either marker
             // overwrites colour data for the first or second pixel.

@@ -700,10 +700,10 @@ namespace FrameControl
             while (iDrawn < 7)
             {
                 int iTextWidth = (int)g.MeasureString(sDayOfWeek[iDrawn], fFont).Width;
-                // Despite its name, iBottomPadding is the horizontal offset that centres the text
-                // in its column. For a 100 px column and 60 px of text it is 20.
-                int iBottomPadding = (iBoxWidth - iTextWidth) / 2;
-                g.DrawString(sDayOfWeek[iDrawn], fFont, bBrush, new PointF(iDrawn * iBoxWidth + iBottomPadding, 2));
+                // iCenterOffsetX centres the text in its column. For a 100 px column and 60 px of
+                // text it is 20.
+                int iCenterOffsetX = (iBoxWidth - iTextWidth) / 2;
+                g.DrawString(sDayOfWeek[iDrawn], fFont, bBrush, new PointF(iDrawn * iBoxWidth + iCenterOffsetX, 2));
                 iDrawn++;
             }
         }
@@ -760,9 +760,9 @@ namespace FrameControl
                 // pt. It does not use fOptimumSize.
                 Font aFont = new Font("Times New Roman", (fTestSize + 4));
                 int iTextWidth = (int)g.MeasureString(iDayNum.ToString(), aFont).Width;
-                int iBottomPadding = (iBoxWidth - iTextWidth) / 2;
+                int iCenterOffsetX = (iBoxWidth - iTextWidth) / 2;
                 g.CompositingQuality = CompositingQuality.HighQuality;
-                g.DrawString(iDayNum.ToString(), aFont, bBrush, new PointF(iDrawn * iBoxWidth + iBottomPadding, 19));
+                g.DrawString(iDayNum.ToString(), aFont, bBrush, new PointF(iDrawn * iBoxWidth + iCenterOffsetX, 19));
                 g.CompositingQuality = CompositingQuality.HighQuality;
                 iDrawn++;
             }

@@ -768,7 +768,7 @@ namespace FrameControl
 
             object[] oValues = null;
             bool bEnterIntoServer = false;
-            bool bLatteReadBackFailed = true;
+            bool bLoadSucceeded = true;
             bool bCable_Left_To_Right = false;
             bool bInChannels = false;
             TagReaderDataTypes trdtReader = new TagReaderDataTypes(trConfig);
@@ -806,7 +806,7 @@ namespace FrameControl
                         {
                             // If we see the server tag before a file version tag, return false and exit.
                             bEndOfTagStream = true;
-                            bLatteReadBackFailed = false;
+                            bLoadSucceeded = false;
                         }
                     }
                     else if (results.Tag.Equals("notes"))
@@ -1441,7 +1441,7 @@ namespace FrameControl
 
             LiveSignSettings.CreateSignBrightnessStats();
             // Returns true unless the server tag was reached before any file_version tag.
-            return bLatteReadBackFailed;
+            return bLoadSucceeded;
         }
 
         /// <summary>

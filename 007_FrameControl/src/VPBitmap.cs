@@ -730,7 +730,7 @@ namespace FrameControl
         /// buffer must be at least as long as the frame buffer. Bytes 0 and 2 are swapped and alpha
         /// is forced to 255.
         /// </summary>
-        public void ConvertToBRGA32(byte[] buffer)
+        public void ConvertToBGRA32(byte[] buffer)
         {
             for (int i = 0; i < bColorData.Length; )
             {
