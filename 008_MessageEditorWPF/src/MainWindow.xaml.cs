@@ -3093,11 +3093,11 @@ namespace MessageEditor_WPF
 
         private void AlignmentButton_Click(object sender, RoutedEventArgs e)
         {
-            PvRibbonSmallButton spendy = sender as PvRibbonSmallButton;
+            PvRibbonSmallButton ribbonButton = sender as PvRibbonSmallButton;
             // Null when nothing is selected, in which case the alignment group is disabled. Button
             // Tag strings must match these cases; an unknown tag does nothing.
             var localControl = paneDesign.SelectedPvUserControl  as IPvUserControl;
-            switch (spendy.Tag as String)
+            switch (ribbonButton.Tag as String)
             {
                 case "TOP_LEFT":
                     LayoutDesignHelper.Function_AlignTopLeft(localControl, this);
@@ -3591,14 +3591,14 @@ namespace MessageEditor_WPF
             PvRibbonBigButton button = e.OriginalSource as PvRibbonBigButton;
             // The button Tag is the class name of a template in this namespace.
             String myTypeName = "MessageEditor_WPF.AnimationItems.StoryboardTemplates." + button.Tag;
-            var poo = paneDesign.SelectedPvUserControl as IPvAnimatedUserControl;
+            var animatedControl = paneDesign.SelectedPvUserControl as IPvAnimatedUserControl;
             // Type.GetType with a plain name looks only in the calling assembly and mscorlib, and
             // ignoreCase is true here. An unknown Tag gives null, and the click does nothing.
             Type myType = Type.GetType(myTypeName, false, true);
             if (myType != null)
             {
                 StoryboardTemplate boardTemplate = null;
-                foreach (var l in poo.GetStoryboardTemplates())
+                foreach (var l in animatedControl.GetStoryboardTemplates())
                 {
                     if (l.GetType() == myType)
                     {
@@ -3613,12 +3613,12 @@ namespace MessageEditor_WPF
                 {
                     // Template classes need a constructor taking (IPvUserControl, Size); the
                     // selected item and the design size are passed.
-                    boardTemplate = Activator.CreateInstance(null, myTypeName, true, System.Reflection.BindingFlags.CreateInstance, null, new object[] { poo as IPvUserControl, MySize }, null, null).Unwrap() as StoryboardTemplate;
-                    poo.AddStoryboardTemplate(boardTemplate);
+                    boardTemplate = Activator.CreateInstance(null, myTypeName, true, System.Reflection.BindingFlags.CreateInstance, null, new object[] { animatedControl as IPvUserControl, MySize }, null, null).Unwrap() as StoryboardTemplate;
+                    animatedControl.AddStoryboardTemplate(boardTemplate);
                 }
                 else
                 {
-                    poo.RemoveStoryboardTemplate(boardTemplate);
+                    animatedControl.RemoveStoryboardTemplate(boardTemplate);
                 }
             }
         }

@@ -1552,18 +1552,18 @@ namespace MessageEditor_WPF.Panes
 
                     Size currentSize = control.MySize;
 
-                    Point powerballLocation = e.GetPosition(uc);
+                    Point mouseLocation = e.GetPosition(uc);
 
                     // "Sn" widths and heights are for the left and top edges, where moving the
                     // pointer right or down shrinks the item. "Do" values are for the right and
                     // bottom edges, where the same move grows it. All four are clamped at zero, so
                     // dragging an edge past the opposite one gives a zero size rather than a
                     // negative one.
-                    double newWidthSn = currentSize.Width - (powerballLocation.X - mouseDownPoint.X);
-                    double newWidthDo = currentSize.Width + (powerballLocation.X - mouseDownPoint.X);
+                    double newWidthSn = currentSize.Width - (mouseLocation.X - mouseDownPoint.X);
+                    double newWidthDo = currentSize.Width + (mouseLocation.X - mouseDownPoint.X);
 
-                    double newHeightSn = currentSize.Height - (powerballLocation.Y - mouseDownPoint.Y);
-                    double newHeightDo = currentSize.Height + (powerballLocation.Y - mouseDownPoint.Y);
+                    double newHeightSn = currentSize.Height - (mouseLocation.Y - mouseDownPoint.Y);
+                    double newHeightDo = currentSize.Height + (mouseLocation.Y - mouseDownPoint.Y);
 
                     if (newWidthSn < 0)
                     {
@@ -1598,7 +1598,7 @@ namespace MessageEditor_WPF.Panes
                         case PvUserControlCorner.Bottom:
                             {
                                 control.MySize = new Size(currentSize.Width, newHeightDo);
-                                control.MouseDownPoint = powerballLocation;
+                                control.MouseDownPoint = mouseLocation;
 
                                 break;
                             }
@@ -1608,14 +1608,14 @@ namespace MessageEditor_WPF.Panes
                                     new Point(mouseLocationInCanvas.X - mouseDownPoint.X,
                                         control.MyLocation.Y);
                                 control.MySize = new Size(newWidthSn, newHeightDo);
-                                control.MouseDownPoint = new Point(control.MouseDownPoint.X, powerballLocation.Y);
+                                control.MouseDownPoint = new Point(control.MouseDownPoint.X, mouseLocation.Y);
 
                                 break;
                             }
                         case PvUserControlCorner.BottomRight:
                             {
                                 control.MySize = new Size(newWidthDo, newHeightDo);
-                                control.MouseDownPoint = powerballLocation;
+                                control.MouseDownPoint = mouseLocation;
 
                                 break;
                             }
@@ -1631,7 +1631,7 @@ namespace MessageEditor_WPF.Panes
                         case PvUserControlCorner.Right:
                             {
                                 control.MySize = new Size(newWidthDo, currentSize.Height);
-                                control.MouseDownPoint = powerballLocation;
+                                control.MouseDownPoint = mouseLocation;
 
                                 break;
                             }
@@ -1657,7 +1657,7 @@ namespace MessageEditor_WPF.Panes
                                 control.MyLocation =
                                     new Point(control.MyLocation.X, mouseLocationInCanvas.Y - mouseDownPoint.Y);
                                 control.MySize = new Size(newWidthDo, newHeightSn);
-                                control.MouseDownPoint = new Point(powerballLocation.X, control.MouseDownPoint.Y);
+                                control.MouseDownPoint = new Point(mouseLocation.X, control.MouseDownPoint.Y);
 
                                 break;
                             }

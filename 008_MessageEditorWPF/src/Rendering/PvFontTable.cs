@@ -218,9 +218,9 @@ namespace MessageEditor_WPF.Rendering
 
             BitmapSource image = null;
 
-            using (Bitmap bigBoi = new Bitmap(width, height))
+            using (Bitmap bmText = new Bitmap(width, height))
             {
-                using (var graphics = Graphics.FromImage(bigBoi))
+                using (var graphics = Graphics.FromImage(bmText))
                 {
                     for (int i = 0; i < renderedGlyphs.Count; i++)
                     {
@@ -234,10 +234,10 @@ namespace MessageEditor_WPF.Rendering
                 }
 
                 // TrimFinal cuts blank rows above and below the text. When nothing is marked it
-                // returns bigBoi itself.
-                using (Bitmap final123 = bigBoi.TrimFinal())
+                // returns bmText itself.
+                using (Bitmap bmTrimmed = bmText.TrimFinal())
                 {
-                    IntPtr imghandle = final123.GetHbitmap();
+                    IntPtr imghandle = bmTrimmed.GetHbitmap();
                     try
                     {
                         image = Imaging.CreateBitmapSourceFromHBitmap(imghandle,
