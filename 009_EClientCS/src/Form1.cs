@@ -456,7 +456,7 @@ namespace E_ClientCS
         public bool SaveConfig(SignConfig[] scSigns)
         {
             bool bSucess = false;
-            bool bContinueWork = false;
+            bool bFailed = false;
             Stream sNewStream = null;
 
             if (File.Exists(sWorkingDirectory + "\\" + sConfigFileName))
@@ -468,7 +468,7 @@ namespace E_ClientCS
                 catch (Exception)
                 {
                     bSucess = false;
-                    bContinueWork = true;
+                    bFailed = true;
                 }
             }
 
@@ -479,10 +479,10 @@ namespace E_ClientCS
             catch
             {
                 bSucess = false;
-                bContinueWork = true;
+                bFailed = true;
             }
 
-            if (!bContinueWork)
+            if (!bFailed)
             {
                 bSucess = SaveSigns(sNewStream, scSigns);
             }

@@ -326,21 +326,20 @@ namespace E_ClientCS
 
                     // The file name comes from the sign. The full path is checked so that it stays
                     // inside the target folder, and a name such as ..\x resolves outside it and is
-                    // not written. In this method a false bCanCreateFile means the write may go
-                    // ahead.
-                    bool bCanCreateFile = !IsInFolder(sFullFileName, sWorkingDirectory + @"\" + sFolder);
+                    // not written.
+                    bool bSkipWrite = !IsInFolder(sFullFileName, sWorkingDirectory + @"\" + sFolder);
                     // Any existing file is deleted first. If the delete fails the flag is set,
                     // which skips the write.
-                    if (!bCanCreateFile && File.Exists(sFullFileName))
+                    if (!bSkipWrite && File.Exists(sFullFileName))
                     {
                         //File exists so get rid of it with a new one
                         try
                         {
                             File.Delete(sFullFileName);
                         }
-                        catch (Exception) { bCanCreateFile = true; }
+                        catch (Exception) { bSkipWrite = true; }
                     }
-                    if (bCanCreateFile == false)
+                    if (bSkipWrite == false)
                     {
                         FileStream m_fsNewFile = null;
                         try
