@@ -203,7 +203,7 @@ namespace FrameControl
             Bitmap bmOtherwise;
             Rectangle R;
             IntPtr Scan0;
-            int iStride;
+            int iByteCount;
             byte[] dBitmap;
             int I;
 
@@ -283,12 +283,11 @@ namespace FrameControl
             BitmapData bmTextData =
                 bmNewText.LockBits(R, ImageLockMode.ReadWrite, bmNewText.PixelFormat);
             Scan0 = bmTextData.Scan0;
-            // This holds the total byte count, stride times height, not a single row. It assumes 4
-            // bytes per pixel with no row padding, which holds for the default 32-bit ARGB format
-            // of new Bitmap.
-            iStride = bmTextData.Stride * bmNewText.Height;
-            dBitmap = new byte[iStride];
-            Marshal.Copy(Scan0, dBitmap, 0, iStride);
+            // Stride times height. It assumes 4 bytes per pixel with no row padding, which holds
+            // for the default 32-bit ARGB format of new Bitmap.
+            iByteCount = bmTextData.Stride * bmNewText.Height;
+            dBitmap = new byte[iByteCount];
+            Marshal.Copy(Scan0, dBitmap, 0, iByteCount);
 
             for (I = 0; I < dBitmap.Length; I += 4)
             {
@@ -308,7 +307,7 @@ namespace FrameControl
                 }
             }
 
-            Marshal.Copy(dBitmap, 0, Scan0, iStride);
+            Marshal.Copy(dBitmap, 0, Scan0, iByteCount);
             bmNewText.UnlockBits(bmTextData);
 
             bmReturn = bmNewText;
@@ -350,9 +349,9 @@ namespace FrameControl
             BitmapData bmTextData =
                 bmText.LockBits(R, ImageLockMode.ReadWrite, bmText.PixelFormat);
             IntPtr Scan0 = bmTextData.Scan0;
-            int iStride = bmTextData.Stride * bmText.Height;
-            byte[] dBitmap = new byte[iStride];
-            Marshal.Copy(Scan0, dBitmap, 0, iStride);
+            int iByteCount = bmTextData.Stride * bmText.Height;
+            byte[] dBitmap = new byte[iByteCount];
+            Marshal.Copy(Scan0, dBitmap, 0, iByteCount);
             int width = bmText.Width;
             int height = bmText.Height;
             Bitmap bmReturn = null;
@@ -425,7 +424,7 @@ namespace FrameControl
                 }
             }
 
-            Marshal.Copy(dBitmap, 0, Scan0, iStride);
+            Marshal.Copy(dBitmap, 0, Scan0, iByteCount);
             bmText.UnlockBits(bmTextData);
 
 
@@ -537,9 +536,9 @@ namespace FrameControl
             BitmapData bmTextData =
                 bmBloated.LockBits(R, ImageLockMode.ReadWrite, bmBloated.PixelFormat);
             IntPtr Scan0 = bmTextData.Scan0;
-            int iStride = bmTextData.Stride * bmBloated.Height;
-            byte[] dBitmap = new byte[iStride];
-            Marshal.Copy(Scan0, dBitmap, 0, iStride);
+            int iByteCount = bmTextData.Stride * bmBloated.Height;
+            byte[] dBitmap = new byte[iByteCount];
+            Marshal.Copy(Scan0, dBitmap, 0, iByteCount);
             int width = bmBloated.Width;
             int height = bmBloated.Height;
             // The pixel bytes were already copied, so the lock can be released before scanning.

@@ -600,14 +600,14 @@ namespace FrameControl
         {
             int iHeight = 0;
             int w = Source.Width * 4;
-            int nRealSourceOffset = this.Width * 4;
+            int iDestStride = this.Width * 4;
 
-            int iRealHeight = Source.Width * 4;
+            int iSourceStride = Source.Width * 4;
             int actualy=y;
             while (iHeight < Source.Height && actualy < this.Height)
             {
-                int nRealDest = x * 4 + y * nRealSourceOffset;
-                int nRealSource = iHeight * iRealHeight;
+                int nRealDest = x * 4 + y * iDestStride;
+                int nRealSource = iHeight * iSourceStride;
 
                 if (Source.bColorData.Length >= (nRealSource + w) && this.bColorData.Length >= (nRealDest + w))
                 {
@@ -634,9 +634,9 @@ namespace FrameControl
 
             int iHeight = 0;
             int nRealSourceWidth = Source.Width * 4;
-            int nRealSourceOffset = this.Width * 4;
+            int iDestStride = this.Width * 4;
 
-            int iRealHeight = Source.Width * 4;
+            int iSourceStride = Source.Width * 4;
             int actualx=x;
             int actualy=y;
 
@@ -644,8 +644,8 @@ namespace FrameControl
                 {
                 if (actualy >= 0)
                 {
-                    int nRealDest = x*4 + y*nRealSourceOffset;
-                    int nRealSourceHeight = iHeight*iRealHeight;
+                    int nRealDest = x*4 + y*iDestStride;
+                    int nRealSourceHeight = iHeight*iSourceStride;
 
                     int iWidth = 0;
                     actualx = x;
