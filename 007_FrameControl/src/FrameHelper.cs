@@ -308,22 +308,22 @@ namespace FrameControl
         }
         #endregion
 
-        public uint i8to12GammLookup(uint i8Bit)
+        public uint i8to16GammaLookup(uint i8Bit)
         {
             uint iReturn = 0;
-            // i8Bit must be 0..255. Despite the name, the values come from the 0..65535 table.
+            // i8Bit must be 0..255; the values come from the 0..65535 table.
             iReturn = iGammaTable[i8Bit];
 
             return iReturn;
         }
 
-        public uint i12to8GammLookup(uint i12Bit)
+        public uint i16to8GammaLookup(uint i16Bit)
         {
             int iReturn = 0;
             // BinarySearch relies on iGammaTable rising monotonically, which holds for positive
             // gamma. On a miss, ~index gives the first entry greater than the value. That is the
             // next higher 8-bit level, or 256 when the value exceeds every entry.
-            iReturn = Array.BinarySearch(iGammaTable, i12Bit);
+            iReturn = Array.BinarySearch(iGammaTable, i16Bit);
             if (iReturn < 0)
             {
                 iReturn = ~iReturn;

@@ -1359,10 +1359,10 @@ namespace FrameControl
 
 
                         
-                        iValue1 = (int)framehelper.i8to12GammLookup(colorPixel.R);
-                        iValue2 = (int)framehelper.i8to12GammLookup(colorPixel2.R);
-                        iValue3 = (int)framehelper.i8to12GammLookup(colorPixel3.G);
-                        iValue4 = (int)framehelper.i8to12GammLookup(colorPixel4.B);
+                        iValue1 = (int)framehelper.i8to16GammaLookup(colorPixel.R);
+                        iValue2 = (int)framehelper.i8to16GammaLookup(colorPixel2.R);
+                        iValue3 = (int)framehelper.i8to16GammaLookup(colorPixel3.G);
+                        iValue4 = (int)framehelper.i8to16GammaLookup(colorPixel4.B);
 
                         iVPFrame[(iVPX), (iVPY), 0] = iValue1;
                         iVPFrame[(iVPX), (iVPY), 1] = iValue2;

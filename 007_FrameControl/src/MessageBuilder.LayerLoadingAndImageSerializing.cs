@@ -1331,10 +1331,10 @@ namespace FrameControl
                 uint bl = BL[j];
 
                 //Convert 8bit Gamma to 12 Linear.
-                A = framehelper.i8to12GammLookup(en);
-                B = framehelper.i8to12GammLookup(tl);
-                C = framehelper.i8to12GammLookup(ts);
-                D = framehelper.i8to12GammLookup(bl);
+                A = framehelper.i8to16GammaLookup(en);
+                B = framehelper.i8to16GammaLookup(tl);
+                C = framehelper.i8to16GammaLookup(ts);
+                D = framehelper.i8to16GammaLookup(bl);
 
                 //Average out
                 pxDOTAvalue = (A + B + C + D) >> 2;
@@ -1346,10 +1346,10 @@ namespace FrameControl
                 C = TS[j];
                 D = BL[j];
 
-                A12 = framehelper.i8to12GammLookup(A);
-                B12 = framehelper.i8to12GammLookup(B);
-                C12 = framehelper.i8to12GammLookup(C);
-                D12 = framehelper.i8to12GammLookup(D);
+                A12 = framehelper.i8to16GammaLookup(A);
+                B12 = framehelper.i8to16GammaLookup(B);
+                C12 = framehelper.i8to16GammaLookup(C);
+                D12 = framehelper.i8to16GammaLookup(D);
 
                 pxDOTAvalue2 = (A12 + B12 + C12 + D12) >> 2;
                 j++;
@@ -1360,10 +1360,10 @@ namespace FrameControl
                 C = TS[j];
                 D = BL[j];
 
-                A12 = framehelper.i8to12GammLookup(A);
-                B12 = framehelper.i8to12GammLookup(B);
-                C12 = framehelper.i8to12GammLookup(C);
-                D12 = framehelper.i8to12GammLookup(D);
+                A12 = framehelper.i8to16GammaLookup(A);
+                B12 = framehelper.i8to16GammaLookup(B);
+                C12 = framehelper.i8to16GammaLookup(C);
+                D12 = framehelper.i8to16GammaLookup(D);
 
                 pxDOTBvalue = (A12 + B12 + C12 + D12) >> 2;
                 j++;
@@ -1373,19 +1373,19 @@ namespace FrameControl
                 C = TS[j];
                 D = BL[j];
 
-                A12 = framehelper.i8to12GammLookup(A);
-                B12 = framehelper.i8to12GammLookup(B);
-                C12 = framehelper.i8to12GammLookup(C);
-                D12 = framehelper.i8to12GammLookup(D);
+                A12 = framehelper.i8to16GammaLookup(A);
+                B12 = framehelper.i8to16GammaLookup(B);
+                C12 = framehelper.i8to16GammaLookup(C);
+                D12 = framehelper.i8to16GammaLookup(D);
 
                 pxDOTBvalue2 = (A12 + B12 + C12 + D12) >> 2;
                 j++;
 
                 //Convert Back to Gamma
-                pxDOTBvalue2 = framehelper.i12to8GammLookup(pxDOTBvalue2);
-                pxDOTAvalue = framehelper.i12to8GammLookup(pxDOTAvalue);
-                pxDOTBvalue = framehelper.i12to8GammLookup(pxDOTBvalue);
-                pxDOTAvalue2 = framehelper.i12to8GammLookup(pxDOTAvalue2);
+                pxDOTBvalue2 = framehelper.i16to8GammaLookup(pxDOTBvalue2);
+                pxDOTAvalue = framehelper.i16to8GammaLookup(pxDOTAvalue);
+                pxDOTBvalue = framehelper.i16to8GammaLookup(pxDOTBvalue);
+                pxDOTAvalue2 = framehelper.i16to8GammaLookup(pxDOTAvalue2);
 
                 //Write results.
                 int2[k] = (byte)pxDOTBvalue2;

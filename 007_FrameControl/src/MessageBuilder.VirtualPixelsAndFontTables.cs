@@ -82,45 +82,45 @@ namespace FrameControl
             uint iRightB = Right & 0x000000FF;
 
             //Gamma Calculation
-            uint i16_GC = framehelper.i8to12GammLookup(iCenterR);
+            uint i16_GC = framehelper.i8to16GammaLookup(iCenterR);
             // The lowest output byte takes byte 2 from the lower-right 2x2 block: centre, right,
             // bottom and bottom-right.
-            uint i16_RC = framehelper.i8to12GammLookup(iSRight);
-            uint i16_BC = framehelper.i8to12GammLookup(iSBottom);
-            uint i16_RBC = framehelper.i8to12GammLookup(iSBottomRight);
+            uint i16_RC = framehelper.i8to16GammaLookup(iSRight);
+            uint i16_BC = framehelper.i8to16GammaLookup(iSBottom);
+            uint i16_RBC = framehelper.i8to16GammaLookup(iSBottomRight);
             // Shifting the sum of four 12-bit lookups right by 2 is an integer mean. With 4095 for
             // all four, the sum is 16380 and the mean is 4095, so the value stays in range for
-            // i12to8GammLookup.
+            // i16to8GammaLookup.
             uint iCalcR = (i16_GC + i16_RC + i16_BC + i16_RBC) >> 2;
 
-            uint i16_BLG = framehelper.i8to12GammLookup(iBottomLeftG);
-            uint i16_BLB = framehelper.i8to12GammLookup(iBottomLeftB);
-            uint i16_TG = framehelper.i8to12GammLookup(iCenterG);
-            uint i16_BG = framehelper.i8to12GammLookup(iBottomG);
+            uint i16_BLG = framehelper.i8to16GammaLookup(iBottomLeftG);
+            uint i16_BLB = framehelper.i8to16GammaLookup(iBottomLeftB);
+            uint i16_TG = framehelper.i8to16GammaLookup(iCenterG);
+            uint i16_BG = framehelper.i8to16GammaLookup(iBottomG);
             // Green averages bottom-left (twice), centre and bottom, so it weights the lower-left
             // side.
             uint iCalcG = (i16_BLG + i16_BLB + i16_TG + i16_BG) >> 2;
 
-            uint i16_TB = framehelper.i8to12GammLookup(iTopB);
-            uint i16_B = framehelper.i8to12GammLookup(iCenterB);
-            uint i16_RB = framehelper.i8to12GammLookup(iSUpperRight);
-            uint i16_RiB = framehelper.i8to12GammLookup(iRightB);
+            uint i16_TB = framehelper.i8to16GammaLookup(iTopB);
+            uint i16_B = framehelper.i8to16GammaLookup(iCenterB);
+            uint i16_RB = framehelper.i8to16GammaLookup(iSUpperRight);
+            uint i16_RiB = framehelper.i8to16GammaLookup(iRightB);
             // Blue averages top, centre, upper-right and right, so it weights the upper-right
             // side.
             uint iCalcB = (i16_TB + i16_B + i16_RB + i16_RiB) >> 2;
 
-            uint i16_TA = framehelper.i8to12GammLookup(iSUpperLeft);
-            uint i16_LA = framehelper.i8to12GammLookup(iSLeft);
-            uint i16_RA = framehelper.i8to12GammLookup(iSTop);
-            uint i16_CA = framehelper.i8to12GammLookup(iSCenter);
+            uint i16_TA = framehelper.i8to16GammaLookup(iSUpperLeft);
+            uint i16_LA = framehelper.i8to16GammaLookup(iSLeft);
+            uint i16_RA = framehelper.i8to16GammaLookup(iSTop);
+            uint i16_CA = framehelper.i8to16GammaLookup(iSCenter);
             // The highest output byte averages byte 2 of the upper-left 2x2 block: upper-left,
             // left, top and centre.
             uint iCalcA = (i16_TA + i16_LA + i16_RA + i16_CA) >> 2;
 
-            iCalcA = framehelper.i12to8GammLookup(iCalcA);
-            iCalcR = framehelper.i12to8GammLookup(iCalcR);
-            iCalcG = framehelper.i12to8GammLookup(iCalcG);
-            iCalcB = framehelper.i12to8GammLookup(iCalcB);
+            iCalcA = framehelper.i16to8GammaLookup(iCalcA);
+            iCalcR = framehelper.i16to8GammaLookup(iCalcR);
+            iCalcG = framehelper.i16to8GammaLookup(iCalcG);
+            iCalcB = framehelper.i16to8GammaLookup(iCalcB);
 
 
             // The byte casts keep only 8 bits of each lookup result, so a larger return value
@@ -241,36 +241,36 @@ namespace FrameControl
             uint iRightB = Right & 0x000000FF;
 
             //Gamma Calculation
-            uint i16_RC = framehelper.i8to12GammLookup(iRightR);
-            uint i16_BC = framehelper.i8to12GammLookup(iBottomR);
-            uint i16_RBC = framehelper.i8to12GammLookup(iCenterR);
-            uint i16_BRC = framehelper.i8to12GammLookup(iBottomRightR);
+            uint i16_RC = framehelper.i8to16GammaLookup(iRightR);
+            uint i16_BC = framehelper.i8to16GammaLookup(iBottomR);
+            uint i16_RBC = framehelper.i8to16GammaLookup(iCenterR);
+            uint i16_BRC = framehelper.i8to16GammaLookup(iBottomRightR);
             // A four-sample mean in 12-bit gamma space, mapped back to 8 bits further down, the
             // same as in CalcPixel.
             uint iCalcR = (i16_RC + i16_BC + i16_RBC + i16_BRC) >> 2;
 
-            uint i16_BLG = framehelper.i8to12GammLookup(iBottomLeftG);
-            uint i16_BLB = framehelper.i8to12GammLookup(iBottomLeftB);
-            uint i16_TG = framehelper.i8to12GammLookup(iCenterG);
-            uint i16_BG = framehelper.i8to12GammLookup(iBottomG);
+            uint i16_BLG = framehelper.i8to16GammaLookup(iBottomLeftG);
+            uint i16_BLB = framehelper.i8to16GammaLookup(iBottomLeftB);
+            uint i16_TG = framehelper.i8to16GammaLookup(iCenterG);
+            uint i16_BG = framehelper.i8to16GammaLookup(iBottomG);
             uint iCalcG = (i16_BLG + i16_BLB + i16_TG + i16_BG) >> 2;
 
-            uint i16_TB = framehelper.i8to12GammLookup(iTopB);
-            uint i16_B = framehelper.i8to12GammLookup(iCenterB);
-            uint i16_RB = framehelper.i8to12GammLookup(iSUpperRight);
-            uint i16_RiB = framehelper.i8to12GammLookup(iRightB);
+            uint i16_TB = framehelper.i8to16GammaLookup(iTopB);
+            uint i16_B = framehelper.i8to16GammaLookup(iCenterB);
+            uint i16_RB = framehelper.i8to16GammaLookup(iSUpperRight);
+            uint i16_RiB = framehelper.i8to16GammaLookup(iRightB);
             uint iCalcB = (i16_TB + i16_B + i16_RB + i16_RiB) >> 2;
 
-            uint i16_TA = framehelper.i8to12GammLookup(iSUpperLeft);
-            uint i16_LA = framehelper.i8to12GammLookup(iSLeft);
-            uint i16_RA = framehelper.i8to12GammLookup(iSTop);
-            uint i16_CA = framehelper.i8to12GammLookup(iSCenter);
+            uint i16_TA = framehelper.i8to16GammaLookup(iSUpperLeft);
+            uint i16_LA = framehelper.i8to16GammaLookup(iSLeft);
+            uint i16_RA = framehelper.i8to16GammaLookup(iSTop);
+            uint i16_CA = framehelper.i8to16GammaLookup(iSCenter);
             uint iCalcA = (i16_TA + i16_LA + i16_RA + i16_CA) >> 2;
 
-            iCalcA = framehelper.i12to8GammLookup(iCalcA);
-            iCalcR = framehelper.i12to8GammLookup(iCalcR);
-            iCalcG = framehelper.i12to8GammLookup(iCalcG);
-            iCalcB = framehelper.i12to8GammLookup(iCalcB);
+            iCalcA = framehelper.i16to8GammaLookup(iCalcA);
+            iCalcR = framehelper.i16to8GammaLookup(iCalcR);
+            iCalcG = framehelper.i16to8GammaLookup(iCalcG);
+            iCalcB = framehelper.i16to8GammaLookup(iCalcB);
 
 
             // The packed order is the same as in CalcPixel: A, G, B, R from high byte to low.
@@ -693,10 +693,10 @@ namespace FrameControl
                     iG = iG >> (8);
                     iA = iA >> (24);
 
-                    iR = framehelper.i8to12GammLookup(iR);
-                    iG = framehelper.i8to12GammLookup(iG);
-                    iB = framehelper.i8to12GammLookup(iB);
-                    iA = framehelper.i8to12GammLookup(iA);
+                    iR = framehelper.i8to16GammaLookup(iR);
+                    iG = framehelper.i8to16GammaLookup(iG);
+                    iB = framehelper.i8to16GammaLookup(iB);
+                    iA = framehelper.i8to16GammaLookup(iA);
 
                     // Each Temp value holds only one sample. Green and blue are halved in 12-bit
                     // space, and red and alpha are not, so red is brighter relative to green and
@@ -712,12 +712,12 @@ namespace FrameControl
 
                     iRBTemp = iRBTemp >> 1;
 
-                    iRTemp = framehelper.i12to8GammLookup(iRTemp);
-                    iGTemp = framehelper.i12to8GammLookup(iGTemp);
-                    iRBTemp = framehelper.i12to8GammLookup(iRBTemp);
-                    iATemp = framehelper.i12to8GammLookup(iATemp);
+                    iRTemp = framehelper.i16to8GammaLookup(iRTemp);
+                    iGTemp = framehelper.i16to8GammaLookup(iGTemp);
+                    iRBTemp = framehelper.i16to8GammaLookup(iRBTemp);
+                    iATemp = framehelper.i16to8GammaLookup(iATemp);
 
-                    // Any i12to8GammLookup result above 255 makes Color.FromArgb throw.
+                    // Any i16to8GammaLookup result above 255 makes Color.FromArgb throw.
                     bmReturn.SetPixel(x, y, Color.FromArgb((int)iATemp, (int)iRTemp, (int)iGTemp, (int)iRBTemp));
 
                     

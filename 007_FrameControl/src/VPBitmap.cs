@@ -347,7 +347,7 @@ namespace FrameControl
             uint value = 0;
             for (int i = 0; i < bColorData.Length; ++i)
             {
-                value = fh.i8to12GammLookup(bColorData[i++]);
+                value = fh.i8to16GammaLookup(bColorData[i++]);
                 
                 CommandSet.IntBytes convertedValue = new CommandSet.IntBytes((int)value);
                 temp32bitBuffer[t++] = convertedValue.Byte1;

@@ -4,7 +4,7 @@
  * (MessageBuilder.5.cs CalcPixel/VPWorker): a width x height frame of 32-bit pixels becomes
  * (width/2) x (height/2) pixels of 4 bytes (A, G, B, R), each channel the mean of four
  * neighbours taken through the 8-to-16-bit gamma table and mapped back by searching that table
- * as FrameHelper.i12to8GammLookup does. The reverse table is taken but not needed for that.
+ * as FrameHelper.i16to8GammaLookup does. The reverse table is taken but not needed for that.
  * Built by .ci/run into libvpcore.so, which Mono's DllImport("vpcore.dll") finds.
  */
 #include <stdint.h>

@@ -137,7 +137,7 @@ namespace Tests.FrameControl
             byte[] vp = (byte[])tags.Where(t => (string)t[0] == "data").Last()[1];
             Assert.Equal(16 * 8 * 4, vp.Length);
             // A level of 0 comes back from the gamma table search as the table's own index for 0.
-            byte k = (byte)new FrameHelper(2, 2).i12to8GammLookup(0);
+            byte k = (byte)new FrameHelper(2, 2).i16to8GammaLookup(0);
             Assert.Equal(new byte[] { k, k, 255, k }, vp.Skip((2 * 16 + 3) * 4).Take(4));
             Assert.Equal(new byte[] { k, k, k, k }, vp.Skip((6 * 16 + 6) * 4).Take(4));
         }
