@@ -472,9 +472,11 @@ namespace Communications
 
         private void AddCommand(TCPCommand Command)
         {
-
-            lCommands.Add(Command);
-            mreWaitForData.Set();
+            lock (lCommands)
+            {
+                lCommands.Add(Command);
+                mreWaitForData.Set();
+            }
         }
 
         /// <summary>
@@ -727,6 +729,13 @@ namespace Communications
                 mreWaitForData.WaitOne();//Wait for inital activity since we don't have anything right now.
             }
             t.Dispose();
+            lock (lCommands)
+            {
+                if (lCommands.Count < 1)
+                {
+                    mreWaitForData.Reset();//A timeout set it with no command to read.
+                }
+            }
         }
 
         private void DataTimeout(object o)

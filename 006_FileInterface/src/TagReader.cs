@@ -187,7 +187,7 @@ namespace FileInterface
             while(!bExit)
             {
                 // Add data
-                try{iTemp=(ushort)sFileStream.ReadByte();} // Read next byte
+                try{iTemp=checked((ushort)sFileStream.ReadByte());} // Read next byte, -1 at EOF throws
                 catch(Exception e){bEOF=true; bExit=true;} // Stop on error or EOF
                 
                 // Convert.ToChar does not throw for values from 0 to 65535, so the '_' fallback is

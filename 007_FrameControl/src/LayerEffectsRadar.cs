@@ -54,7 +54,7 @@ namespace FrameControl
                 j++;
             }
 
-            oReturn = new object[4];
+            oReturn = new object[5];
         }
 
         public override object[] GetNextStep()
@@ -147,6 +147,7 @@ namespace FrameControl
             oReturn[1] = copy;
             oReturn[2] = iSourceX;
             oReturn[3] = iSourceY;
+            oReturn[4] = !bAnimationDone;
 
             return oReturn;
 

@@ -82,9 +82,6 @@ namespace FrameControl
             iCurrentFrameNumber = -1;
             sFileStream = newStream;
             feCurrentFrame = feNewFrame;
-            // The third constructor cannot call Common() here safely before this line, because
-            // Common() would not run; it relies on the field defaults for iFrameNumber and
-            // iHeaderFrameNumber.
             sVersion = "MessageBuilder Version 1.0";
             sMessageVersion = "1.0";
             iSignSizeX = iSignX;
@@ -131,11 +128,11 @@ namespace FrameControl
             iSignSizeY = iSignY;
             trGlobal = new TagReader(newStream);
             iFrameCache = 20;
-            iFrameNumber = feNewAllFrames.Length;
-            iHeaderFrameNumber = feNewAllFrames.Length;
             bVirtualPixelEnabled = bNewVP;
             Common();
-            // iFrameID is set after Common() because Common() sets it to 0.
+            // The frame count and iFrameID are set after Common() because Common() resets them.
+            iFrameNumber = feNewAllFrames.Length;
+            iHeaderFrameNumber = feNewAllFrames.Length;
             iFrameID = iNewFrameID;
         }
 

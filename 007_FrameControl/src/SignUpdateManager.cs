@@ -286,12 +286,20 @@ namespace FrameControl
                             else//Failed Xtracting
                             {
                                 _ErrorsDuringUpdate = true;
+                                if (client.Connected)//Stage4 stopped the output, turn it back on
+                                {
+                                    sce.SendENVControl(SBCCommands.EnvControl.ENABLE_FRAME_OUTPUT_ON);
+                                }
                                 StageDone();
                             }
                         }
                         else//Failed uploading
                         {
                             _ErrorsDuringUpdate = true;
+                            if (client.Connected)//Stage4 stopped the output, turn it back on
+                            {
+                                sce.SendENVControl(SBCCommands.EnvControl.ENABLE_FRAME_OUTPUT_ON);
+                            }
                             StageDone();
                         }
                     }

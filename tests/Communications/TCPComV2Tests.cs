@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Communications;
 using Xunit;
 
@@ -73,6 +74,31 @@ namespace Tests.Communications
             finally
             {
                 raw.Close();
+                server.ServerShutdown();
+            }
+        }
+
+        [Fact]
+        public void AfterAWaitTimesOutTheNextWaitWaitsForData()
+        {
+            int port = FreePort();
+            TCPComV2 server = new TCPComV2(true, port, null, Path.GetTempPath());
+            TCPComV2 client = new TCPComV2(false, port, "127.0.0.1", Path.GetTempPath());
+            try
+            {
+                client.WaitForConnectionWithTimeout();
+                server.WaitForConnectionWithTimeout();
+                server.WaitForDataWithTimeout();
+                Assert.True(server.TimedOutWaitingForData);
+                Task wait = Task.Run(() => server.WaitForData());
+                Assert.False(wait.Wait(500));
+                client.Send("x");
+                Assert.True(wait.Wait(10000));
+                Assert.Equal("x", server.GetMessage());
+            }
+            finally
+            {
+                client.Shutdown();
                 server.ServerShutdown();
             }
         }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Text;
+using System.Threading.Tasks;
 using FileInterface;
 using Xunit;
 
@@ -43,6 +45,16 @@ namespace Tests.FileInterface
                 Assert.False(tr.ReadNextTag());
             }
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ValueCutOffAtTheEndOfAFileEndsTheRead()
+        {
+            MemoryStream ms = new MemoryStream(Encoding.ASCII.GetBytes("<width>96"));
+            TagReaderDataTypes tr = new TagReaderDataTypes(new TagReader(ms));
+            Task<bool> read = Task.Run(() => tr.ReadNextTag());
+            Assert.True(read.Wait(10000), "the read never ends");
+            Assert.False(read.Result);
         }
     }
 }

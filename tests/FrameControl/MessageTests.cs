@@ -203,5 +203,17 @@ namespace Tests.FrameControl
             Assert.Null(ft.GetCharacter("A"));
             Assert.True(new FontTable(font).IsCompatible(new FontTable(font)));
         }
+
+        // A layer reads each effect step's fifth slot to know whether more steps follow.
+        [Fact]
+        public void RadarLayerEffectStepsTellWhenTheSweepEnds()
+        {
+            LayerEffectsRadar radar = new LayerEffectsRadar(Solid(8, 4, Color.Red), Solid(8, 4, Color.Blue), 8, 4);
+            radar.StartAnimation();
+            int steps = 1;
+            while ((bool)radar.GetNextStep()[4] && steps < 1000)
+                steps++;
+            Assert.True(steps > 40 && steps < 1000, steps.ToString());
+        }
     }
 }

@@ -7,6 +7,7 @@ using FrameControl;
 using FrameControl.Calibration;
 using FrameControl.Networking;
 using FrameControl.Networking.LM100Development;
+using FrameControl.Networking.PelderoconsoleDevelopment;
 using Xunit;
 
 namespace Tests.FrameControl
@@ -101,6 +102,17 @@ namespace Tests.FrameControl
             DIS14Controller c = new DIS14Controller("c", ssd.DisplayBoard, ssd, null);
             c.FirmwareVersion = "1.2.0.2";
             Assert.True(c.GetControllerCaps().CalTable);
+        }
+
+        // A settings download that has nothing to send through ends at its start timeout.
+        [Fact]
+        public void SettingsDownloadWithNoSenderEndsAtItsTimeout()
+        {
+            FileDownloadHelper download = new FileDownloadHelper("server.cfg", new MemoryStream());
+            download.StartDownloadTimeout = 100;
+            Task start = Task.Run(() => download.StartCommand());
+            Assert.True(start.Wait(10000));
+            Assert.True(download.Error);
         }
     }
 }

@@ -2,8 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using Communications.TCPCommunications;
 using FileInterface;
 using FrameControl;
+using FrameControl.Networking.PelderoconsoleDevelopment;
 using Xunit;
 
 namespace Tests.Sign
@@ -79,6 +82,27 @@ namespace Tests.Sign
             Assert.True(SignStandIn.WaitFor(() => sumTime.Stage == -1, 60000), string.Join("\n", Messages(sumTime)));
             Assert.False(sumTime.ErrorsDuringUpdate);
             Assert.Equal(new[] { "Uploading time to sign", "Time sent", "Sign restarted" }, Messages(sumTime).Skip(2));
+        }
+
+        [Fact]
+        public void SignHandsOutFilesFromItsOwnFolderOnly()
+        {
+            File.WriteAllText(Path.Combine(siSign.SignDir, "server.cfg"), "<width>96");
+            string sOutside = Path.Combine(siSign.ClientDir, "outside.txt");
+            File.WriteAllText(sOutside, "not the sign's");
+            TcpClient tcSign = new TcpClient();
+            tcSign.Connect("127.0.0.1", siSign.ConsolePort);
+            TCPInterface tiSign = new TCPInterface(tcSign);
+            try
+            {
+                PeldeRoEndpoint peSign = new PeldeRoEndpoint(tiSign);
+                Assert.Equal("<width>96", new StreamReader(peSign.GetSignSettings()).ReadToEnd());
+                Assert.Null(peSign.GetFile(sOutside, Path.Combine(siSign.ClientDir, "copy.txt")));
+            }
+            finally
+            {
+                tiSign.shutdown();
+            }
         }
     }
 }

@@ -724,10 +724,13 @@ namespace Communications.TCPCommunications
         public TCPInterface GetClient()
         {
             TCPInterface result = null;
-            if (this.MoreClients)
+            lock (this.qClients)
             {
-                TcpClient tempClient = (TcpClient)qClients.Dequeue();
-                result = new TCPInterface(tempClient);
+                if (this.MoreClients)
+                {
+                    TcpClient tempClient = (TcpClient)qClients.Dequeue();
+                    result = new TCPInterface(tempClient);
+                }
             }
             return result;
         }
@@ -762,7 +765,7 @@ namespace Communications.TCPCommunications
             }
             if (client != null)
             {
-                this.qClients.Enqueue(client);
+                lock (this.qClients) { this.qClients.Enqueue(client); }
 
             }
             if (!this.bShutdown)

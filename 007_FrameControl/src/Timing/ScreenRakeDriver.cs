@@ -676,6 +676,7 @@ namespace FrameControl.Timing
             swVPTest.Stop();
 
             DriverSettings.vpFinal = DriverSettings.ssd.LiveSignSettings.SignBufferPool.GetBuffer("Screen Rake OpenCL");
+            Array.Copy(destination_8bit, DriverSettings.vpFinal.Data.GetRawData(), destination_8bit.Length);
 
             dFrameCalcTimeTotal += swVPTest.ElapsedMilliseconds;
             swVPTest.Reset();

@@ -54,7 +54,7 @@ namespace MessageEditor_WPF.Saving {
                 // built-in artwork.
                 string source = "Invalid Source";
                 try {
-                    source = (((ImageBrush)brush).ImageSource as System.Windows.Media.Imaging.BitmapImage).UriSource.AbsolutePath;
+                    source = (((ImageBrush)brush).ImageSource as System.Windows.Media.Imaging.BitmapImage).UriSource.AbsoluteUri;
                     if (source == "pack://application:,,,/MessageEditor;component/Artwork/PvControlImage2.png")
                         throw new System.Exception("Image Brush does not have a valid source.");
                 }

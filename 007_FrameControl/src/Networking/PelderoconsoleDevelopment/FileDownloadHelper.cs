@@ -93,18 +93,18 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
             SBCCommands.RequestFileRead headerreq = new SBCCommands.RequestFileRead();
             headerreq.FullPathAndFileName = this.sRemotePath;
             TCPPacket packet = new TCPPacket(PacketID.PeldeRoConsole, PeldeRoConsoleCommands.cmdRequestHeaderInfo, headerreq.Payload.Length, 0, headerreq.Payload);
+            try
+            {
+                // StartDownloadTimeout applies only to the header request; every later packet
+                // resets the timeout to 30 seconds.
+                this.tCommandTimeout.Change(this.StartDownloadTimeout, -1);
+            }
+            catch (Exception ex)
+            {
+
+            }
             if (this.PacketReadyToSend != null)
             {
-                try
-                {
-                    // StartDownloadTimeout applies only to the header request; every later packet
-                    // resets the timeout to 30 seconds.
-                    this.tCommandTimeout.Change(this.StartDownloadTimeout, -1);
-                }
-                catch (Exception ex)
-                {
-
-                }
                 this.PacketReadyToSend(packet, new EventArgs());
             }
             // Waits even when no sender is attached, in which case only the timeout callback can

@@ -772,7 +772,11 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
                 {
                     try
                     {
-                        fileHandle = File.OpenRead(FileNameAndPath);
+                        string baseDir = Path.GetFullPath(Directory.GetCurrentDirectory()).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        string localPath = Path.GetFullPath(Path.Combine(baseDir, FileNameAndPath));
+                        if (!localPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+                            throw new UnauthorizedAccessException(FileNameAndPath);
+                        fileHandle = File.OpenRead(localPath);
                         len = fileHandle.Length;
                         if (_SentBytesTracker != null && _SentBytesTracker.Length >= 2)
                         {

@@ -31,9 +31,9 @@ namespace FrameControl.Networking.PelderoconsoleDevelopment
             SBCCommands.SendFile cmd = new SBCCommands.SendFile(this._path);
             byte[] data = cmd.Payload;
             TCPPacket outBound = new TCPPacket(PacketID.PeldeRoConsole, PeldeRoConsoleCommands.cmdSendFile, data.Length, 0, data);
+            this.tCommandTimeout.Change(30000, -1);
             if (this.PacketReadyToSend != null)
             {
-                this.tCommandTimeout.Change(30000, -1);
                 this.PacketReadyToSend(outBound, new EventArgs());
             }
             // Waits even when no sender is attached, in which case only the timeout callback can

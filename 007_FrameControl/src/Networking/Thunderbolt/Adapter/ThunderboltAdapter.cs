@@ -145,9 +145,9 @@ namespace FrameControl.Networking.Thunderbolt.Adapter {
                 byte[] packet = null;
 
                 if (offset + maxPacket > vpFrameSlice.Length) {
-                    packet = new byte[remainingPacket];
+                    packet = new byte[vpFrameSlice.Length - offset + FrameDataHeaderLength];
                 } else {
-                    packet = new byte[vpFrameSlice.Length - offset];
+                    packet = new byte[remainingPacket];
                 }
 
                 int packetOffset = 0;
