@@ -31,8 +31,13 @@ namespace Tests.Communications
             {
                 client.WaitForConnectionWithTimeout();
                 server.WaitForConnectionWithTimeout();
-                client.Send("STARTUPDATE");
+                // A wait that timed out with nothing sent leaves the next wait waiting for data.
                 server.WaitForDataWithTimeout();
+                Assert.True(server.TimedOutWaitingForData);
+                Task wait = Task.Run(() => server.WaitForData());
+                Assert.False(wait.Wait(500));
+                client.Send("STARTUPDATE");
+                Assert.True(wait.Wait(10000));
                 Assert.Equal(2, server.DataAvailable());
                 Assert.Equal("STARTUPDATE", server.GetMessage());
 
@@ -74,31 +79,6 @@ namespace Tests.Communications
             finally
             {
                 raw.Close();
-                server.ServerShutdown();
-            }
-        }
-
-        [Fact]
-        public void AfterAWaitTimesOutTheNextWaitWaitsForData()
-        {
-            int port = FreePort();
-            TCPComV2 server = new TCPComV2(true, port, null, Path.GetTempPath());
-            TCPComV2 client = new TCPComV2(false, port, "127.0.0.1", Path.GetTempPath());
-            try
-            {
-                client.WaitForConnectionWithTimeout();
-                server.WaitForConnectionWithTimeout();
-                server.WaitForDataWithTimeout();
-                Assert.True(server.TimedOutWaitingForData);
-                Task wait = Task.Run(() => server.WaitForData());
-                Assert.False(wait.Wait(500));
-                client.Send("x");
-                Assert.True(wait.Wait(10000));
-                Assert.Equal("x", server.GetMessage());
-            }
-            finally
-            {
-                client.Shutdown();
                 server.ServerShutdown();
             }
         }
