@@ -827,9 +827,10 @@ namespace E_ClientCS
 				this.Enabled=false;
 				System.Threading.Timer l;
 				l = new System.Threading.Timer(new TimerCallback(SaveWork));
+				// Set before the save starts, so a save that ends at once still clears it.
+				bSaveActive = true;
 				// Fires once straight away; a period of -1 means it does not repeat.
 				l.Change(0,-1);
-				bSaveActive = true;
 				tSaveTimer.Enabled=true;
 			}
 		}
