@@ -64,8 +64,9 @@ namespace FileInterface
                 {
                     // -----	Special Tag	-------
 
-                    // If binary data
-                    if(sTag.Contains("data"))
+                    // If binary data: only SaveTag(string, byte[]) writes a length, so a text tag
+                    // whose name merely contains "data" is read as text.
+                    if(sTag.Contains("data") && sTag.Contains("length="))
                     {
                         // Found data block
                         szTemp="data";

@@ -918,15 +918,15 @@ namespace FrameControl
             if (iNewWidth > 0 && iNewHeight > 0)
             {
                 Bitmap _bmSelected = elLayers[iCurrentLayer].GetImage();
-                Graphics g = Graphics.FromImage(_bmSelected);
-                _bmSelected.Dispose();
 
                 Bitmap _g = new Bitmap(iNewWidth * (int)iScale, iNewHeight * (int)iScale);
+                Graphics g = Graphics.FromImage(_g);
 
                 g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
                 g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
 
-                g.DrawImage(_g,0,0, iNewWidth * (int)iScale, iNewHeight * (int)iScale);
+                g.DrawImage(_bmSelected,0,0, iNewWidth * (int)iScale, iNewHeight * (int)iScale);
+                _bmSelected.Dispose();
                 bmSelected.Dispose();
                 bmSelected = _g;
                 g.Dispose();

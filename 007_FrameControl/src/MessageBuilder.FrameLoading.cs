@@ -866,13 +866,9 @@ namespace FrameControl
                                     if (((string)tgOut[0]).Equals("layer"))
                                     {
 
-                                        // When bjpg is false the layer data is not read, yet the
-                                        // layer still counts as loaded, and the next tags are
-                                        // taken from inside that layer.
-                                        if (bjpg)
-                                        {
-                                            LoadLayerJPG(NextFrame, tgDirtyCache);
-                                        }
+                                        // The cache is always written by SaveDirtyFrameJPGCached,
+                                        // so its layers are read in that form whatever bjpg says.
+                                        LoadLayerJPG(NextFrame, tgDirtyCache);
 
                                         bLoadedLayer = true;
 

@@ -393,7 +393,7 @@ namespace FrameControl
         /// Frames with a recorded position in the dirty cache are reloaded from there instead of
         /// the main file. A position of zero means the frame has no cached edits.
         /// </summary>
-        private void CheckandLoadDirtyFrame(FrameEdit feTemp, int iSelect)
+        private void CheckandLoadDirtyFrame(ref FrameEdit feTemp, int iSelect)
         {
             if (this.iFrameEditPos != null)
             {
@@ -403,8 +403,7 @@ namespace FrameControl
                     {
                         if (feTemp != null)
                         {
-                            // The caller's object is disposed and the reloaded frame goes into a
-                            // local copy, so the caller never receives it.
+                            // The caller's object is disposed and replaced by the reloaded frame.
                             feTemp.Dispose();
                             feTemp = null;
 

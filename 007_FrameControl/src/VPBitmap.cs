@@ -139,9 +139,8 @@ namespace FrameControl
         }
 
         /// <summary>
-        /// Reads the locked rows as one flat int array, so the row stride is assumed to equal
-        /// Width*4. This holds for 32-bit formats; other formats leave fewer ints than pixels and
-        /// indexing goes past the end.
+        /// Reads the locked rows as one flat int array. The rows are locked as 32bpp ARGB, so any
+        /// source format gives a row stride of Width*4.
         /// </summary>
         public VPBitmap(Bitmap bmSource, bool IncludeAlpha)
         {
@@ -151,7 +150,7 @@ namespace FrameControl
             bColorData = new byte[tmpPointer * Height];
 
             Rectangle r = new Rectangle(0, 0, bmSource.Width, bmSource.Height);
-            BitmapData bd = bmSource.LockBits(r, ImageLockMode.ReadOnly, bmSource.PixelFormat);
+            BitmapData bd = bmSource.LockBits(r, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 
             IntPtr ptr = bd.Scan0;
             int nImageSize = bd.Stride * bmSource.Height;
@@ -336,9 +335,8 @@ namespace FrameControl
         }
 
         /// <summary>
-        /// The loop index advances twice per pass, so only even-indexed bytes are looked up. Each
-        /// result becomes two bytes, high byte first, making the output the same length as the used
-        /// input times two.
+        /// Each byte is looked up and becomes two bytes, high byte first, making the output the
+        /// input length times two.
         /// </summary>
         public byte[] Get32BitVPBitmap(FrameHelper fh)
         {
@@ -347,7 +345,7 @@ namespace FrameControl
             uint value = 0;
             for (int i = 0; i < bColorData.Length; ++i)
             {
-                value = fh.i8to16GammaLookup(bColorData[i++]);
+                value = fh.i8to16GammaLookup(bColorData[i]);
                 
                 CommandSet.IntBytes convertedValue = new CommandSet.IntBytes((int)value);
                 temp32bitBuffer[t++] = convertedValue.Byte1;
@@ -592,14 +590,13 @@ namespace FrameControl
 
         /// <summary>
         /// Copies Source row by row into this frame at (x, y). Rows below the bottom edge stop the
-        /// loop. A row is skipped when it would run past either buffer, so overhanging the right
-        /// edge can wrap onto the next row instead of being clipped. A negative y gives a negative
-        /// offset and Array.Copy throws.
+        /// loop, and rows overhanging the right edge are clipped there. A row is skipped when it
+        /// would run past either buffer. A negative y gives a negative offset and Array.Copy throws.
         /// </summary>
         public void DrawRectangle(int x, int y, VPBitmap Source)
         {
             int iHeight = 0;
-            int w = Source.Width * 4;
+            int w = Math.Max(0, Math.Min(Source.Width, this.Width - x)) * 4;
             int iDestStride = this.Width * 4;
 
             int iSourceStride = Source.Width * 4;
@@ -747,22 +744,23 @@ namespace FrameControl
         }
 
         /// <summary>
-        /// Rewrites this frame's own buffer in place (swap bytes 0 and 2, alpha 255), so calling it
-        /// twice swaps the colours back. The copy assumes Stride*Height equals the buffer length,
+        /// Converts into a separate buffer (swap bytes 0 and 2, alpha 255), so this frame's own
+        /// buffer is left as it was. The copy assumes Stride*Height equals the buffer length,
         /// which holds for the default 32bpp ARGB bitmap.
         /// </summary>
         public Bitmap GetBitmap()
         {
             #region Version 5 of this routine, converts to a .Net 32bpp Argb Bitmap
+            byte[] bBGRAData = new byte[bColorData.Length];
             for (int i = 0; i < bColorData.Length; )
             {
                 byte blue = bColorData[i + 2];
                 byte red = bColorData[i + 0];
                 byte green = bColorData[i + 1];
-                bColorData[i + 0] = blue;
-                bColorData[i + 1] = green;
-                bColorData[i + 2] = red;
-                bColorData[i + 3] = 255;
+                bBGRAData[i + 0] = blue;
+                bBGRAData[i + 1] = green;
+                bBGRAData[i + 2] = red;
+                bBGRAData[i + 3] = 255;
 
                 i += 4;
             }
@@ -774,7 +772,7 @@ namespace FrameControl
             IntPtr ptr = bd.Scan0;
             int nImageSize = bd.Stride * bNew.Height;
 
-            Marshal.Copy(bColorData, 0, ptr, nImageSize); //copies over the memory
+            Marshal.Copy(bBGRAData, 0, ptr, nImageSize); //copies over the memory
             bNew.UnlockBits(bd);
 
             return (bNew);

@@ -236,6 +236,7 @@ namespace E_ClientCS
         {
             // Adds an empty layer the size of the sign named "background" to the current frame.
             feCurrentFrame.AddLayer(new Bitmap(iSignSizeX, iSignSizeY), "background");
+            bDirtyFrame = true;
             // A modified frame is written back to the message before this editor is hidden.
             if (bDirtyFrame)
             {

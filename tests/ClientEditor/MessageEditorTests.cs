@@ -212,6 +212,32 @@ namespace Tests.ClientEditor
             }
         }
 
+        // The layer that Import Movie adds is kept when the user leaves the frame and comes back.
+        [Fact]
+        public void ImportMovieLayerStaysOnTheFrame()
+        {
+            SignConfig scSign = new SignConfig(32, 16, 8, "Test", "", "127.0.0.1", "1772", true, false, "", false, null);
+            string sFile = sDir + "\\messages\\movie.amf";
+            using (Form fParent = new Form())
+            {
+                SaveTextFrames(scSign, sDir, fParent, sFile, "A", "B");
+                MessageEditor meEdit = new MessageEditor(scSign, sDir, fParent);
+                meEdit.Show();
+                meEdit.LoadMessage(sFile, true);
+                CheckedListBox clbLayers = Find<CheckedListBox>(meEdit, "clbLayers");
+                int iLayers = clbLayers.Items.Count;
+                ((ToolStripMenuItem)Item(meEdit, "menuStrip1", "fileToolStripMenuItem")).DropDownItems["TSMIImportMovie"].PerformClick();
+                // As the movie importer's closing does.
+                meEdit.Enabled = true;
+                meEdit.Visible = true;
+                Item(meEdit, "tsFrameControl", "tsFrameNext").PerformClick();
+                Item(meEdit, "tsFrameControl", "tsFrameFirst").PerformClick();
+                Assert.Equal(iLayers + 1, clbLayers.Items.Count);
+                meEdit.SupressSave = true;
+                meEdit.Close();
+            }
+        }
+
         [Fact]
         public void SavingAMessageWhoseNameHasNoDotWritesItsStats()
         {

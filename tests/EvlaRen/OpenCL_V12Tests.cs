@@ -95,5 +95,27 @@ namespace Tests.EvlaRen
             Assert.True(cl.IsResize);
             for (int i = 0; i < w * h; i++) { Assert.Equal(i % w < w / 2 ? left : right, new ArraySegment<byte>(result, i * 4, 4)); }
         }
+
+        [Fact]
+        public void OddSourceWithVirtualPixel_IsResized()
+        {
+            // A source one pixel wider and taller than twice the sign, in one colour, gives sign
+            // pixels of its red, green, blue, red.
+            int w = 4, h = 3;
+            byte[] src = new byte[(w * 2 + 1) * (h * 2 + 1) * 4];
+            for (int i = 0; i < src.Length; i += 4) { Array.Copy(new byte[] { 40, 80, 200, 255 }, 0, src, i, 4); }
+            uint[] lookup = new uint[w * h];
+            for (int i = 0; i < lookup.Length; i++) { lookup[i] = (uint)i; }
+
+            OpenCL_V12 cl = Create(w, h, w * 2 + 1, h * 2 + 1, lookup, true);
+            byte[] result = new byte[w * h * 4];
+            cl.Run(src, ref result);
+            cl.Dispose();
+
+            Assert.True(cl.IsResize);
+            // Linear sampling may round a level down by one.
+            byte[] rgbr = { 200, 80, 40, 200 };
+            for (int i = 0; i < result.Length; i++) { Assert.InRange(result[i], rgbr[i % 4] - 1, rgbr[i % 4]); }
+        }
     }
 }

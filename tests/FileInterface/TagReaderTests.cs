@@ -19,6 +19,7 @@ namespace Tests.FileInterface
                 tw.SaveTagRoot("config", true);
                 tw.SaveTag("width", "96");
                 tw.SaveTag("name", "Front sign");
+                tw.SaveTag("metadata", "v1");
                 tw.SaveTag("data", blob);
                 tw.SaveTagRoot("config", false);
                 tw.SaveTag("enabled", "True");
@@ -34,6 +35,9 @@ namespace Tests.FileInterface
                 Assert.Equal(96, res.IntResult);
                 Assert.True(tr.ReadNextTag());
                 Assert.Equal("Front sign", res.StringResult);
+                // A text tag whose name holds "data" is still text.
+                Assert.True(tr.ReadNextTag());
+                Assert.Equal("v1", res.StringResult);
                 Assert.True(tr.ReadNextTag());
                 Assert.Equal("data", res.Tag);
                 Assert.Equal(blob, res.BinaryData);

@@ -81,6 +81,13 @@ namespace Tests.FrameControl
             Assert.Equal(5000, mb.GetFrameHoldTime(true));
             Assert.Equal(new[] { "Background", "Blue" }, mb.GetLayerNames());
             Assert.Equal(Color.Blue.ToArgb(), fe2.GetLayerUnscaled(1).GetPixel(3, 3).ToArgb());
+
+            // An edit kept in the scratch cache comes back when the frame is loaded without the
+            // JPG flag too.
+            fe2.AddLayer(Solid(4, 4, Color.Red), "Red");
+            mb.UpdateCurrentFrame();
+            Assert.True(mb.LoadNextFrameV3(new FrameEdit(32, 16, null, false, null), false, 1));
+            Assert.Equal(new[] { "Background", "Blue", "Red" }, mb.GetLayerNames());
             mb.dispose();
         }
 
@@ -186,6 +193,11 @@ namespace Tests.FrameControl
             fe.DeleteLayer();
             fe.AddLayerFast(Solid(2, 2, Color.Red), "Red");
             Assert.Equal(Color.Blue.ToArgb(), fe.GetLayerUnscaled(0).GetPixel(1, 1).ToArgb());
+
+            // Growing the selected layer by a drag keeps its picture in the selection preview.
+            fe.SetSelectedLayer(0);
+            fe.SelectedLayerResize(-2, -2, 0);
+            Assert.Equal(Color.Blue.ToArgb(), fe.GetCurrentLayer().GetPixel(3, 3).ToArgb());
         }
 
         // What the editor does with each key typed into a new text layer, and a font table that

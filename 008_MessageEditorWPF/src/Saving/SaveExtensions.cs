@@ -27,8 +27,9 @@ namespace MessageEditor_WPF.Saving {
             else if (brushType == typeof(LinearGradientBrush)) {
                 LinearGradientBrush brush = MyBrush as LinearGradientBrush;
                 Reader.SaveTagRoot("lineargradientbrush", true);
-                Reader.SaveTag("start", brush.StartPoint.X + ", " + brush.StartPoint.Y);
-                Reader.SaveTag("end", brush.EndPoint.X + ", " + brush.EndPoint.Y);
+                // Invariant culture, so a decimal comma never meets the ", " separator.
+                Reader.SaveTag("start", brush.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + brush.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                Reader.SaveTag("end", brush.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + brush.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 foreach (GradientStop MyStop in brush.GradientStops) {
                     MyStop.SaveGradientStop(Reader);
                 }
@@ -99,8 +100,7 @@ namespace MessageEditor_WPF.Saving {
         /// </summary>
         static public Brush LoadBrush(this TagReaderDataTypes Reader) {
             // Handles only the first tag read, so the caller must be positioned just before the
-            // brush root. Radial brushes are not listed here and throw NotSupportedException. The
-            // result is null when the stream ends or the first result is invalid.
+            // brush root. The result is null when the stream ends or the first result is invalid.
             Brush result = null;
             while (Reader.ReadNextTag()) {
                 TagResults tag = Reader.Results;
@@ -111,6 +111,8 @@ namespace MessageEditor_WPF.Saving {
                         return LoadSolidColorBrush(Reader);
                     case "lineargradientbrush":
                         return LoadLinearGradientBrush(Reader);
+                    case "radialgradientbrush":
+                        return LoadRadialGradientBrush(Reader);
                     case "imagebrush":
                         return LoadImageBrush(Reader);
 
@@ -227,15 +229,15 @@ namespace MessageEditor_WPF.Saving {
                     // "0.25, 1" splits into "0.25" and " 1". A value with no comma throws
                     // IndexOutOfRangeException.
                     string[] xyStart = tag.StringResult.Split(',');
-                    double x = System.Convert.ToDouble(xyStart[0]);
-                    double y = System.Convert.ToDouble(xyStart[1]);
+                    double x = System.Convert.ToDouble(xyStart[0], System.Globalization.CultureInfo.InvariantCulture);
+                    double y = System.Convert.ToDouble(xyStart[1], System.Globalization.CultureInfo.InvariantCulture);
                     brush.StartPoint = new Point(x, y);
                 }
                     //end
                 else if (tag.Tag.Equals("end")) {
                     string[] xyEnd = tag.StringResult.Split(',');
-                    double x = System.Convert.ToDouble(xyEnd[0]);
-                    double y = System.Convert.ToDouble(xyEnd[1]);
+                    double x = System.Convert.ToDouble(xyEnd[0], System.Globalization.CultureInfo.InvariantCulture);
+                    double y = System.Convert.ToDouble(xyEnd[1], System.Globalization.CultureInfo.InvariantCulture);
                     brush.EndPoint = new Point(x, y);
 
                 }

@@ -51,11 +51,11 @@ namespace EvlaRen
             this.height = height;
             this.sourceHeight = sourceHeight;
             this.sourceWidth = sourceWidth;
-            // With virtual pixel on, the output is expected to be half the source on each axis,
-            // using integer division. For example, a 1920x1080 source with a 960x540 output, or a
-            // 1921x1081 source with the same output, means no resize. With it off, only equal
-            // sizes avoid resizing.
-            IsResize = ((width != sourceWidth / (IsVirtualPixel ? 2 : 1)) || (height != sourceHeight / (IsVirtualPixel ? 2 : 1)));
+            // With virtual pixel on, the output is expected to be exactly half the source on each
+            // axis. For example, a 1920x1080 source with a 960x540 output means no resize, while a
+            // 1921x1081 source is resized, as the unresized buffer and row stride are sized from the
+            // output. With it off, only equal sizes avoid resizing.
+            IsResize = ((width * (IsVirtualPixel ? 2 : 1) != sourceWidth) || (height * (IsVirtualPixel ? 2 : 1) != sourceHeight));
             int volItems = width * height;
             int sourceVolInBytes = width * height * 4;
             ErrorCode err;

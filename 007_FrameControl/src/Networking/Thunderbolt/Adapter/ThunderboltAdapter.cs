@@ -128,7 +128,7 @@ namespace FrameControl.Networking.Thunderbolt.Adapter {
         }
 
         public void AddFrameSlice(VPBitmap vpFrame) {
-            vpFrame.GetRectangle(Settings.XPos, Settings.YPos, vpFrameSlice);
+            vpFrameSlice = vpFrame.GetRectangle(Settings.XPos, Settings.YPos, Settings.Width, Settings.Height);
         }
 
         /// <summary>
