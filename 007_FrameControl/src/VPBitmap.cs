@@ -752,18 +752,7 @@ namespace FrameControl
         {
             #region Version 5 of this routine, converts to a .Net 32bpp Argb Bitmap
             byte[] bBGRAData = new byte[bColorData.Length];
-            for (int i = 0; i < bColorData.Length; )
-            {
-                byte blue = bColorData[i + 2];
-                byte red = bColorData[i + 0];
-                byte green = bColorData[i + 1];
-                bBGRAData[i + 0] = blue;
-                bBGRAData[i + 1] = green;
-                bBGRAData[i + 2] = red;
-                bBGRAData[i + 3] = 255;
-
-                i += 4;
-            }
+            ConvertToBGRA32(bBGRAData);
 
             Bitmap bNew = new Bitmap(Width, Height);
             
